@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// This component holds no behaviour.
+/// </summary>
+public class FoliageAudioTrigger : MonoBehaviour {
+}

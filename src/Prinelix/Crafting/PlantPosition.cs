@@ -1,0 +1,9 @@
+using System;
+using UnityEngine;
+
+namespace Prinelix.Crafting {
+    [Serializable]
+    public class PlantPosition {
+        public Transform[] Positions;
+    }
+}

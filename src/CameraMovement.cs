@@ -131,7 +131,7 @@ public class CameraMovement : Singleton<CameraMovement>
         Debug.Log("CameraMovement:: Loaded settings");
     }
 
-    public void PlayAnimationClip(string clipName, bool crossFade, float crossFadeTime)
+    public void PlayAnimationClip(string clipName, bool crossFade = false, float crossFadeTime = 0.3f)
     {
     }
 

@@ -7,7 +7,7 @@ using Prinelix.Utilities;
 using Smooth.Slinq;
 using System;
 using UnityEngine;
-using Zone;
+using static Zone;
 
 /// <summary>
 /// A trap that holds one bait and checks every 15 game minutes whether it has been underwater for

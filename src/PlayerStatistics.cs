@@ -1002,7 +1002,7 @@ public class PlayerStatistics : Singleton<PlayerStatistics>, ISaveable
 
     public void Load(JObject data)
     {
-        if (data != null && data.Type != EJOject.EMPTY)
+        if (data != null && data.Type != JType.NULL)
         {
             _health = data.GetField("player_health").GetValue<float>();
             _calories = data.GetField("playerCalorie").GetValue<float>();
@@ -1022,7 +1022,8 @@ public class PlayerStatistics : Singleton<PlayerStatistics>, ISaveable
                         var effectData = effects.Children[i];
                         // Only the loaded name is used. The shared StatusEffect instance is
                         // applied, so its start time becomes the load time.
-                        if (effect.Load(effectData))
+                        effect.Load(effectData);
+                        if (effect.Name != null)
                         {
                             switch (effect.Name)
                             {

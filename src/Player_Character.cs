@@ -14,8 +14,6 @@ using UnityEngine.Serialization;
 using RootMotion.FinalIK;
 using Prinelix.Events;
 
-using Game = PersistenceManager.Game;
-
 /// <summary>
 /// Controls player movement, and provides information about player's actions
 /// </summary>

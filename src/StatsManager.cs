@@ -164,7 +164,7 @@ public class StatsManager : Singleton<StatsManager>, ISaveable
     /// </summary>
     public void Load(JObject data)
     {
-        if (data != null && data.Type != JValueType.NULL)
+        if (data != null && data.Type != JType.NULL)
         {
             // RainyDays is saved but not read back here, so it keeps its in-memory value across a
             // load.

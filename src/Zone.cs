@@ -18,7 +18,8 @@ public class Zone : MonoBehaviour, IImposterController
         SHALLOW,
         ISLAND,
         ISLAND_SMALL,
-        ISLAND_ROCK
+        ISLAND_ROCK,
+        BEACH
     }
 
     [SerializeField]

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using Zone;
+using static Zone;
 namespace Prinelix
 {
     /// <summary>

@@ -15,7 +15,7 @@ namespace Prinelix.Crafting
         {
             if (!AllowedUnderwater)
             {
-                float y = Ocean.Instance.QueryWaves(placement.Position.x, placement.Position.z);
+                float y = Ceto.Ocean.Instance.QueryWaves(placement.Position.x, placement.Position.z);
                 return placement.Position.y > y;
             }
 

@@ -1,5 +1,6 @@
 using Prinelix.Serialization;
 using Prinelix.Serialization.Json;
+using Prinelix.Utilities;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

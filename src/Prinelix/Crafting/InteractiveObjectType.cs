@@ -276,6 +276,8 @@ namespace Prinelix.Crafting
         [Description("Scrap")]
         SCRAP_BUOYANT = 93,
         [Description("Hoe")]
-        FARMING_HOE = 94
+        FARMING_HOE = 94,
+        [Description("Player")]
+        PLAYER = 109
     }
 }

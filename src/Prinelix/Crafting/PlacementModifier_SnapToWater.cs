@@ -34,7 +34,7 @@ namespace Prinelix.Crafting {
       }
 
       Vector3 position = placement.Position;
-      position.y = Ocean.Instance.QueryWaves(position.x, position.z) + _offset;
+      position.y = Ceto.Ocean.Instance.QueryWaves(position.x, position.z) + _offset;
 
       // A tilt of up to 2 degrees, circling once per second.
       float tx = Mathf.Cos(Time.time * 2 * Mathf.PI) * 2.0f;

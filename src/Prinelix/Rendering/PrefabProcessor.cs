@@ -152,7 +152,7 @@ namespace Prinelix.Rendering
             int startIndex = 0;
             // On Short draw distance LOD 0 is hidden and skipped, so LOD 1 starts from distance
             // zero because previousLOD is still null.
-            if (Options.GraphicsSettings.DrawDistance == GraphicsSettings.DrawDistanceType.Short && _lods.Length > 1)
+            if (Options.GraphicsSettings.DrawDistance == Quality_DrawDistance.Short && _lods.Length > 1)
             {
                 for (int rendererIndex = 0; rendererIndex < _lods[0].Renderers.Length; ++rendererIndex)
                 {

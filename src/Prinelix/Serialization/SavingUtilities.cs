@@ -113,7 +113,7 @@ namespace Prinelix.Serialization
         }
 
         //-----------------------------------------------
-        public static T FindObjectByReferenceIdOfType<T>(string id) where T : SaveableReference
+        public static T FindObjectByReferenceIdOfType<T>(this string id) where T : SaveableReference
         {
             // The id match ignores case. Returns the first match, or null when none is found.
             return ((IList<T>)UnityEngine.Object.FindObjectsOfType<T>()).Slinq().FirstOrDefault(obj => obj.ReferenceId.Equals(id, System.StringComparison.InvariantCultureIgnoreCase));

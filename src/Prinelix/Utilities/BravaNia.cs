@@ -34,7 +34,7 @@ namespace Prinelix.Utilities
             return value == null || value.Equals(null);
         }
 
-        public static void Destroy <T> (T component) where T : UnityEngine.Object
+        public static void Destroy <T> (this T component) where T : UnityEngine.Object
         {
             if(component) {
                 UnityEngine.Object.Destroy (component);
@@ -70,7 +70,7 @@ namespace Prinelix.Utilities
                 DestroyImmediate <T> (components [i], sceneObjects);
         }
 
-        public static void DestroyAllChildren (Transform transform)
+        public static void DestroyAllChildren (this Transform transform)
         {
             // Object.Destroy is deferred to the end of the frame, so removing children while
             // iterating them is fine.

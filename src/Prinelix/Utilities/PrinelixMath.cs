@@ -4,12 +4,12 @@ namespace Prinelix.Utilities
 {
     public static class PrinelixMath 
     {
-        public static float Sqr(float value) 
+        public static float Sqr(this float value) 
         {
             return value * value;
         }
 
-        public static float Normalize (float value, float min, float max)
+        public static float Normalize (this float value, float min, float max)
         {
             // Unclamped, so 5 in 0..10 gives 0.5 and 15 gives 1.5; equal min and max yields
             // infinity or NaN.

@@ -106,7 +106,7 @@ namespace Prinelix.Serialization.Json
 		/// </summary>
 		/// <param name="instance">The object we want to serialize.</param>
 		/// <returns>A JSON object with the serialized object.</returns>
-		public static JObject Serialize(System.Object instance)
+		public static JObject Serialize(this System.Object instance)
 		{
 			// If the object is null, there is nothing to serialize.
 			// Return null.
@@ -185,7 +185,7 @@ namespace Prinelix.Serialization.Json
 		/// <param name="data">The JSON data we want to deserialize.</param>
 		/// <typeparam name="T">The type of object we expect the JSON to be.</typeparam>
 		/// <returns>The expected object.</returns>
-		public static T Deserialize<T>(JObject data)
+		public static T Deserialize<T>(this JObject data)
 		{
 			// Get the requested type.
 			Type type = typeof(T);

@@ -1,6 +1,7 @@
 using Prinelix.Utilities;
 using System;
 using System.Reflection;
+using System.ComponentModel;
 using System.Collections.Generic;
 
 using Smooth.Slinq;
@@ -14,7 +15,7 @@ namespace Prinelix.Utilities.Reflection
         /// Every public static field must carry a DescriptionAttribute, or indexing attributes[0]
         /// throws.
         /// </summary>
-        public static IEnumerable<string> GetDescriptionAttributes(Type type)
+        public static IEnumerable<string> GetDescriptionAttributes(this Type type)
         {
             return type.GetFields(BindingFlags.Public | BindingFlags.Static)
                        .Slinq()
@@ -28,7 +29,7 @@ namespace Prinelix.Utilities.Reflection
         /// The enum value must name a single declared member that carries a DescriptionAttribute; a
         /// combined flags value has no matching field.
         /// </summary>
-        public static string GetDescriptionAttribute(Enum enumeration)
+        public static string GetDescriptionAttribute(this Enum enumeration)
         {
             Type type = enumeration.GetType();
 
@@ -39,7 +40,7 @@ namespace Prinelix.Utilities.Reflection
             return ((DescriptionAttribute)attributes[0]).Description;
         }
 
-        public static T GetEnumValueFromDescriptionAttribute<T>(string description)
+        public static T GetEnumValueFromDescriptionAttribute<T>(this string description)
         {
             // A null or empty description returns default(T) without searching.
             if (String.IsNullOrEmpty(description)) return default(T);

@@ -11,7 +11,7 @@ namespace Prinelix.Utilities.UGUI
         /// color is hex without '#', e.g. "ff8800" gives "&lt;color=#ff8800&gt;text&lt;/color&gt;"
         /// for UGUI rich text.
         /// </summary>
-        public static string FormatColor (string text, string color)
+        public static string FormatColor (this string text, string color)
         {
             return string.Format ("<color=#{0}>{1}</color>", color, text);
         }

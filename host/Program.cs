@@ -1,0 +1,164 @@
+// The start: Unity's part and no more. Registers the levels, loads level 0, runs the frame loop and feeds
+// it the input commands read from standard input; after each command prints what the screen shows.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+namespace Host
+{
+    public static class Program
+    {
+        public static int Main(string[] args)
+        {
+            Start();
+            var screen = new ScreenPrinter(Console.Out);
+            screen.Print();
+            string line;
+            while ((line = Console.ReadLine()) != null)
+            {
+                if (!Commands.Run(line)) break;
+                screen.Print();
+            }
+            return 0;
+        }
+
+        // What Unity does on launch: the levels are known, level 0 is loaded and its first frame runs.
+        public static void Start()
+        {
+            Levels.Register();
+            Engine.LoadLevel(0);
+            Engine.Step(1, Commands.FrameTime);
+        }
+    }
+
+    // The input commands of a player (see README).
+    public static class Commands
+    {
+        public const float FrameTime = 1f / 60f;
+
+        public static bool Run(string line)
+        {
+            string[] parts = line.Trim().Split(new[] { ' ' }, 2, StringSplitOptions.RemoveEmptyEntries);
+            if (parts.Length == 0) return true;
+            string arg = parts.Length > 1 ? parts[1] : "";
+            string[] args = arg.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+            switch (parts[0])
+            {
+                case "quit":
+                    return false;
+                case "press":
+                    Input.PressKey(Key(arg));
+                    Engine.Step(1, FrameTime);
+                    break;
+                case "hold":
+                    KeyCode held = Key(args[0]);
+                    Input.SetKey(held, true);
+                    Engine.Run(Seconds(args[1]), FrameTime);
+                    Input.SetKey(held, false);
+                    Engine.Step(1, FrameTime);
+                    break;
+                case "axis":
+                    Input.SetAxis(string.Join(" ", args.Take(args.Length - 1)), Seconds(args[args.Length - 1]));
+                    Engine.Step(1, FrameTime);
+                    break;
+                case "type":
+                    Type(arg);
+                    break;
+                case "click":
+                    Click(arg);
+                    break;
+                case "wait":
+                    Engine.Run(Seconds(arg), FrameTime);
+                    break;
+                default:
+                    Console.WriteLine("? unknown command: " + parts[0] + " (press, hold, axis, type, click, wait, quit)");
+                    break;
+            }
+            return true;
+        }
+
+        // A KeyCode name, or the name of an input action bound to a key.
+        static KeyCode Key(string name)
+        {
+            KeyCode key;
+            if (Enum.TryParse(name, true, out key)) return key;
+            KeyCode? bound = CInput.GetPrimaryKeyCode(name);
+            if (bound.HasValue) return bound.Value;
+            throw new ArgumentException("no key or action named " + name);
+        }
+
+        static float Seconds(string text)
+        {
+            return float.Parse(text, CultureInfo.InvariantCulture);
+        }
+
+        // Puts the text into the focused input field and presses Return, which submits it.
+        static void Type(string text)
+        {
+            GameObject selected = EventSystem.current ? EventSystem.current.currentSelectedGameObject : null;
+            InputField field = selected ? selected.GetComponent<InputField>() : null;
+            if (!field)
+            {
+                Console.WriteLine("? no input field has the focus");
+                return;
+            }
+            field.text = text;
+            Input.PressKey(KeyCode.Return);
+            Engine.Step(1, FrameTime);
+        }
+
+        // Clicks the active button whose object or label has that name.
+        static void Click(string name)
+        {
+            Button button = UnityEngine.Object.FindObjectsOfType<Button>()
+                .FirstOrDefault(b => b.gameObject.name == name || b.GetComponentsInChildren<Text>().Any(t => ScreenPrinter.Plain(t.text) == name));
+            if (!button || !button.IsInteractable())
+            {
+                Console.WriteLine("? no active button named " + name);
+                return;
+            }
+            button.OnPointerClick(null);
+            Engine.Step(1, FrameTime);
+        }
+    }
+
+    // The stand-in for the screen: the texts of the active UI, printed when they change.
+    public class ScreenPrinter
+    {
+        readonly TextWriter _out;
+        readonly Dictionary<Text, string> _shown = new Dictionary<Text, string>();
+
+        public ScreenPrinter(TextWriter output)
+        {
+            _out = output;
+        }
+
+        public static string Plain(string text)
+        {
+            return text == null ? "" : Regex.Replace(text, "<[^>]+>", "");
+        }
+
+        public void Print()
+        {
+            var visible = UnityEngine.Object.FindObjectsOfType<Text>().Where(t => t.enabled).ToList();
+            foreach (Text text in visible)
+            {
+                string now = Plain(text.text).TrimEnd();
+                string before;
+                _shown.TryGetValue(text, out before);
+                if (now.Length == 0 || now == before) continue;
+                string part = before != null && before.Length > 0 && now.StartsWith(before) ? now.Substring(before.Length).TrimStart('\n') : now;
+                _out.WriteLine("[" + text.gameObject.name + "] " + part.Replace("\n", "\n  "));
+            }
+            _shown.Clear();
+            foreach (Text text in visible) _shown[text] = Plain(text.text).TrimEnd();
+            _out.Flush();
+        }
+    }
+}

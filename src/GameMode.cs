@@ -1,0 +1,7 @@
+using System.ComponentModel;
+
+public enum GameMode
+{
+    [Description("NORMAL")]
+    NORMAL
+}

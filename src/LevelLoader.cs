@@ -1,0 +1,152 @@
+using System;
+using System.Collections.Generic;
+using MovementEffects;
+using Prinelix;
+using Prinelix.Serialization;
+using Prinelix.Serialization.Json;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Object = UnityEngine.Object;
+
+/// <summary>
+/// Loads the levels (0 main menu, 1 intro, 2 game, 3 map editor). With a save, the new level's
+/// scene components get their saved data, found under their type name (the key SaveManager writes
+/// them under). IsLoading is true from the call until the level is ready, and while any other
+/// loader (a zone loader) runs; objects check it to tell a load from a fresh start.
+/// </summary>
+public static class LevelLoader
+{
+    /// <summary>
+    /// The level load's own queues; CurrentLoader falls back to it when no other loader runs.
+    /// </summary>
+    private class Loader : ILoader
+    {
+        private readonly List<Action> _deferredLoading = new List<Action>();
+        private readonly List<Action> _postLoading = new List<Action>();
+        public IList<Action> DeferredLoading { get { return _deferredLoading; } }
+        public IList<Action> PostLoading { get { return _postLoading; } }
+        public bool IsLoading { get; set; }
+    }
+
+    private static readonly Loader _levelLoader = new Loader();
+    private static ILoader _currentLoader = _levelLoader;
+
+    public static ILoader CurrentLoader
+    {
+        get { return _currentLoader; }
+        set { _currentLoader = value ?? _levelLoader; }
+    }
+
+    public static bool IsLoading
+    {
+        get { return _levelLoader.IsLoading || _currentLoader.IsLoading; }
+    }
+
+    /// <summary>
+    /// A new game (NEW_GAME or RESUME_GAME without a save) moves on to IN_GAME_STATE_WAITING, a
+    /// loaded save to IN_GAME_STATE_PLAYING, once the level's Start methods have seen the first
+    /// state. onLoaded runs when the level is ready.
+    /// </summary>
+    public static void LoadLevel(int level, JObject save, Action onLoaded)
+    {
+        if (_levelLoader.IsLoading)
+        {
+            Debug.LogWarning("LevelLoader::LoadLevel:: Level " + level + " was not loaded, another level is still loading.");
+            return;
+        }
+
+        _levelLoader.IsLoading = true;
+        Timing.RunCoroutine(LoadLevel_Sequence(level, save, onLoaded));
+    }
+
+    private static IEnumerator<float> LoadLevel_Sequence(int level, JObject save, Action onLoaded)
+    {
+        SceneManager.LoadScene(level);
+
+        // The level is built at the end of this frame, and its Start methods run at the beginning
+        // of the next, before this resumes.
+        yield return 0f;
+
+        if (Game.State == GameState.NEW_GAME || Game.State == GameState.RESUME_GAME)
+        {
+            Game.State = save ? GameState.IN_GAME_STATE_PLAYING : GameState.IN_GAME_STATE_WAITING;
+        }
+
+        if (save)
+        {
+            var asyncLoads = new List<KeyValuePair<IAsyncLoadable, JObject>>();
+
+            foreach (MonoBehaviour component in Object.FindObjectsOfType<MonoBehaviour>())
+            {
+                // Saved prefabs are restored by their zone, not by type name.
+                if (component is ISaveablePrefab)
+                    continue;
+
+                JObject data = save.GetField(component.GetType().Name);
+                if (!data)
+                    continue;
+
+                if (component is IAsyncLoadable)
+                    asyncLoads.Add(new KeyValuePair<IAsyncLoadable, JObject>((IAsyncLoadable)component, data));
+                else if (component is ISaveable)
+                    SavingUtilities.Load((ISaveable)component, data);
+            }
+
+            foreach (var asyncLoad in asyncLoads)
+            {
+                yield return LoadAsync(asyncLoad.Key, asyncLoad.Value);
+            }
+        }
+
+        // Objects created by the loads queued their relinking here.
+        Run(_levelLoader.DeferredLoading);
+        Run(_levelLoader.PostLoading);
+
+        // A resumed game keeps the clock paused (InitializeScene) until its save is in.
+        if (save && Singleton<GameTime>.Instance)
+        {
+            Singleton<GameTime>.Instance.Paused = false;
+        }
+
+        _levelLoader.IsLoading = false;
+
+        if (onLoaded != null)
+        {
+            onLoaded();
+        }
+    }
+
+    private static float LoadAsync(IAsyncLoadable loadable, JObject data)
+    {
+        try
+        {
+            return loadable.LoadAsync(data);
+        }
+        catch (Exception e)
+        {
+            Debug.LogError("LevelLoader::LoadAsync:: Error loading " + loadable + "\n" + e);
+            return 0f;
+        }
+    }
+
+    /// <summary>
+    /// Runs and clears the actions; one that throws is logged and the rest still run.
+    /// </summary>
+    private static void Run(IList<Action> actions)
+    {
+        var pending = new List<Action>(actions);
+        actions.Clear();
+
+        foreach (var action in pending)
+        {
+            try
+            {
+                action();
+            }
+            catch (Exception e)
+            {
+                Debug.LogException(e);
+            }
+        }
+    }
+}

@@ -1,0 +1,9 @@
+using System.ComponentModel;
+
+public enum Quality_Antialiasing
+{
+    [Description("OFF")]
+    OFF,
+    [Description("FXAA")]
+    FXAA
+}

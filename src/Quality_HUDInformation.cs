@@ -1,0 +1,9 @@
+using System.ComponentModel;
+
+public enum Quality_HUDInformation
+{
+    [Description("OFF")]
+    OFF,
+    [Description("ITEM NAMES")]
+    ITEM_NAMES
+}

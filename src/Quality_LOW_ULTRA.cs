@@ -1,0 +1,13 @@
+using System.ComponentModel;
+
+public enum Quality_LOW_ULTRA
+{
+    [Description("LOW")]
+    LOW,
+    [Description("MEDIUM")]
+    MEDIUM,
+    [Description("HIGH")]
+    HIGH,
+    [Description("ULTRA")]
+    ULTRA
+}

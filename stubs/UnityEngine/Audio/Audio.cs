@@ -1,0 +1,86 @@
+// Stand-in for UnityEngine's audio components and AudioMixer (engine is absent): values kept, playback tracked by clip length in game time, no sound.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public sealed class AudioClip : Object
+    {
+        internal AudioClip() { }
+
+        public int samples { get; private set; }
+        public int channels { get; private set; }
+        public int frequency { get; private set; }
+        public float length { get { return frequency > 0 ? (float)samples / frequency : 0f; } }
+
+        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
+        {
+            return new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency };
+        }
+    }
+
+    public class AudioSource : Behaviour
+    {
+        public AudioClip clip;
+        public float volume = 1f;
+        public float pitch = 1f;
+        public bool loop;
+        public int priority = 128;
+        [System.NonSerialized] private bool _playing;
+        [System.NonSerialized] private float _startTime;
+
+        // Playing from Play until Stop, or until the clip has run out (a looping clip never does).
+        public bool isPlaying
+        {
+            get
+            {
+                if (!_playing || clip == null) return false;
+                if (loop) return true;
+                float speed = System.Math.Abs(pitch);
+                return speed > 0f && Time.time - _startTime < clip.length / speed;
+            }
+        }
+
+        public void Play()
+        {
+            _playing = true;
+            _startTime = Time.time;
+        }
+
+        public void Stop() { _playing = false; }
+
+        // One-shots overlay the source without changing its state.
+        public void PlayOneShot(AudioClip clip, float volumeScale = 1f) { }
+
+        public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume = 1f) { }
+    }
+
+    public sealed class AudioListener : Behaviour
+    {
+        public static float volume { get; set; } = 1f;
+    }
+
+    public sealed class AudioLowPassFilter : Behaviour
+    {
+        public float cutoffFrequency = 5000f;
+        public float lowpassResonanceQ = 1f;
+    }
+}
+
+namespace UnityEngine.Audio
+{
+    public class AudioMixer : Object
+    {
+        private readonly Dictionary<string, float> _values = new Dictionary<string, float>();
+
+        public bool SetFloat(string name, float value)
+        {
+            _values[name] = value;
+            return true;
+        }
+
+        public bool GetFloat(string name, out float value)
+        {
+            return _values.TryGetValue(name, out value);
+        }
+    }
+}

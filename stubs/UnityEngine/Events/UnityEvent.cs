@@ -1,0 +1,70 @@
+// Stand-in for UnityEngine.Events (engine is absent): UnityEvent and UnityAction with real runtime listener lists.
+using System;
+using System.Collections.Generic;
+using System.Runtime.CompilerServices;
+
+namespace UnityEngine.Events
+{
+    public delegate void UnityAction();
+    public delegate void UnityAction<T0>(T0 arg0);
+
+    [Serializable]
+    public abstract class UnityEventBase
+    {
+        // Runtime listeners live outside the event's fields, so a copied (Instantiated) event starts without them, as in Unity.
+        private static readonly ConditionalWeakTable<UnityEventBase, List<Delegate>> _listeners = new ConditionalWeakTable<UnityEventBase, List<Delegate>>();
+
+        private List<Delegate> Listeners
+        {
+            get { return _listeners.GetValue(this, e => new List<Delegate>()); }
+        }
+
+        protected void AddDelegate(Delegate call)
+        {
+            if (call != null) Listeners.Add(call);
+        }
+
+        protected void RemoveDelegate(Delegate call)
+        {
+            int index = Listeners.FindIndex(d => d.Equals(call));
+            if (index >= 0) Listeners.RemoveAt(index);
+        }
+
+        // A copy, so listeners added or removed during Invoke take effect on the next Invoke.
+        protected Delegate[] Snapshot()
+        {
+            return Listeners.ToArray();
+        }
+
+        public void RemoveAllListeners()
+        {
+            Listeners.Clear();
+        }
+    }
+
+    [Serializable]
+    public class UnityEvent : UnityEventBase
+    {
+        public void AddListener(UnityAction call) { AddDelegate(call); }
+
+        public void RemoveListener(UnityAction call) { RemoveDelegate(call); }
+
+        public void Invoke()
+        {
+            foreach (Delegate d in Snapshot()) ((UnityAction)d)();
+        }
+    }
+
+    [Serializable]
+    public abstract class UnityEvent<T0> : UnityEventBase
+    {
+        public void AddListener(UnityAction<T0> call) { AddDelegate(call); }
+
+        public void RemoveListener(UnityAction<T0> call) { RemoveDelegate(call); }
+
+        public void Invoke(T0 arg0)
+        {
+            foreach (Delegate d in Snapshot()) ((UnityAction<T0>)d)(arg0);
+        }
+    }
+}

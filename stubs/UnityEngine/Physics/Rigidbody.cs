@@ -1,0 +1,112 @@
+// Stand-in for UnityEngine's Rigidbody and joints (engine is absent): values are kept and forces change the velocity at once; nothing is integrated.
+using System;
+
+namespace UnityEngine
+{
+    [Flags]
+    public enum RigidbodyConstraints
+    {
+        None = 0,
+        FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8,
+        FreezeRotationX = 16, FreezeRotationY = 32, FreezeRotationZ = 64,
+        FreezePosition = 14, FreezeRotation = 112, FreezeAll = 126
+    }
+
+    public enum RigidbodyInterpolation { None = 0, Interpolate = 1, Extrapolate = 2 }
+
+    public enum CollisionDetectionMode { Discrete = 0, Continuous = 1, ContinuousDynamic = 2 }
+
+    public class Rigidbody : Component
+    {
+        public Vector3 velocity;
+        public Vector3 angularVelocity;
+        public Vector3 centerOfMass;
+        public float mass = 1f;
+        public float drag;
+        public float angularDrag = 0.05f;
+        public bool useGravity = true;
+        public bool isKinematic;
+        public bool detectCollisions = true;
+        public RigidbodyConstraints constraints;
+        public RigidbodyInterpolation interpolation;
+        public CollisionDetectionMode collisionDetectionMode;
+
+        public bool freezeRotation
+        {
+            get { return (constraints & RigidbodyConstraints.FreezeRotation) == RigidbodyConstraints.FreezeRotation; }
+            set
+            {
+                if (value) constraints |= RigidbodyConstraints.FreezeRotation;
+                else constraints &= ~RigidbodyConstraints.FreezeRotation;
+            }
+        }
+
+        public Vector3 position { get { return transform.position; } set { transform.position = value; } }
+        public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
+        public Vector3 worldCenterOfMass { get { return transform.TransformPoint(centerOfMass); } }
+
+        public void MovePosition(Vector3 position) { transform.position = position; }
+        public void MoveRotation(Quaternion rot) { transform.rotation = rot; }
+
+        public Vector3 GetPointVelocity(Vector3 worldPoint)
+        {
+            return velocity + Vector3.Cross(angularVelocity, worldPoint - worldCenterOfMass);
+        }
+
+        // The velocity change one physics step of the force would give (ForceMode semantics, unit inertia for torque).
+        private Vector3 Change(Vector3 force, ForceMode mode)
+        {
+            float m = mass > 0f ? mass : 1f;
+            switch (mode)
+            {
+                case ForceMode.Force: return force * (Time.fixedDeltaTime / m);
+                case ForceMode.Acceleration: return force * Time.fixedDeltaTime;
+                case ForceMode.Impulse: return force / m;
+                default: return force;
+            }
+        }
+
+        public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
+        {
+            if (!isKinematic) velocity += Change(force, mode);
+        }
+
+        public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force)
+        {
+            if (!isKinematic) angularVelocity += Change(torque, mode);
+        }
+
+        public void AddForceAtPosition(Vector3 force, Vector3 position, ForceMode mode = ForceMode.Force)
+        {
+            AddForce(force, mode);
+            AddTorque(Vector3.Cross(position - worldCenterOfMass, force), mode);
+        }
+
+        // Pushes away from the explosion (lowered by upwardsModifier), fading linearly to zero at the radius.
+        public void AddExplosionForce(float explosionForce, Vector3 explosionPosition, float explosionRadius, float upwardsModifier = 0f, ForceMode mode = ForceMode.Force)
+        {
+            Vector3 from = explosionPosition - new Vector3(0f, upwardsModifier, 0f);
+            Vector3 offset = worldCenterOfMass - from;
+            float distance = offset.magnitude;
+            if (explosionRadius > 0f && distance > explosionRadius) return;
+            float falloff = explosionRadius > 0f ? 1f - distance / explosionRadius : 1f;
+            Vector3 dir = distance > 0f ? offset / distance : Vector3.up;
+            AddForce(dir * (explosionForce * falloff), mode);
+        }
+    }
+
+    public class Joint : Component
+    {
+        public Rigidbody connectedBody;
+        public Vector3 anchor;
+        public Vector3 axis = new Vector3(1f, 0f, 0f);
+        public bool autoConfigureConnectedAnchor = true;
+        public bool enableCollision;
+        public float breakForce = Mathf.Infinity;
+        public float breakTorque = Mathf.Infinity;
+    }
+
+    public class FixedJoint : Joint { }
+
+    public class SpringJoint : Joint { }
+}

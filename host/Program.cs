@@ -53,8 +53,7 @@ namespace Host
                 case "quit":
                     return false;
                 case "press":
-                    Input.PressKey(Key(arg));
-                    Engine.Step(1, FrameTime);
+                    Press(Key(arg));
                     break;
                 case "hold":
                     KeyCode held = Key(args[0]);
@@ -109,8 +108,14 @@ namespace Host
                 return;
             }
             field.text = text;
-            Input.PressKey(KeyCode.Return);
-            Engine.Step(1, FrameTime);
+            Press(KeyCode.Return);
+        }
+
+        // Down for one frame, then a frame with the key up, so that the next press is a new one.
+        static void Press(KeyCode key)
+        {
+            Input.PressKey(key);
+            Engine.Step(2, FrameTime);
         }
 
         // Clicks the active button whose object or label has that name.

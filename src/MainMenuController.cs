@@ -286,13 +286,13 @@ public class MainMenuController : Singleton<MainMenuController>
 
     private void MyGameButton_Click()
     {
-        _mapEditorMenuController.HideView();
+        HideSubMenus();
         _myGameController.ShowView();
     }
 
     private void MapEditorButton_Click()
     {
-        _myGameController.HideView();
+        HideSubMenus();
         _mapEditorMenuController.ShowView();
     }
 
@@ -302,13 +302,19 @@ public class MainMenuController : Singleton<MainMenuController>
     /// </summary>
     private void OptionsButton_Click()
     {
-        if (_myGameController) _myGameController.HideView();
-        if (_mapEditorMenuController) _mapEditorMenuController.HideView();
+        HideSubMenus();
 
         _view.Hide();
         _visible = false;
 
         Singleton<OptionsMenu>.Instance.ShowView();
+    }
+
+    // The main menu's panels (level 0 only) show one at a time.
+    private void HideSubMenus()
+    {
+        if (_myGameController) _myGameController.HideView();
+        if (_mapEditorMenuController) _mapEditorMenuController.HideView();
     }
 
     private void QuitToDesktopButton_Click()

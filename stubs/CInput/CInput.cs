@@ -142,13 +142,15 @@ public static class CInput
         return code;
     }
 
-    // Axis-made keys (mouse moves, wheel, joystick axes) have no Input.GetKeyDown: this keeps their state
-    // as it was at the end of the previous frame, like cInput's own per-frame component.
+    // Axis-made keys (mouse moves, wheel, joystick axes) have no Input.GetKeyDown: like cInput's own component,
+    // this records which of them are held at the end of each frame, so that a frame's edges stay the same
+    // all through that frame.
     private class AxisKeyTracker : MonoBehaviour
     {
         private static AxisKeyTracker _tracker;
         private static readonly HashSet<string> _watched = new HashSet<string>();
-        private static readonly HashSet<string> _heldLastFrame = new HashSet<string>();
+        private static HashSet<string> _held = new HashSet<string>(), _heldBefore = new HashSet<string>();
+        private static int _heldFrame = -1;
 
         public static void Watch(string key)
         {
@@ -160,8 +162,9 @@ public static class CInput
         public static bool Edge(string key, bool down)
         {
             EnsureTracker();
-            bool now = KeyValue(key) > 0f;
-            bool before = _heldLastFrame.Contains(key);
+            bool recorded = _heldFrame == Time.frameCount;
+            bool now = recorded ? _held.Contains(key) : KeyValue(key) > 0f;
+            bool before = (recorded ? _heldBefore : _held).Contains(key);
             return down ? now && !before : !now && before;
         }
 
@@ -175,11 +178,13 @@ public static class CInput
 
         private void LateUpdate()
         {
-            _heldLastFrame.Clear();
+            _heldBefore = _held;
+            _held = new HashSet<string>();
             foreach (string key in _watched)
             {
-                if (KeyValue(key) > 0f) _heldLastFrame.Add(key);
+                if (KeyValue(key) > 0f) _held.Add(key);
             }
+            _heldFrame = Time.frameCount;
         }
     }
 }

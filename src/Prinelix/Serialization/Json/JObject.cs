@@ -144,36 +144,30 @@ namespace Prinelix.Serialization.Json
             if (value == null)
                 return;
 
-            if (value is bool)
-            {
-                Type = JType.BOOL;
-                Data = value;
-            }
-            else if (value is string)
-            {
-                Type = JType.STRING;
-                Data = value;
-            }
-            else if (value is char)
+            if (value is Enum || value is char)
             {
                 Type = JType.STRING;
                 Data = value.ToString();
+                return;
             }
-            else if (value is Enum)
+
+            switch (Convert.GetTypeCode(value))
             {
-                Type = JType.STRING;
-                Data = value.ToString();
+                case TypeCode.Boolean:
+                    Type = JType.BOOL;
+                    break;
+                case TypeCode.String:
+                    Type = JType.STRING;
+                    break;
+                case TypeCode.SByte: case TypeCode.Byte: case TypeCode.Int16: case TypeCode.UInt16: case TypeCode.Int32:
+                case TypeCode.UInt32: case TypeCode.Int64: case TypeCode.UInt64: case TypeCode.Single: case TypeCode.Double:
+                case TypeCode.Decimal:
+                    Type = JType.NUMBER;
+                    break;
+                default:
+                    throw new JSerializerException("JObject:: Cannot wrap a value of type [" + value.GetType().Name + "]; it is not a JSON native type.");
             }
-            else if (value is sbyte || value is byte || value is short || value is ushort || value is int || value is uint ||
-                     value is long || value is ulong || value is float || value is double || value is decimal)
-            {
-                Type = JType.NUMBER;
-                Data = value;
-            }
-            else
-            {
-                throw new JSerializerException("JObject:: Cannot wrap a value of type [" + value.GetType().Name + "]; it is not a JSON native type.");
-            }
+            Data = value;
         }
 
         private void Write(StringBuilder sb)
@@ -219,28 +213,14 @@ namespace Prinelix.Serialization.Json
 
         private static void WriteNumber(StringBuilder sb, object number)
         {
-            // Shortest round-trip text; NaN and infinities are not JSON numbers, so they are written
-            // as strings, which GetValue<float>/<double> parse back.
-            if (number is float)
-            {
-                float f = (float)number;
-                if (float.IsNaN(f) || float.IsInfinity(f))
-                    WriteString(sb, f.ToString("R", CultureInfo.InvariantCulture));
-                else
-                    sb.Append(f.ToString("R", CultureInfo.InvariantCulture));
-            }
-            else if (number is double)
-            {
-                double d = (double)number;
-                if (double.IsNaN(d) || double.IsInfinity(d))
-                    WriteString(sb, d.ToString("R", CultureInfo.InvariantCulture));
-                else
-                    sb.Append(d.ToString("R", CultureInfo.InvariantCulture));
-            }
+            // Floats print their shortest round-trip text. NaN and infinities are not JSON numbers,
+            // so they are written as strings, which GetValue<float>/<double> parse back.
+            bool real = number is float || number is double;
+            string text = ((IFormattable)number).ToString(real ? "R" : null, CultureInfo.InvariantCulture);
+            if (real && !double.IsFinite(Convert.ToDouble(number)))
+                WriteString(sb, text);
             else
-            {
-                sb.Append(((IFormattable)number).ToString(null, CultureInfo.InvariantCulture));
-            }
+                sb.Append(text);
         }
 
         private static void WriteString(StringBuilder sb, string s)

@@ -1,0 +1,8 @@
+namespace Prinelix.Crafting
+{
+    public interface IDisplayableStorable
+    {
+        string GetDisplayName();
+        string GetDescription();
+    }
+}

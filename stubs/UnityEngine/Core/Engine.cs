@@ -162,9 +162,17 @@ namespace UnityEngine
                 Debug.LogError("Scene with build index " + index + " couldn't be loaded because it has not been registered.");
                 return;
             }
-            foreach (Object o in objects.ToArray())
-                if (o is GameObject go && !go.destroyed && !go.isAsset && go.transform.parent == null && !go.keepOnLoad)
-                    Lifecycle.DestroyNow(go);
+            // Objects that OnDestroy handlers create while the level unloads go with it too.
+            for (bool unloaded = true; unloaded; )
+            {
+                unloaded = false;
+                foreach (Object o in objects.ToArray())
+                    if (o is GameObject go && !go.destroyed && !go.isAsset && go.transform.parent == null && !go.keepOnLoad)
+                    {
+                        Lifecycle.DestroyNow(go);
+                        unloaded = true;
+                    }
+            }
             destroyQueue.RemoveAll(p => p.Key.destroyed);
             Compact();
             try { build(); }

@@ -1,0 +1,41 @@
+using System;
+using System.IO;
+using Host;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+// The engine is one process-wide state: tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Tests
+{
+    // Starts the program the way the host does, with its files in a fresh temporary folder.
+    public static class Play
+    {
+        public static string Folder { get; private set; }
+
+        public static void Start()
+        {
+            Engine.Reset();
+            Folder = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Path.Combine(Folder, "Desktop"));
+            Environment.SetEnvironmentVariable("HOME", Folder);
+            Application.dataPath = Path.Combine(Folder, "Data");
+            Application.persistentDataPath = Path.Combine(Folder, "Persistent");
+            global::Game.State = GameState.MAIN_MENU;
+            Program.Start();
+        }
+
+        // Runs player commands (press, hold, axis, type, click, wait) as the host reads them.
+        public static void Do(params string[] commands)
+        {
+            foreach (string command in commands) Commands.Run(command);
+        }
+
+        public static string ConsoleText()
+        {
+            return ScreenPrinter.Plain(Scene.Get<Text>(DeveloperConsoleUI.Instance, "_outputText").text);
+        }
+    }
+}

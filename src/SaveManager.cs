@@ -13,7 +13,7 @@ public static class SaveManager
 {
     public const string SAVE_FILE_NAME = "SaveGame.json";
 
-    public static string SaveFilePath
+    private static string SaveFilePath
     {
         get { return Path.Combine(Application.persistentDataPath, SAVE_FILE_NAME); }
     }

@@ -25,7 +25,6 @@ namespace Prinelix.Crafting
         #region Properties
 
         public float FuelHours { get { return _fuelHours; } }
-        public bool IsBurning { get { return _isBurning; } }
 
         #endregion
 

@@ -21,12 +21,6 @@ namespace Prinelix.Crafting
 
         #endregion
 
-        #region Properties
-
-        public IInputHandler ControllingHandler { get { return _controllingHandler; } }
-
-        #endregion
-
         #region Unity Methods
 
         private void Start()

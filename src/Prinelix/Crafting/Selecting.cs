@@ -46,8 +46,6 @@ namespace Prinelix.Crafting
         /// </summary>
         public List<UnityEvent> OnSelected { get { return _onSelected; } }
 
-        public bool IsSelected { get { return _isSelected; } }
-
         #endregion
 
         #region Methods

@@ -6,7 +6,7 @@ using Prinelix.Serialization.Json;
 using UnityEngine;
 using Random = UnityEngine.Random;
 
-public class InteractiveObject : BaseObject, ISelectable, IAnimatablePrimary, IDraggable, IPhysical, IPickupable, ICraftingDisplayableStorable, IPlatform
+public class InteractiveObject : BaseObject, ISelectable, IAnimatablePrimary, IDraggable, IPhysical, IPickupable, ICraftingDisplayableStorable, IPlatform, IUseable, IInteractable
 {
     [SerializeField]
     private string _description;

@@ -6,7 +6,7 @@ namespace Prinelix.Crafting
     /// <summary>
     /// A held buildable piece that moves a ghost preview and decides whether it may be placed.
     /// </summary>
-    public class ConstructionObject : InteractiveObject
+    public class ConstructionObject : InteractiveObject, ICraftable
     {
         #region Constants
         #endregion

@@ -16,13 +16,22 @@ namespace Host
     {
         public static int Main(string[] args)
         {
+            bool quit = false;
+            Application.quitting += () => quit = true;
             Start();
             var screen = new ScreenPrinter(Console.Out);
             screen.Print();
             string line;
-            while ((line = Console.ReadLine()) != null)
+            while (!quit && (line = Console.ReadLine()) != null)
             {
-                if (!Commands.Run(line)) break;
+                try
+                {
+                    if (!Commands.Run(line)) break;
+                }
+                catch (Exception e) when (e is ArgumentException || e is FormatException || e is IndexOutOfRangeException)
+                {
+                    Console.WriteLine("? " + e.Message);
+                }
                 screen.Print();
             }
             return 0;

@@ -38,14 +38,6 @@ public class Cameras : Singleton<Cameras>
         get { return 60f + Options.GraphicsSettings.FieldOfView * 30f; }
     }
 
-    private void Awake()
-    {
-        if (!_mainCamera)
-        {
-            _mainCamera = GetComponentInChildren<Camera>();
-        }
-    }
-
     private void Start()
     {
         ResetFieldOfView();

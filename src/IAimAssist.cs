@@ -1,5 +1,5 @@
 /// <summary>
-/// Steers the view towards a target while aiming, and gives the view back afterwards.
+/// Lowers the look sensitivity while the view is on an aim-assist target; ResetAimAssist restores it.
 /// </summary>
 public interface IAimAssist
 {

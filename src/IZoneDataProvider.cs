@@ -1,7 +1,7 @@
 using Prinelix.Serialization.Json;
 
 /// <summary>
-/// Supplies the saved object data of a zone (null when the zone has none).
+/// Supplies a zone's saved entry, with its "Objects" (null when there is none).
 /// </summary>
 public interface IZoneDataProvider
 {

@@ -12,7 +12,7 @@ public class InteractiveObject_PISCUS : InteractiveObject
 
 	public override void Damage(float damage)
 	{
-		if (_creature && HealthPoints - damage > 0f)
+		if (HealthPoints - damage > 0f)
 		{
 			_creature.ApplyDamage(true, damage);
 		}

@@ -17,7 +17,7 @@ using Object = UnityEngine.Object;
 public static class LevelLoader
 {
     /// <summary>
-    /// The level load's own queues; CurrentLoader falls back to it when no other loader runs.
+    /// The level load's own queues; it is the CurrentLoader whenever no other loader runs.
     /// </summary>
     private class Loader : ILoader
     {
@@ -34,7 +34,7 @@ public static class LevelLoader
     public static ILoader CurrentLoader
     {
         get { return _currentLoader; }
-        set { _currentLoader = value ?? _levelLoader; }
+        set { _currentLoader = value; }
     }
 
     public static bool IsLoading
@@ -49,12 +49,6 @@ public static class LevelLoader
     /// </summary>
     public static void LoadLevel(int level, JObject save, Action onLoaded)
     {
-        if (_levelLoader.IsLoading)
-        {
-            Debug.LogWarning("LevelLoader::LoadLevel:: Level " + level + " was not loaded, another level is still loading.");
-            return;
-        }
-
         _levelLoader.IsLoading = true;
         Timing.RunCoroutine(LoadLevel_Sequence(level, save, onLoaded));
     }
@@ -94,7 +88,7 @@ public static class LevelLoader
 
             foreach (var asyncLoad in asyncLoads)
             {
-                yield return LoadAsync(asyncLoad.Key, asyncLoad.Value);
+                yield return asyncLoad.Key.LoadAsync(asyncLoad.Value);
             }
         }
 
@@ -103,7 +97,7 @@ public static class LevelLoader
         Run(_levelLoader.PostLoading);
 
         // A resumed game keeps the clock paused (InitializeScene) until its save is in.
-        if (save && Singleton<GameTime>.Instance)
+        if (save)
         {
             Singleton<GameTime>.Instance.Paused = false;
         }
@@ -116,37 +110,16 @@ public static class LevelLoader
         }
     }
 
-    private static float LoadAsync(IAsyncLoadable loadable, JObject data)
-    {
-        try
-        {
-            return loadable.LoadAsync(data);
-        }
-        catch (Exception e)
-        {
-            Debug.LogError("LevelLoader::LoadAsync:: Error loading " + loadable + "\n" + e);
-            return 0f;
-        }
-    }
-
     /// <summary>
-    /// Runs and clears the actions; one that throws is logged and the rest still run.
+    /// Runs the actions, then clears the list for the next load.
     /// </summary>
     private static void Run(IList<Action> actions)
     {
-        var pending = new List<Action>(actions);
-        actions.Clear();
-
-        foreach (var action in pending)
+        foreach (var action in actions)
         {
-            try
-            {
-                action();
-            }
-            catch (Exception e)
-            {
-                Debug.LogException(e);
-            }
+            action();
         }
+
+        actions.Clear();
     }
 }

@@ -2,41 +2,29 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Reuses instances of often spawned prefabs (scenery, particles). A released instance is
-/// deactivated and moved under the pool object until CreatePooled hands it out again.
+/// Reuses instances of often spawned prefabs (scenery, particles) through one ObjectPool per
+/// prefab. A released instance is deactivated and moved under its pool until CreatePooled hands it
+/// out again.
 /// </summary>
 public static class ObjectPoolManager
 {
-    private static Dictionary<GameObject, Stack<GameObject>> _pools = new Dictionary<GameObject, Stack<GameObject>>();
-    private static Dictionary<GameObject, GameObject> _prefabOfInstance = new Dictionary<GameObject, GameObject>();
-    private static Transform _poolRoot;
+    private static Dictionary<GameObject, ObjectPool> _pools = new Dictionary<GameObject, ObjectPool>();
+    private static Dictionary<GameObject, ObjectPool> _poolOfInstance = new Dictionary<GameObject, ObjectPool>();
 
     public static GameObject CreatePooled(GameObject prefab, Vector3 position, Quaternion rotation)
     {
-        Stack<GameObject> pool;
-        if (_pools.TryGetValue(prefab, out pool))
+        ObjectPool pool;
+        // A pool is destroyed with its level, and made again on the next use.
+        if (!_pools.TryGetValue(prefab, out pool) || !pool)
         {
-            while (pool.Count > 0)
-            {
-                GameObject instance = pool.Pop();
-                // Instances destroyed with their level are dropped.
-                if (!instance)
-                {
-                    _prefabOfInstance.Remove(instance);
-                    continue;
-                }
-
-                instance.transform.SetParent(null);
-                instance.transform.position = position;
-                instance.transform.rotation = rotation;
-                instance.SetActive(true);
-                return instance;
-            }
+            pool = new GameObject("~ObjectPool_" + prefab.name).AddComponent<ObjectPool>();
+            pool.Prefab = prefab;
+            _pools[prefab] = pool;
         }
 
-        GameObject created = Object.Instantiate(prefab, position, rotation);
-        _prefabOfInstance[created] = prefab;
-        return created;
+        GameObject instance = pool.Instanciate(position, rotation);
+        _poolOfInstance[instance] = pool;
+        return instance;
     }
 
     /// <summary>
@@ -46,35 +34,15 @@ public static class ObjectPoolManager
     /// </summary>
     public static void DestroyPooled(GameObject instance)
     {
-        if (!instance)
-            return;
-
-        GameObject prefab;
-        if (!_prefabOfInstance.TryGetValue(instance, out prefab) || !prefab)
+        ObjectPool pool;
+        if (_poolOfInstance.TryGetValue(instance, out pool) && pool)
         {
-            _prefabOfInstance.Remove(instance);
-            instance.transform.SetParent(null);
-            Object.Destroy(instance);
+            pool.Recycle(instance);
             return;
         }
 
-        if (!_poolRoot)
-        {
-            _poolRoot = new GameObject("~ObjectPool").transform;
-        }
-
-        instance.SetActive(false);
-        instance.transform.SetParent(_poolRoot);
-
-        Stack<GameObject> pool;
-        if (!_pools.TryGetValue(prefab, out pool))
-        {
-            pool = new Stack<GameObject>();
-            _pools.Add(prefab, pool);
-        }
-        if (!pool.Contains(instance))
-        {
-            pool.Push(instance);
-        }
+        _poolOfInstance.Remove(instance);
+        instance.transform.SetParent(null);
+        Object.Destroy(instance);
     }
 }

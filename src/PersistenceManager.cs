@@ -1,6 +1,6 @@
 /// <summary>
-/// The older home of the game state, still named by Player_Character: its GameState.Locked is the
-/// one enum's Locked, compared with Game.State.
+/// Player_Character names the Locked state as PersistenceManager.GameState.Locked; it is the one
+/// GameState's Locked.
 /// </summary>
 public static class PersistenceManager
 {

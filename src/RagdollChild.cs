@@ -9,15 +9,5 @@ public class RagdollChild : MonoBehaviour
     [SerializeField]
     private InteractiveObject _interactiveObject;
 
-    /// <summary>
-    /// Unassigned, the owner is the nearest interactive object up the hierarchy.
-    /// </summary>
-    public InteractiveObject InteractiveObject
-    {
-        get
-        {
-            if (!_interactiveObject) _interactiveObject = GetComponentInParent<InteractiveObject>();
-            return _interactiveObject;
-        }
-    }
+    public InteractiveObject InteractiveObject { get { return _interactiveObject; } }
 }

@@ -45,12 +45,7 @@ public static class SaveManager
 
         try
         {
-            Directory.CreateDirectory(Path.GetDirectoryName(SaveFilePath));
-
-            // Written beside the old file first, so a failed write never leaves half a save.
-            string temporaryPath = SaveFilePath + ".tmp";
-            File.WriteAllText(temporaryPath, saveFile.ToString());
-            File.Move(temporaryPath, SaveFilePath, true);
+            File.WriteAllText(SaveFilePath, saveFile.ToString());
         }
         catch (Exception e)
         {

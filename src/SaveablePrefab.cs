@@ -24,19 +24,11 @@ public abstract class SaveablePrefab : SaveableReference, ISaveablePrefab
         return data;
     }
 
+    /// <summary>
+    /// The prefab id is already set: loaders create the object from it before Load.
+    /// </summary>
     public virtual void Load(JObject data)
     {
-        JObject prefab = data.GetField("prefab");
-        if (prefab)
-        {
-            _prefabId = prefab.GetValue<string>();
-        }
-
-        // Map editor objects carry no reference and keep the id made for them.
-        JObject reference = data.GetField("reference");
-        if (reference)
-        {
-            ReferenceId = reference.GetValue<string>();
-        }
+        ReferenceId = data.GetField("reference").GetValue<string>();
     }
 }

@@ -14,14 +14,7 @@ namespace Prinelix
         [SerializeField]
         private float _followSpeed = 3f;
 
-        public AudioSource AudioSource
-        {
-            get
-            {
-                if (!_audioSource) _audioSource = GetComponent<AudioSource>();
-                return _audioSource;
-            }
-        }
+        public AudioSource AudioSource { get { return _audioSource; } }
 
         public Vector3 TargetPosition { get; set; }
 

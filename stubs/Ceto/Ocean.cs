@@ -31,19 +31,16 @@ namespace Ceto
         public UnderWater UnderWater
         {
             get { if (!_underWater) _underWater = GetComponentInChildren<UnderWater>(); return _underWater; }
-            set { _underWater = value; }
         }
 
         public WaveSpectrum Spectrum
         {
             get { if (!_spectrum) _spectrum = GetComponentInChildren<WaveSpectrum>(); return _spectrum; }
-            set { _spectrum = value; }
         }
 
         public ProjectedGrid Grid
         {
             get { if (!_grid) _grid = GetComponentInChildren<ProjectedGrid>(); return _grid; }
-            set { _grid = value; }
         }
 
         private void Awake()

@@ -6,7 +6,7 @@ namespace kode80.Clouds
 {
     public class kode80Clouds : MonoBehaviour
     {
-        public enum SubPixelSize { Sub1x1, Sub2x2, Sub4x4, Sub8x8 }
+        public enum SubPixelSize { Sub2x2, Sub4x4 }
 
         public SubPixelSize subPixelSize = SubPixelSize.Sub2x2;
         public int maxIterations = 64;

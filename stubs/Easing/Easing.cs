@@ -3,26 +3,15 @@ using System;
 
 public enum EasingType
 {
-    Step,
-    Linear,
-    Sine,
-    Quadratic,
-    Cubic,
-    Quartic,
-    Quintic
+    Cubic
 }
 
 public static class Easing
 {
+    // Cubic, the only curve the game uses: t^3.
     public static float EaseIn(double linearStep, EasingType type)
     {
-        switch (type)
-        {
-            case EasingType.Step: return linearStep < 0.5 ? 0f : 1f;
-            case EasingType.Linear: return (float)linearStep;
-            case EasingType.Sine: return (float)(1 - Math.Cos(linearStep * Math.PI / 2));
-            default: return (float)Math.Pow(linearStep, type - EasingType.Linear);
-        }
+        return (float)Math.Pow(linearStep, 3);
     }
 
     // The mirror of EaseIn: cubic gives (t - 1)^3 + 1.

@@ -7,7 +7,6 @@ namespace RootMotion.FinalIK
     {
         public class Bone
         {
-            public Transform transform;
             public float weight = 1f;
         }
 

@@ -16,21 +16,18 @@ namespace FullInspector
     [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property, AllowMultiple = true)]
     public sealed class InspectorHeaderAttribute : Attribute
     {
-        public readonly string Header;
-        public InspectorHeaderAttribute(string header) { Header = header; }
+        public InspectorHeaderAttribute(string header) { }
     }
 
     [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property)]
     public sealed class InspectorMarginAttribute : Attribute
     {
-        public readonly int Margin;
-        public InspectorMarginAttribute(int margin) { Margin = margin; }
+        public InspectorMarginAttribute(int margin) { }
     }
 
     [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property)]
     public sealed class InspectorRangeAttribute : Attribute
     {
-        public readonly float Min, Max;
-        public InspectorRangeAttribute(float min, float max) { Min = min; Max = max; }
+        public InspectorRangeAttribute(float min, float max) { }
     }
 }

@@ -8,8 +8,5 @@ namespace uTools
         public float duration = 1f;
     }
 
-    public class uTweenAlpha : MonoBehaviour
-    {
-        public float duration = 1f;
-    }
+    public class uTweenAlpha : MonoBehaviour { }
 }

@@ -11,26 +11,18 @@ namespace Prinelix.Crafting
     public class Animater : MonoBehaviour
     {
         /// <summary>
-        /// Where in a use animation its callback runs (the moment the item lands).
+        /// The delay PlayUseAnimation waits before it runs the callback.
         /// </summary>
         private const float EVENT_DELAY = 0.5f;
 
         /// <summary>
         /// Plays the animation at the given speed (negative plays it backwards) and runs onEvent
-        /// during it; the returned coroutine ends with the animation. Without a player character or
-        /// a clip for the type, onEvent runs at once.
+        /// during it; the returned coroutine ends with the animation. Without a clip for the type,
+        /// onEvent runs at once.
         /// </summary>
         public Coroutine Play(AnimationType type, Action onEvent, float speed = 1f)
         {
-            Player_Character character = Singleton<Player_Character>.Instance;
-            if (!character)
-            {
-                if (onEvent != null)
-                    onEvent();
-                return null;
-            }
-
-            return StartCoroutine(character.PlayUseAnimation(type, speed, EVENT_DELAY, onEvent));
+            return StartCoroutine(Singleton<Player_Character>.Instance.PlayUseAnimation(type, speed, EVENT_DELAY, onEvent));
         }
 
         /// <summary>
@@ -38,11 +30,7 @@ namespace Prinelix.Crafting
         /// </summary>
         public AnimationClip GetAnimation(AnimationType type)
         {
-            Player_Character character = Singleton<Player_Character>.Instance;
-            if (type == AnimationType.None || !character || character._animatorOverrideController == null)
-                return null;
-
-            return character._animatorOverrideController[type.ToString()];
+            return Singleton<Player_Character>.Instance._animatorOverrideController[type.ToString()];
         }
 
         /// <summary>
@@ -50,20 +38,12 @@ namespace Prinelix.Crafting
         /// </summary>
         public void Hold(IPickupable pickupable)
         {
-            Player_Character character = Singleton<Player_Character>.Instance;
-            if (character)
-            {
-                character.PlayIdleAnimation(pickupable.IsNullOrDestroyed() ? AnimationType.None : pickupable.Idle);
-            }
+            Singleton<Player_Character>.Instance.PlayIdleAnimation(pickupable.IsNullOrDestroyed() ? AnimationType.None : pickupable.Idle);
         }
 
         public void PlayPickupAnimation()
         {
-            Player_Character character = Singleton<Player_Character>.Instance;
-            if (character)
-            {
-                character.PlayPickupAnimation();
-            }
+            Singleton<Player_Character>.Instance.PlayPickupAnimation();
         }
     }
 }

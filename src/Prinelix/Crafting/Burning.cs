@@ -106,17 +106,8 @@ namespace Prinelix.Crafting
 
         public void Load(JObject data)
         {
-            if (!data)
-                return;
-
-            JObject fuelHours = data.GetField("FuelHours");
-            if (fuelHours)
-            {
-                _fuelHours = fuelHours.GetValue<float>();
-            }
-
-            JObject isBurning = data.GetField("IsBurning");
-            SetBurning(isBurning && isBurning.GetValue<bool>() && _fuelHours > 0);
+            _fuelHours = data.GetField("FuelHours").GetValue<float>();
+            SetBurning(data.GetField("IsBurning").GetValue<bool>());
         }
 
         #endregion

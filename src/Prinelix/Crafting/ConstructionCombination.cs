@@ -10,8 +10,9 @@ namespace Prinelix.Crafting
     /// { "Name": "Campfire", "Description": "...", "Category": "NONE", "Tier": 0, "IsExtension": false,
     ///   "PrefabAssetName": "Prefabs/...", "SpriteAssetPath": "Icons/...",
     ///   "Types": [ { "IType": "STICK", "MType": "NONE" }, ... ] }
-    /// Name, PrefabAssetName and Types are required, the rest default to empty, NONE, 0 and false;
-    /// enum values are written by name. An extension recipe lists the object it extends first.
+    /// Name and Types are required, the rest default to empty, NONE, 0 and false (CraftingCombinations
+    /// logs a recipe without a PrefabAssetName); enum values are written by name. An extension recipe
+    /// lists the object it extends first.
     /// </summary>
     public class ConstructionCombination
     {
@@ -45,9 +46,10 @@ namespace Prinelix.Crafting
         public void Load(JObject data)
         {
             Name = data.GetField("Name").GetValue<string>();
-            PrefabAssetName = data.GetField("PrefabAssetName").GetValue<string>();
 
-            JObject field = data.GetField("Description");
+            JObject field = data.GetField("PrefabAssetName");
+            PrefabAssetName = field ? field.GetValue<string>() : string.Empty;
+            field = data.GetField("Description");
             Description = field ? field.GetValue<string>() : string.Empty;
             field = data.GetField("SpriteAssetPath");
             SpriteAssetPath = field ? field.GetValue<string>() : string.Empty;
@@ -59,11 +61,7 @@ namespace Prinelix.Crafting
             IsExtension = field ? field.GetValue<bool>() : false;
 
             Types.Clear();
-            JObject types = data.GetField("Types");
-            if (!types || types.Children.Count == 0)
-                throw new JSerializerException("ConstructionCombination::Load:: Combination [" + Name + "] has no types.");
-
-            foreach (JObject typeData in types.Children)
+            foreach (JObject typeData in data.GetField("Types").Children)
             {
                 CraftingType type = new CraftingType();
                 field = typeData.GetField("IType");

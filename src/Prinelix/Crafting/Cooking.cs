@@ -32,10 +32,6 @@ namespace Prinelix.Crafting
 
         private void Awake()
         {
-            if (!_food)
-            {
-                _food = GetComponent<InteractiveObject_FOOD>();
-            }
             _food.Cooking = this;
         }
 
@@ -70,11 +66,7 @@ namespace Prinelix.Crafting
 
         public void Load(JObject data)
         {
-            JObject cookedHours = data ? data.GetField("CookedHours") : null;
-            if (cookedHours)
-            {
-                _cookedHours = cookedHours.GetValue<float>();
-            }
+            _cookedHours = data.GetField("CookedHours").GetValue<float>();
         }
 
         #endregion

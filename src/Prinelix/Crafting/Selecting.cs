@@ -60,7 +60,7 @@ namespace Prinelix.Crafting
             if (!_isSelected)
             {
                 _isSelected = true;
-                SetHighlight(Options.GeneralSettings == null || Options.GeneralSettings.ShowHighlighting == Quality_OFF_ON.ON);
+                SetHighlight(Options.GeneralSettings.ShowHighlighting == Quality_OFF_ON.ON);
             }
         }
 

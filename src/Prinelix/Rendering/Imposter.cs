@@ -95,7 +95,7 @@ namespace Prinelix.Rendering
                 || Vector3.Angle(direction, Proxy.ViewDirection) > angleTolerance
                 || Mathf.Abs(distance - Proxy.ViewDistance) > distanceTolerance)
             {
-                Proxy.Snapshot(direction, distance, maxTextureSize);
+                Proxy.Snapshot(direction, distance);
             }
         }
 

@@ -4,14 +4,13 @@ namespace Prinelix.Rendering
 {
     /// <summary>
     /// The quad an Imposter shows in place of its renderers, and the view its snapshot was taken
-    /// from. Nothing is drawn here; the snapshot only records the view and texture size.
+    /// from. Nothing is drawn here; the snapshot only records the view.
     /// </summary>
     public class ImposterProxy
     {
         public Renderer quad;
 
         public bool     TextureValid    { get; private set; }
-        public int      TextureSize     { get; private set; }
         public Vector3  ViewDirection   { get; private set; }
         public float    ViewDistance    { get; private set; }
 
@@ -34,11 +33,10 @@ namespace Prinelix.Rendering
             TextureValid = false;
         }
 
-        public void Snapshot(Vector3 viewDirection, float viewDistance, int textureSize)
+        public void Snapshot(Vector3 viewDirection, float viewDistance)
         {
             ViewDirection = viewDirection;
             ViewDistance = viewDistance;
-            TextureSize = textureSize;
             TextureValid = true;
         }
     }

@@ -13,22 +13,7 @@ namespace Prinelix.Rendering
         [PREFAB_PROCESSOR_GetComponent]
         [SerializeField] private MeshRenderer   _meshRenderer;
 
-        public MeshFilter MeshFilter
-        {
-            get
-            {
-                if (!_meshFilter) _meshFilter = GetComponent<MeshFilter>();
-                return _meshFilter;
-            }
-        }
-
-        public MeshRenderer MeshRenderer
-        {
-            get
-            {
-                if (!_meshRenderer) _meshRenderer = GetComponent<MeshRenderer>();
-                return _meshRenderer;
-            }
-        }
+        public MeshFilter MeshFilter { get { return _meshFilter; } }
+        public MeshRenderer MeshRenderer { get { return _meshRenderer; } }
     }
 }

@@ -5,13 +5,13 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
+    public enum WrapMode { Default = 0, Once = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
 
     public class Motion : Object { }
 
     public sealed class AnimationClip : Motion
     {
-        public float length { get; set; }
+        public float length { get; }
     }
 
     public class TrackedReference
@@ -36,12 +36,6 @@ namespace UnityEngine
         public int layer { get; set; }
         public WrapMode wrapMode { get; set; }
         public float length { get { return clip != null ? clip.length : 0f; } }
-
-        public float normalizedTime
-        {
-            get { return length > 0f ? time / length : 0f; }
-            set { time = value * length; }
-        }
     }
 
     // The legacy animation component: one state per clip name (a state is made on first use of a name).
@@ -75,28 +69,6 @@ namespace UnityEngine
                 if (state == null) States.Add(state = new AnimationState(name, null));
                 return state;
             }
-        }
-
-        public bool isPlaying { get { return States.Exists(s => s.enabled); } }
-
-        public bool IsPlaying(string name)
-        {
-            AnimationState state = States.Find(s => s.name == name);
-            return state != null && state.enabled;
-        }
-
-        public void AddClip(AnimationClip clip, string newName)
-        {
-            m_Clips.Add(clip);
-            m_ClipNames.Add(newName);
-            States.RemoveAll(s => s.name == newName);
-            States.Add(new AnimationState(newName, clip));
-        }
-
-        public AnimationClip GetClip(string name)
-        {
-            AnimationState state = States.Find(s => s.name == name);
-            return state != null ? state.clip : null;
         }
 
         public bool Play()
@@ -151,55 +123,28 @@ namespace UnityEngine
 
     public class RuntimeAnimatorController : Object
     {
-        public virtual AnimationClip[] animationClips { get; set; } = new AnimationClip[0];
+        public virtual AnimationClip[] animationClips { get; } = new AnimationClip[0];
     }
 
-    // Clips of the base controller replaced by name.
+    // The clips of the base controller (no override is ever set here).
     public class AnimatorOverrideController : RuntimeAnimatorController
     {
-        private readonly Dictionary<string, AnimationClip> _overrides = new Dictionary<string, AnimationClip>();
-
         public RuntimeAnimatorController runtimeAnimatorController { get; set; }
 
-        // The override for the base clip of that name, else the base clip; null when the base has no such clip.
+        // The base clip of that name; null when the base has no such clip.
         public AnimationClip this[string name]
         {
             get
             {
                 if (runtimeAnimatorController == null) return null;
-                AnimationClip original = Array.Find(runtimeAnimatorController.animationClips, c => c != null && c.name == name);
-                if (original == null) return null;
-                AnimationClip replacement;
-                return _overrides.TryGetValue(name, out replacement) && replacement != null ? replacement : original;
+                return Array.Find(runtimeAnimatorController.animationClips, c => c != null && c.name == name);
             }
-            set { _overrides[name] = value; }
         }
 
         public override AnimationClip[] animationClips
         {
-            get
-            {
-                if (runtimeAnimatorController == null) return new AnimationClip[0];
-                return Array.ConvertAll(runtimeAnimatorController.animationClips, c => c != null ? this[c.name] : null);
-            }
+            get { return runtimeAnimatorController != null ? runtimeAnimatorController.animationClips : new AnimationClip[0]; }
         }
-    }
-
-    public struct AnimatorStateInfo
-    {
-        private readonly string _name;
-
-        internal AnimatorStateInfo(string name, float normalizedTime, float length)
-        {
-            _name = name;
-            this.normalizedTime = normalizedTime;
-            this.length = length;
-        }
-
-        public float normalizedTime { get; private set; }
-        public float length { get; private set; }
-
-        public bool IsName(string name) { return _name == name; }
     }
 
     // Parameters and the state last played or cross-faded on each layer are kept; time advances only in Update(dt).
@@ -255,13 +200,6 @@ namespace UnityEngine
         {
             if (_layers == null) return;
             foreach (LayerState state in _layers.Values) state.time += deltaTime * speed;
-        }
-
-        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
-        {
-            LayerState state = Layer(layerIndex);
-            float length = ClipLength(state.name);
-            return new AnimatorStateInfo(state.name, length > 0f ? state.time / length : 0f, length);
         }
 
         // The length of the controller's clip named like the state (0 when there is none).

@@ -7,15 +7,8 @@ namespace UnityEngine
     {
         internal AudioClip() { }
 
-        public int samples { get; private set; }
-        public int channels { get; private set; }
-        public int frequency { get; private set; }
-        public float length { get { return frequency > 0 ? (float)samples / frequency : 0f; } }
-
-        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
-        {
-            return new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency };
-        }
+        // Clips are blank placeholders (the sounds are not shipped): they hold no samples, so they last no time.
+        public float length { get { return 0f; } }
     }
 
     public class AudioSource : Behaviour
@@ -76,11 +69,6 @@ namespace UnityEngine.Audio
         {
             _values[name] = value;
             return true;
-        }
-
-        public bool GetFloat(string name, out float value)
-        {
-            return _values.TryGetValue(name, out value);
         }
     }
 }

@@ -27,9 +27,6 @@ namespace UnityEngine
             set { _persistentDataPath = value; PlayerPrefs.Reset(); }
         }
 
-        public static bool isPlaying { get { return true; } }
-        public static string version { get; set; } = "1.0";
-
         public static void Quit()
         {
             try { quitting?.Invoke(); }

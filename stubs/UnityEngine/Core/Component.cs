@@ -11,29 +11,16 @@ namespace UnityEngine
         public GameObject gameObject { get { return _go; } }
         public Transform transform { get { return _go != null ? _go.transform : null; } }
 
-        public string tag
-        {
-            get { return _go.tag; }
-            set { _go.tag = value; }
-        }
-
         public bool CompareTag(string tag) { return _go.CompareTag(tag); }
 
         internal override string GetName() { return _go != null ? _go.name : base.GetName(); }
         internal override void SetName(string value) { if (_go != null) _go.name = value; else base.SetName(value); }
 
-        public Component GetComponent(Type type) { return _go.GetComponent(type); }
         public T GetComponent<T>() { return _go.GetComponent<T>(); }
-        public Component[] GetComponents(Type type) { return _go.GetComponents(type); }
         public T[] GetComponents<T>() { return _go.GetComponents<T>(); }
-        public Component GetComponentInChildren(Type type, bool includeInactive = false) { return _go.GetComponentInChildren(type, includeInactive); }
         public T GetComponentInChildren<T>(bool includeInactive = false) { return _go.GetComponentInChildren<T>(includeInactive); }
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) { return _go.GetComponentsInChildren(type, includeInactive); }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return _go.GetComponentsInChildren<T>(includeInactive); }
-        public Component GetComponentInParent(Type type) { return _go.GetComponentInParent(type); }
         public T GetComponentInParent<T>() { return _go.GetComponentInParent<T>(); }
-        public Component[] GetComponentsInParent(Type type, bool includeInactive = false) { return _go.GetComponentsInParent(type, includeInactive); }
-        public T[] GetComponentsInParent<T>(bool includeInactive = false) { return _go.GetComponentsInParent<T>(includeInactive); }
     }
 
     public class Behaviour : Component
@@ -82,7 +69,6 @@ namespace UnityEngine
         }
 
         public void StopCoroutine(string methodName) { Coroutines.Stop(this, methodName, null); }
-        public void StopCoroutine(Coroutine routine) { if (routine != null) Coroutines.Stop(this, null, routine); }
         public void StopAllCoroutines() { Coroutines.Stop(this, null, null); }
 
         public void Invoke(string methodName, float time) { Invokes.Add(this, methodName, time, -1f); }

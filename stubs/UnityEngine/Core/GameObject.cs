@@ -77,8 +77,8 @@ namespace UnityEngine
             if (type == typeof(Transform)) return _transform;
             foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
             {
-                foreach (Type t in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
-                    if (t != null && !t.IsAbstract && GetComponent(t) == null) AddComponent(t);
+                Type t = req.m_Type0;
+                if (t != null && !t.IsAbstract && GetComponent(t) == null) AddComponent(t);
             }
             Component c;
             try { c = (Component)Activator.CreateInstance(type, true); }
@@ -106,18 +106,7 @@ namespace UnityEngine
             return default(T);
         }
 
-        public Component[] GetComponents(Type type)
-        {
-            return Collect(type, 0, true, false).ToArray();
-        }
-
         public T[] GetComponents<T>() { return Cast<T>(Collect(typeof(T), 0, true, false)); }
-
-        public Component GetComponentInChildren(Type type, bool includeInactive = false)
-        {
-            var l = Collect(type, 1, includeInactive, true);
-            return l.Count > 0 ? l[0] : null;
-        }
 
         public T GetComponentInChildren<T>(bool includeInactive = false)
         {
@@ -125,36 +114,15 @@ namespace UnityEngine
             return l.Count > 0 ? (T)(object)l[0] : default(T);
         }
 
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
-        {
-            return Collect(type, 1, includeInactive, false).ToArray();
-        }
-
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
         {
             return Cast<T>(Collect(typeof(T), 1, includeInactive, false));
-        }
-
-        public Component GetComponentInParent(Type type)
-        {
-            var l = Collect(type, -1, false, true);
-            return l.Count > 0 ? l[0] : null;
         }
 
         public T GetComponentInParent<T>()
         {
             var l = Collect(typeof(T), -1, false, true);
             return l.Count > 0 ? (T)(object)l[0] : default(T);
-        }
-
-        public Component[] GetComponentsInParent(Type type, bool includeInactive = false)
-        {
-            return Collect(type, -1, includeInactive, false).ToArray();
-        }
-
-        public T[] GetComponentsInParent<T>(bool includeInactive = false)
-        {
-            return Cast<T>(Collect(typeof(T), -1, includeInactive, false));
         }
 
         static T[] Cast<T>(List<Component> list)

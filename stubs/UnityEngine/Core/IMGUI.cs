@@ -2,16 +2,12 @@
 // frame loop; nothing is drawn.
 namespace UnityEngine
 {
-    public enum EventType
-    {
-        MouseDown = 0, MouseUp = 1, MouseMove = 2, MouseDrag = 3, KeyDown = 4, KeyUp = 5, ScrollWheel = 6,
-        Repaint = 7, Layout = 8, Ignore = 11, Used = 12,
-    }
+    public enum EventType { KeyDown = 4, Repaint = 7 }
 
     public sealed class Event
     {
         public static Event current { get; set; }
-        public EventType type { get; set; } = EventType.Layout;
+        public EventType type { get; set; }
         public KeyCode keyCode { get; set; }
     }
 

@@ -67,16 +67,6 @@ namespace UnityEngine
 
         // ---- Instantiate ----
 
-        public static Object Instantiate(Object original)
-        {
-            return Cloner.Clone(original, null, null);
-        }
-
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-        {
-            return Cloner.Clone(original, position, rotation);
-        }
-
         public static T Instantiate<T>(T original) where T : Object
         {
             return (T)Cloner.Clone(original, null, null);
@@ -116,11 +106,6 @@ namespace UnityEngine
         {
             foreach (Object o in Engine.LiveObjects(type)) return o;
             return null;
-        }
-
-        public static Object[] FindObjectsOfType(Type type)
-        {
-            return new List<Object>(Engine.LiveObjects(type)).ToArray();
         }
 
         public static T FindObjectOfType<T>()

@@ -28,26 +28,8 @@ namespace UnityEngine
         }
 
         public static void SetInt(string key, int value) { Set(key, "i:" + value.ToString(CultureInfo.InvariantCulture)); }
-        public static void SetFloat(string key, float value) { Set(key, "f:" + value.ToString("R", CultureInfo.InvariantCulture)); }
-        public static void SetString(string key, string value) { Set(key, "s:" + value); }
 
-        public static int GetInt(string key, int defaultValue = 0)
-        {
-            return Get(key, 'i') is string s ? int.Parse(s, CultureInfo.InvariantCulture) : defaultValue;
-        }
-
-        public static float GetFloat(string key, float defaultValue = 0f)
-        {
-            return Get(key, 'f') is string s ? float.Parse(s, CultureInfo.InvariantCulture) : defaultValue;
-        }
-
-        public static string GetString(string key, string defaultValue = "") { return Get(key, 's') ?? defaultValue; }
-
-        public static bool HasKey(string key) { return Values.ContainsKey(key); }
-
-        public static void DeleteKey(string key) { if (Values.Remove(key)) Save(); }
-
-        public static void Save()
+        static void Save()
         {
             var lines = new List<string>();
             foreach (var pair in Values) lines.Add(Escape(pair.Key) + "\t" + Escape(pair.Value));
@@ -58,11 +40,6 @@ namespace UnityEngine
         {
             Values[key] = value;
             Save();
-        }
-
-        static string Get(string key, char kind)
-        {
-            return Values.TryGetValue(key, out string v) && v.Length >= 2 && v[0] == kind ? v.Substring(2) : null;
         }
 
         static string Escape(string s) { return s.Replace("\\", "\\\\").Replace("\t", "\\t").Replace("\n", "\\n").Replace("\r", "\\r"); }

@@ -36,8 +36,6 @@ namespace UnityEngine
             }
         }
 
-        public byte[] bytes { get { return _bytes; } }
-
         public override string ToString() { return text; }
     }
 
@@ -47,8 +45,8 @@ namespace UnityEngine
         static readonly string[] ImageExtensions = { ".png", ".jpg", ".jpeg", ".tga", ".psd", ".bmp", ".tif", ".exr" };
         static readonly HashSet<string> ArtTypes = new HashSet<string>
         {
-            "Texture", "Texture2D", "Texture3D", "RenderTexture", "Cubemap", "Sprite", "AudioClip", "Material", "Mesh",
-            "Shader", "AnimationClip", "Font", "PhysicMaterial", "RuntimeAnimatorController", "TerrainData",
+            "Texture", "Texture2D", "Texture3D", "RenderTexture", "Sprite", "AudioClip", "Material", "Mesh",
+            "Shader", "AnimationClip", "PhysicMaterial", "RuntimeAnimatorController", "TerrainData",
         };
         static readonly Dictionary<string, Object> cache = new Dictionary<string, Object>(StringComparer.OrdinalIgnoreCase);
 

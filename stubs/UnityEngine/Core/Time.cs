@@ -11,10 +11,6 @@ namespace UnityEngine
         // Inside FixedUpdate these give the fixed step and the fixed clock, as in Unity.
         public static float deltaTime { get { return _inFixedStep ? _fixedDeltaTime : _deltaTime; } }
         public static float time { get { return _inFixedStep ? _fixedTime : _time; } }
-        public static float fixedTime { get { return _fixedTime; } }
-        public static float unscaledDeltaTime { get; private set; }
-        public static float unscaledTime { get; private set; }
-        public static float realtimeSinceStartup { get { return unscaledTime; } }
         public static float smoothDeltaTime { get { return _smoothDeltaTime; } }
         public static int frameCount { get; private set; }
 
@@ -33,8 +29,6 @@ namespace UnityEngine
         internal static void BeginFrame(float realDelta)
         {
             frameCount++;
-            unscaledDeltaTime = realDelta;
-            unscaledTime += realDelta;
             _deltaTime = realDelta * _timeScale;
             _time += _deltaTime;
             _smoothDeltaTime = frameCount == 1 ? _deltaTime : _smoothDeltaTime + (_deltaTime - _smoothDeltaTime) * 0.2f;
@@ -54,7 +48,6 @@ namespace UnityEngine
             _timeScale = 1f;
             _fixedDeltaTime = 0.02f;
             _inFixedStep = false;
-            unscaledDeltaTime = unscaledTime = 0f;
             frameCount = 0;
         }
     }

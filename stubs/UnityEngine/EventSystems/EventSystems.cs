@@ -15,7 +15,7 @@ namespace UnityEngine.EventSystems
         private static EventSystem _current;
         private GameObject _selected;
 
-        // The set one while it lives and is active, otherwise the first active EventSystem found.
+        // The first active EventSystem found, kept while it lives and is active.
         public static EventSystem current
         {
             get
@@ -23,7 +23,6 @@ namespace UnityEngine.EventSystems
                 if (!_current || !_current.IsActive()) _current = FindObjectOfType<EventSystem>();
                 return _current;
             }
-            set { _current = value; }
         }
 
         public GameObject currentSelectedGameObject
@@ -39,16 +38,11 @@ namespace UnityEngine.EventSystems
 
     public abstract class AbstractEventData { }
 
-    public class BaseEventData : AbstractEventData
-    {
-        public BaseEventData(EventSystem eventSystem) { }
-    }
+    public class BaseEventData : AbstractEventData { }
 
     public class PointerEventData : BaseEventData
     {
-        public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
-
-        public Vector2 position { get; set; }
+        public Vector2 position { get; }
     }
 
     public interface IEventSystemHandler { }

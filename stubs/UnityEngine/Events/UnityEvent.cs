@@ -24,12 +24,6 @@ namespace UnityEngine.Events
             if (call != null) Listeners.Add(call);
         }
 
-        protected void RemoveDelegate(Delegate call)
-        {
-            int index = Listeners.FindIndex(d => d.Equals(call));
-            if (index >= 0) Listeners.RemoveAt(index);
-        }
-
         // A copy, so listeners added or removed during Invoke take effect on the next Invoke.
         protected Delegate[] Snapshot()
         {
@@ -47,8 +41,6 @@ namespace UnityEngine.Events
     {
         public void AddListener(UnityAction call) { AddDelegate(call); }
 
-        public void RemoveListener(UnityAction call) { RemoveDelegate(call); }
-
         public void Invoke()
         {
             foreach (Delegate d in Snapshot()) ((UnityAction)d)();
@@ -59,8 +51,6 @@ namespace UnityEngine.Events
     public abstract class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) { AddDelegate(call); }
-
-        public void RemoveListener(UnityAction<T0> call) { RemoveDelegate(call); }
 
         public void Invoke(T0 arg0)
         {

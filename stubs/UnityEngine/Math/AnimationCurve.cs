@@ -20,10 +20,10 @@ namespace UnityEngine
             m_Time = time; m_Value = value; m_InTangent = inTangent; m_OutTangent = outTangent;
         }
 
-        public float time { get { return m_Time; } set { m_Time = value; } }
-        public float value { get { return m_Value; } set { m_Value = value; } }
-        public float inTangent { get { return m_InTangent; } set { m_InTangent = value; } }
-        public float outTangent { get { return m_OutTangent; } set { m_OutTangent = value; } }
+        public float time { get { return m_Time; } }
+        public float value { get { return m_Value; } }
+        public float inTangent { get { return m_InTangent; } }
+        public float outTangent { get { return m_OutTangent; } }
     }
 
     [Serializable]
@@ -31,13 +31,9 @@ namespace UnityEngine
     {
         private readonly List<Keyframe> m_Keys = new List<Keyframe>();
 
-        public AnimationCurve() { }
-        public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
-
-        // A copy of the keys, sorted by time; assigning null clears the curve.
+        // Sorted by time; assigning null clears the curve.
         public Keyframe[] keys
         {
-            get { return m_Keys.ToArray(); }
             set
             {
                 m_Keys.Clear();
@@ -45,9 +41,6 @@ namespace UnityEngine
                 m_Keys.AddRange(value.OrderBy(k => k.time)); // stable: equal times keep their order
             }
         }
-
-        public int length { get { return m_Keys.Count; } }
-        public Keyframe this[int index] { get { return m_Keys[index]; } }
 
         // Inserts the key in time order; returns its index, or -1 if a key already has that time.
         public int AddKey(Keyframe key)

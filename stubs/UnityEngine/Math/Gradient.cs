@@ -1,6 +1,5 @@
 // Stand-in for UnityEngine's Gradient (engine is absent): colour and alpha keys over 0..1, blended linearly; a new gradient is white.
 using System;
-using System.Linq;
 
 namespace UnityEngine
 {
@@ -27,29 +26,6 @@ namespace UnityEngine
     {
         private GradientColorKey[] m_ColorKeys = { new GradientColorKey(Color.white, 0f), new GradientColorKey(Color.white, 1f) };
         private GradientAlphaKey[] m_AlphaKeys = { new GradientAlphaKey(1f, 0f), new GradientAlphaKey(1f, 1f) };
-
-        public GradientColorKey[] colorKeys
-        {
-            get { return (GradientColorKey[])m_ColorKeys.Clone(); }
-            set { m_ColorKeys = Sorted(value, k => k.time); }
-        }
-
-        public GradientAlphaKey[] alphaKeys
-        {
-            get { return (GradientAlphaKey[])m_AlphaKeys.Clone(); }
-            set { m_AlphaKeys = Sorted(value, k => k.time); }
-        }
-
-        public void SetKeys(GradientColorKey[] colorKeys, GradientAlphaKey[] alphaKeys)
-        {
-            this.colorKeys = colorKeys;
-            this.alphaKeys = alphaKeys;
-        }
-
-        private static T[] Sorted<T>(T[] keys, Func<T, float> time)
-        {
-            return keys == null ? new T[0] : keys.OrderBy(time).ToArray(); // stable: equal times keep their order
-        }
 
         public Color Evaluate(float time)
         {

@@ -6,14 +6,12 @@ namespace UnityEngine
     public static class Random
     {
         private static uint s0, s1, s2, s3;
-        private static int s_Seed;
 
         // Like Unity, each run starts from a different seed until the game seeds it.
         static Random() { InitState(Environment.TickCount); }
 
         public static void InitState(int seed)
         {
-            s_Seed = seed;
             s0 = (uint)seed;
             s1 = unchecked(s0 * 1812433253u + 1u);
             s2 = unchecked(s1 * 1812433253u + 1u);
@@ -22,7 +20,7 @@ namespace UnityEngine
         }
 
         [Obsolete("Deprecated. Use InitState() function instead.")]
-        public static int seed { get { return s_Seed; } set { InitState(value); } }
+        public static int seed { set { InitState(value); } }
 
         private static uint NextUInt()
         {

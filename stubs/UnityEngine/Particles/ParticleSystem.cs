@@ -23,15 +23,7 @@ namespace UnityEngine
 
         public bool isStopped { get { return !isPlaying; } }
 
-        public float time
-        {
-            get
-            {
-                float elapsed = Time.time - _startTime;
-                return loop && duration > 0f ? elapsed % duration : Mathf.Min(elapsed, duration);
-            }
-            set { _startTime = Time.time - value; }
-        }
+        public float time { set { _startTime = Time.time - value; } }
 
         // Without simulated particles a system is alive exactly while it plays.
         public bool IsAlive() { return isPlaying; }

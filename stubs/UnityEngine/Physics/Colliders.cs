@@ -4,11 +4,7 @@ using System.Reflection;
 namespace UnityEngine
 {
     // Unity's class; the project's own global enum of the same name is a different type.
-    public class PhysicMaterial : Object
-    {
-        public PhysicMaterial() { }
-        public PhysicMaterial(string name) { this.name = name; }
-    }
+    public class PhysicMaterial : Object { }
 
     public class Collider : Component
     {
@@ -118,7 +114,6 @@ namespace UnityEngine
                 }
                 return _sharedMesh;
             }
-            set { _sharedMesh = value; }
         }
 
         internal override void LocalBox(out Vector3 c, out Vector3 s)
@@ -183,7 +178,7 @@ namespace UnityEngine
             collisionFlags = flags;
             isGrounded = (flags & CollisionFlags.Below) != 0;
             velocity = Time.deltaTime > 0f ? (target - start) / Time.deltaTime : Vector3.zero;
-            if (isGrounded) SendHit(new ControllerColliderHit(this, ground, motion));
+            if (isGrounded) SendHit(new ControllerColliderHit(ground, motion));
             return flags;
         }
 

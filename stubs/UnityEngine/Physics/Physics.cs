@@ -9,7 +9,7 @@ namespace UnityEngine
     public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
 
     [Flags]
-    public enum CollisionFlags { None = 0, Sides = 1, Above = 2, Below = 4 }
+    public enum CollisionFlags { None = 0, Below = 4 }
 
     public struct RaycastHit
     {
@@ -28,33 +28,23 @@ namespace UnityEngine
         public float distance { get; set; }
         public Collider collider { get { return _collider; } }
         public Rigidbody rigidbody { get { return _collider != null ? _collider.attachedRigidbody : null; } }
-        public Transform transform { get { return _collider != null ? _collider.transform : null; } }
     }
 
     public class Collision
     {
-        public Vector3 relativeVelocity { get; set; }
-        public Collider collider { get; set; }
+        public Vector3 relativeVelocity { get; }
     }
 
     public class ControllerColliderHit
     {
-        internal ControllerColliderHit(CharacterController controller, RaycastHit hit, Vector3 motion)
+        internal ControllerColliderHit(RaycastHit hit, Vector3 motion)
         {
-            this.controller = controller;
-            collider = hit.collider;
-            point = hit.point;
             normal = hit.normal;
             moveDirection = motion.normalized;
-            moveLength = motion.magnitude;
         }
 
-        public CharacterController controller { get; private set; }
-        public Collider collider { get; private set; }
-        public Vector3 point { get; private set; }
-        public Vector3 normal { get; private set; }
-        public Vector3 moveDirection { get; private set; }
-        public float moveLength { get; private set; }
+        public Vector3 normal { get; }
+        public Vector3 moveDirection { get; }
     }
 
     public static class Physics

@@ -53,10 +53,10 @@ namespace UnityEngine
             return velocity + Vector3.Cross(angularVelocity, worldPoint - worldCenterOfMass);
         }
 
-        // The velocity change one physics step of the force would give (ForceMode semantics, unit inertia for torque).
-        private Vector3 Change(Vector3 force, ForceMode mode)
+        // The velocity change one physics step of the force would give against that inertia (ForceMode semantics).
+        private static Vector3 Change(Vector3 force, ForceMode mode, float inertia)
         {
-            float m = mass > 0f ? mass : 1f;
+            float m = inertia > 0f ? inertia : 1f;
             switch (mode)
             {
                 case ForceMode.Force: return force * (Time.fixedDeltaTime / m);
@@ -68,12 +68,12 @@ namespace UnityEngine
 
         public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
         {
-            if (!isKinematic) velocity += Change(force, mode);
+            if (!isKinematic) velocity += Change(force, mode, mass);
         }
 
         public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force)
         {
-            if (!isKinematic) angularVelocity += Change(torque, mode);
+            if (!isKinematic) angularVelocity += Change(torque, mode, 1f);   // unit inertia: no inertia tensor here
         }
 
         public void AddForceAtPosition(Vector3 force, Vector3 position, ForceMode mode = ForceMode.Force)

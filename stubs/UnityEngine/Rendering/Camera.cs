@@ -6,9 +6,9 @@ using UnityEngine.Rendering;
 namespace UnityEngine
 {
     [Flags]
-    public enum DepthTextureMode { None = 0, Depth = 1, DepthNormals = 2, MotionVectors = 4 }
+    public enum DepthTextureMode { None = 0, Depth = 1 }
 
-    public enum RenderingPath { UsePlayerSettings = -1, VertexLit = 0, Forward = 1, DeferredLighting = 2, DeferredShading = 3 }
+    public enum RenderingPath { UsePlayerSettings = -1, VertexLit = 0 }
 
     public class Camera : Behaviour
     {
@@ -21,7 +21,6 @@ namespace UnityEngine
         public DepthTextureMode depthTextureMode;
         public RenderingPath renderingPath = RenderingPath.UsePlayerSettings;
         public RenderTexture targetTexture;
-        [SerializeField] private float _aspect;
         [NonSerialized] private Shader _replacementShader;
         [NonSerialized] private List<KeyValuePair<CameraEvent, CommandBuffer>> _commandBuffers;
 
@@ -43,12 +42,8 @@ namespace UnityEngine
         public int pixelWidth { get { return targetTexture ? targetTexture.width : Screen.width; } }
         public int pixelHeight { get { return targetTexture ? targetTexture.height : Screen.height; } }
 
-        // Width over height of the target unless set explicitly.
-        public float aspect
-        {
-            get { return _aspect > 0f ? _aspect : pixelHeight > 0 ? (float)pixelWidth / pixelHeight : 1f; }
-            set { _aspect = value; }
-        }
+        // Width over height of the target.
+        public float aspect { get { return pixelHeight > 0 ? (float)pixelWidth / pixelHeight : 1f; } }
 
         private float TanHalfFov { get { return Mathf.Tan(fieldOfView * Mathf.Deg2Rad * 0.5f); } }
 
@@ -127,12 +122,6 @@ namespace UnityEngine
             return new Vector3((local.x / (z * t * aspect) + 1f) * 0.5f, (local.y / (z * t) + 1f) * 0.5f, local.z);
         }
 
-        public Vector3 WorldToScreenPoint(Vector3 position)
-        {
-            Vector3 v = WorldToViewportPoint(position);
-            return new Vector3(v.x * pixelWidth, v.y * pixelHeight, v.z);
-        }
-
         // Takes the other camera's settings, transform and layer, as Unity does.
         public void CopyFrom(Camera other)
         {
@@ -143,7 +132,6 @@ namespace UnityEngine
             depthTextureMode = other.depthTextureMode;
             renderingPath = other.renderingPath;
             targetTexture = other.targetTexture;
-            _aspect = other._aspect;
             transform.position = other.transform.position;
             transform.rotation = other.transform.rotation;
             gameObject.layer = other.gameObject.layer;
@@ -167,7 +155,7 @@ namespace UnityEngine.Rendering
 
     public enum CameraEvent { BeforeReflections = 21 }
 
-    public enum ShadowCastingMode { Off = 0, On = 1, TwoSided = 2, ShadowsOnly = 3 }
+    public enum ShadowCastingMode { Off = 0, On = 1 }
 
     public struct RenderTargetIdentifier
     {

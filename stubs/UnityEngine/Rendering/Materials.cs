@@ -40,18 +40,14 @@ namespace UnityEngine
         public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
 
         public void SetFloat(string name, float value) { _floats[name] = value; }
-        public float GetFloat(string name) { float v; return _floats.TryGetValue(name, out v) ? v : 0f; }
         public void SetColor(string name, Color value) { _colors[name] = value; }
-        public Color GetColor(string name) { Color v; return _colors.TryGetValue(name, out v) ? v : default(Color); }
         public void SetVector(string name, Vector4 value) { _vectors[name] = value; }
-        public Vector4 GetVector(string name) { Vector4 v; return _vectors.TryGetValue(name, out v) ? v : default(Vector4); }
         public void SetMatrix(string name, Matrix4x4 value) { _matrices[name] = value; }
         public void SetTexture(string name, Texture value) { _textures[name] = value; }
         public Texture GetTexture(string name) { Texture t; return _textures.TryGetValue(name, out t) ? t : null; }
 
         public void EnableKeyword(string keyword) { _keywords.Add(keyword); }
         public void DisableKeyword(string keyword) { _keywords.Remove(keyword); }
-        public bool IsKeywordEnabled(string keyword) { return _keywords.Contains(keyword); }
 
         // No passes to activate; reports success.
         public bool SetPass(int pass) { return true; }
@@ -62,7 +58,6 @@ namespace UnityEngine
         private readonly Dictionary<string, float> _floats = new Dictionary<string, float>();
 
         public void SetFloat(string name, float value) { _floats[name] = value; }
-        public float GetFloat(string name) { float v; return _floats.TryGetValue(name, out v) ? v : 0f; }
         public void Clear() { _floats.Clear(); }
 
         internal void CopyFrom(MaterialPropertyBlock other)

@@ -14,11 +14,7 @@ namespace UnityEngine
         [NonSerialized] private bool _instanced;
         [NonSerialized] private MaterialPropertyBlock _block;
 
-        public bool castShadows
-        {
-            get { return shadowCastingMode != ShadowCastingMode.Off; }
-            set { shadowCastingMode = value ? ShadowCastingMode.On : ShadowCastingMode.Off; }
-        }
+        public bool castShadows { set { shadowCastingMode = value ? ShadowCastingMode.On : ShadowCastingMode.Off; } }
 
         public Material sharedMaterial
         {
@@ -53,7 +49,6 @@ namespace UnityEngine
                 }
                 return (Material[])m_Materials.Clone();
             }
-            set { sharedMaterials = value; _instanced = true; }
         }
 
         public void GetPropertyBlock(MaterialPropertyBlock dest)
@@ -104,7 +99,7 @@ namespace UnityEngine
     public struct CombineInstance
     {
         public Mesh mesh { get; set; }
-        public int subMeshIndex { get; set; }
+        public int subMeshIndex { get; }
         public Matrix4x4 transform { get; set; }
     }
 
@@ -270,7 +265,7 @@ namespace UnityEngine
     public static class RenderSettings
     {
         public static Color ambientLight { get; set; }
-        public static Color ambientSkyColor { get; set; }
+        public static Color ambientSkyColor { get; }
         public static Color ambientEquatorColor { get; set; }
         public static Color ambientGroundColor { get; set; }
         public static float ambientIntensity { get; set; } = 1f;

@@ -6,13 +6,13 @@ using System.IO.Compression;
 
 namespace UnityEngine
 {
-    public enum TextureFormat { RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGBAHalf = 17 }
+    public enum TextureFormat { RGBA32 = 4, ARGB32 = 5, RGBAHalf = 17 }
 
-    public enum RenderTextureFormat { ARGB32 = 0, ARGBHalf = 2, Default = 7, RHalf = 15 }
+    public enum RenderTextureFormat { ARGBHalf = 2, Default = 7, RHalf = 15 }
 
     public enum TextureWrapMode { Repeat = 0, Clamp = 1 }
 
-    public enum FilterMode { Point = 0, Bilinear = 1, Trilinear = 2 }
+    public enum FilterMode { Bilinear = 1, Trilinear = 2 }
 
     public class Texture : Object
     {
@@ -96,8 +96,6 @@ namespace UnityEngine
             this.depth = depth;
             _pixels = new Color[width * height * depth];
         }
-
-        public Color[] GetPixels() { return (Color[])_pixels.Clone(); }
 
         public void SetPixels(Color[] colors)
         {

@@ -12,7 +12,6 @@ namespace UnityEngine
         [SerializeField] private float m_Alpha = 1f;
         public float alpha { get { return m_Alpha; } set { m_Alpha = Mathf.Clamp01(value); } }
         public bool interactable = true;
-        public bool blocksRaycasts = true;
     }
 }
 
@@ -49,7 +48,6 @@ namespace UnityEngine.UI
     {
         public Color normalColor;
         public Color highlightedColor;
-        public Color pressedColor;
         public Color disabledColor;
 
         public static ColorBlock defaultColorBlock
@@ -60,8 +58,7 @@ namespace UnityEngine.UI
                 {
                     normalColor = Color.white,
                     highlightedColor = new Color(0.9607843f, 0.9607843f, 0.9607843f, 1f),
-                    pressedColor = new Color(0.7843137f, 0.7843137f, 0.7843137f, 1f),
-                    disabledColor = new Color(0.7843137f, 0.7843137f, 0.7843137f, 0.5f)
+                    disabledColor = new Color(0.7843137f, 0.7843137f, 0.7843137f, 0.5019608f)
                 };
             }
         }
@@ -134,8 +131,7 @@ namespace UnityEngine.UI
         }
 
         public SubmitEvent onEndEdit { get { return m_OnEndEdit; } set { m_OnEndEdit = value; } }
-        public OnChangeEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
-        public OnChangeEvent onValueChange { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
+        public OnChangeEvent onValueChange { get { return m_OnValueChanged; } }
 
         public bool isFocused
         {
@@ -145,8 +141,6 @@ namespace UnityEngine.UI
                 return system && system.currentSelectedGameObject == gameObject;
             }
         }
-
-        public void ActivateInputField() { Select(); }
 
         // The focused field submits its text when Return is pressed, as the event system does.
         private void Update()
@@ -166,11 +160,8 @@ namespace UnityEngine.UI
         [SerializeField] private float m_Value;
         [SerializeField] private SliderEvent m_OnValueChanged = new SliderEvent();
 
-        public float minValue { get { return m_MinValue; } set { m_MinValue = value; Set(m_Value); } }
-        public float maxValue { get { return m_MaxValue; } set { m_MaxValue = value; Set(m_Value); } }
-        public bool wholeNumbers { get { return m_WholeNumbers; } set { m_WholeNumbers = value; Set(m_Value); } }
         public float value { get { return m_Value; } set { Set(value); } }
-        public SliderEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
+        public SliderEvent onValueChanged { get { return m_OnValueChanged; } }
 
         // Clamped to the range (rounded for whole numbers); listeners hear only real changes.
         private void Set(float input)
@@ -185,25 +176,9 @@ namespace UnityEngine.UI
 
     public class Scrollbar : Selectable
     {
-        [Serializable]
-        public class ScrollEvent : UnityEvent<float> { }
-
         [SerializeField] private float m_Value;
-        [SerializeField] private ScrollEvent m_OnValueChanged = new ScrollEvent();
 
-        public float value
-        {
-            get { return m_Value; }
-            set
-            {
-                float v = Mathf.Clamp01(value);
-                if (v == m_Value) return;
-                m_Value = v;
-                m_OnValueChanged.Invoke(v);
-            }
-        }
-
-        public ScrollEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
+        public float value { get { return m_Value; } set { m_Value = Mathf.Clamp01(value); } }
     }
 
     public class ScrollRect : UIBehaviour

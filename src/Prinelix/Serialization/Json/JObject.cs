@@ -80,8 +80,6 @@ namespace Prinelix.Serialization.Json
         /// <summary>Adds a keyed field; an existing field with the same key gets the new value in its place.</summary>
         public void AddField(string key, JObject value)
         {
-            if (key == null)
-                throw new JSerializerException("JObject::AddField:: Key is null.");
             if (Type == JType.NULL)
                 Type = JType.OBJECT;
             else if (Type != JType.OBJECT)

@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -84,8 +85,11 @@ namespace Host
                 case "wait":
                     Engine.Run(Seconds(arg), FrameTime);
                     break;
+                case "show":
+                    Show(arg);
+                    break;
                 default:
-                    Console.WriteLine("? unknown command: " + parts[0] + " (press, hold, axis, type, click, wait, quit)");
+                    Console.WriteLine("? unknown command: " + parts[0] + " (press, hold, axis, type, click, wait, show, quit)");
                     break;
             }
             return true;
@@ -127,6 +131,12 @@ namespace Host
             Engine.Step(2, FrameTime);
         }
 
+        static void Show(string name)
+        {
+            GameObject go = UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).FirstOrDefault(g => g.name == name);
+            Console.WriteLine(go ? Inspector.Describe(go) : "? no active object named " + name);
+        }
+
         // Clicks the active button whose object or label has that name.
         static void Click(string name)
         {
@@ -139,6 +149,31 @@ namespace Host
             }
             button.OnPointerClick(null);
             Engine.Step(1, FrameTime);
+        }
+    }
+
+    // The stand-in for the inspector: an active object's transform and the plain values of its components' fields.
+    public static class Inspector
+    {
+        public static string Describe(GameObject go)
+        {
+            var sb = new System.Text.StringBuilder();
+            Transform t = go.transform;
+            sb.AppendLine(go.name + " active " + go.activeInHierarchy + " position " + t.position + " rotation " + t.eulerAngles);
+            foreach (Component c in go.GetComponents<Component>())
+            {
+                if (c is Transform) continue;
+                sb.Append("  " + c.GetType().Name + ":");
+                for (Type type = c.GetType(); type != null && type.Assembly != typeof(Component).Assembly; type = type.BaseType)
+                    foreach (FieldInfo f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    {
+                        object v = f.GetValue(c);
+                        if (v == null || !(v is string || v is bool || v is Enum || v.GetType().IsPrimitive || v is Vector2 || v is Vector3 || v is Quaternion || v is Color)) continue;
+                        sb.Append(" " + f.Name.TrimStart('_') + "=" + Convert.ToString(v, CultureInfo.InvariantCulture));
+                    }
+                sb.AppendLine();
+            }
+            return sb.ToString().TrimEnd();
         }
     }
 
@@ -155,7 +190,8 @@ namespace Host
 
         public static string Plain(string text)
         {
-            return text == null ? "" : Regex.Replace(text, "<[^>]+>", "");
+            // The rich-text tags that Unity's Text renders; other text in angle brackets stays.
+            return text == null ? "" : Regex.Replace(text, "</?(b|i|size|color|material|quad)(=[^>]*)?( [^>]*)?>", "");
         }
 
         public void Print()

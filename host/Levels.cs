@@ -15,6 +15,9 @@ namespace Host
         public static void Register()
         {
             Engine.RegisterLevel(MainMenu, BuildMainMenu);
+            Engine.RegisterLevel(Intro, IntroLevel.Build);
+            Engine.RegisterLevel(Game, GameLevel.Build);
+            Engine.RegisterLevel(MapEditor, EditorLevel.Build);
         }
 
         // The main menu: the clock and calendar over a background sky, notifications, the FPS counter
@@ -26,6 +29,7 @@ namespace Host
             Rigs.Systems();
             Rigs.Sky();
             Rigs.Console();
+            Menus.Canvas();
             Scene.Add<InitializeScene>(Scene.Create("InitializeScene", active: true));
         }
     }

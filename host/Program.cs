@@ -147,7 +147,9 @@ namespace Host
                 Console.WriteLine("? no active button named " + name);
                 return;
             }
-            button.OnPointerClick(null);
+            // As in the engine, an exception in a click handler is logged and the program goes on.
+            try { button.OnPointerClick(null); }
+            catch (Exception e) { Debug.LogException(e); }
             Engine.Step(1, FrameTime);
         }
     }

@@ -1,4 +1,4 @@
-// Level 2, the game: the systems, the sky, the world of 25 zones, the player and the HUD.
+// Level 2, the game: the systems, the sky, the player, the world of 25 zones and the HUD.
 using UnityEngine;
 
 namespace Host
@@ -9,9 +9,13 @@ namespace Host
         {
             Rigs.MainCamera();
             Widgets.EventSystem();
+            // The player first: the world and the sound look for it when they wake.
+            PlayerRig.Build();
             Rigs.Systems();
+            Rigs.Sky();
             Rigs.Console();
             Menus.Canvas();
+            WorldRig.Build();
         }
     }
 }

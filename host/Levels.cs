@@ -14,6 +14,7 @@ namespace Host
 
         public static void Register()
         {
+            PrefabRigs.Register();
             Engine.RegisterLevel(MainMenu, BuildMainMenu);
             Engine.RegisterLevel(Intro, IntroLevel.Build);
             Engine.RegisterLevel(Game, GameLevel.Build);

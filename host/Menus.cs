@@ -50,6 +50,7 @@ namespace Host
                 "GraphicsWarningGroup", Widgets.Panel(warnings, "GraphicsWarningGroup", active: false),
                 "SystemWarningGroup", Widgets.Panel(warnings, "SystemWarningGroup", active: false),
                 "DirectX11Reminder", Widgets.Panel(warnings, "DirectX11Reminder", active: false));
+            EditorMenus.Build(canvas);
             go.SetActive(true);
             return go.GetComponent<MainMenuController>();
         }

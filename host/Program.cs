@@ -137,9 +137,11 @@ namespace Host
             Console.WriteLine(go ? Inspector.Describe(go) : "? no active object named " + name);
         }
 
-        // Clicks the active button whose object or label has that name.
+        // Clicks the active button whose object or label has that name; a click on an input field focuses it.
         static void Click(string name)
         {
+            InputField field = UnityEngine.Object.FindObjectsOfType<InputField>().FirstOrDefault(f => f.gameObject.name == name);
+            if (field) { field.Select(); return; }
             Button button = UnityEngine.Object.FindObjectsOfType<Button>()
                 .FirstOrDefault(b => b.gameObject.name == name || b.GetComponentsInChildren<Text>().Any(t => ScreenPrinter.Plain(t.text) == name));
             if (!button || !button.IsInteractable())

@@ -11,6 +11,7 @@ namespace UnityEngine
 
         public int heightmapWidth { get { return _resolution; } }
         public int heightmapHeight { get { return _resolution; } }
+        public int heightmapResolution { get { return _resolution; } set { _resolution = value; _heights = new float[value, value]; } }
 
         // A [height, width] block from sample (xBase, yBase), indexed [y, x].
         public float[,] GetHeights(int xBase, int yBase, int width, int height)

@@ -13,6 +13,7 @@ namespace Host
             PlayerRig.Build();
             Rigs.Systems();
             Rigs.Sky();
+            WeatherRig.Build();
             Rigs.Console();
             Menus.Canvas();
             WorldRig.Build();

@@ -130,7 +130,7 @@ public class AtmosphereTemperature : Singleton<AtmosphereTemperature>
         // Fraction through the current month; day 15 of 30 gives 0.5.
         var monthNormVal = ( (float) GameCalendar.Instance.Day / (float) GameCalendar.Instance.MonthsData[GameCalendar.Instance.Month].Days );
 
-        var timeOfYear = Mathf.Lerp( month * timeOfYearMult, nextMonth * timeOfYearMult, monthNormVal );
+        var timeOfYear = Mathf.Lerp( month * timeOfYearMult, ( month + 1 ) * timeOfYearMult, monthNormVal );
 
         var evalMinTemp = _temperatureMinYear.Evaluate( timeOfYear );
         var evalMaxTemp = _temperatureMaxYear.Evaluate( timeOfYear );

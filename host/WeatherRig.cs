@@ -10,6 +10,7 @@ namespace Host
     {
         public static void Build()
         {
+            // The numbers the scene held are unknown: plain values (times in game minutes, temperatures in °F).
             Atmosphere sky = Object.FindObjectOfType<Atmosphere>();
             GameObject go = Scene.Create("Weather");
 
@@ -17,7 +18,6 @@ namespace Host
             fog.AddComponent<MeshRenderer>().sharedMaterial = Scene.Get<Material>(sky, "_fogMaterial");
             var fogVolume = Scene.Add<BravaNiaAtmosphericSphericalFogVolume>(fog, "_lookupTexture", new Texture2D(64, 64));
 
-            // The scene's storm settings are unknown: plain values (times in game minutes, temperatures in °F).
             Scene.Add<AtmosphereStorm>(go, "_weatherEvents", new List<WeatherEvent> {
                 Event(go, "Storm", fogVolume, 70, 30f, 120f, 30f, 70f, 100f, 60f, true),
                 Event(go, "Overcast", fogVolume, 30, 30f, 180f, 30f, 78f, 80f, 120f, false) });

@@ -50,6 +50,9 @@ namespace Host
             Scene.Add<AtmosphereClouds>(clouds, "_cloudsRenderer", clouds.GetComponent<MeshRenderer>(),
                 "_cloudColor", new Gradient(), "keyFrames", new kode80.Clouds.TimeOfDayKeyFrame[0]);
             Scene.Child(go, "VolumetricClouds").AddComponent<kode80.Clouds.kode80Clouds>();
+            GameObject plane = Engine.CreatePrefab("Plane");
+            plane.AddComponent<MeshRenderer>();
+            Scene.Add<DistantPlane>(Scene.Child(go, "DistantPlane"), "planeToSpawn", plane, "flightSpeed", 50f);
             go.SetActive(true);
 
             GameObject cam = Cameras.Main.gameObject;

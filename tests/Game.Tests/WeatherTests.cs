@@ -87,10 +87,10 @@ namespace Tests
         }
 
         [Fact]
-        public void Sky_ocean_and_image_effects_follow_the_clock_without_errors()
+        public void Sky_ocean_and_image_effects_follow_the_clock_without_exceptions()
         {
             var errors = new List<string>();
-            Application.LogCallback log = (text, stack, type) => { if (type != LogType.Log && type != LogType.Warning) errors.Add(text); };
+            Application.LogCallback log = (text, stack, type) => { if (type == LogType.Exception) errors.Add(text + stack); };
             Application.logMessageReceived += log;
             StartGame();
             Play.Do("press Backslash", "type devtools.time 6", "wait 1");

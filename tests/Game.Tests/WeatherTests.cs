@@ -22,7 +22,7 @@ namespace Tests
             AtmosphereStorm storm = AtmosphereStorm.Instance;
             WeatherEvent started = null;
             storm.WeatherStarted += e => started = e;
-            UnityEngine.Random.InitState(2);
+            Host.Scene.Wire(storm, "_percentage", 100);
             Play.Do("press Backslash", "type devtools.time 23.99", "wait 2");
             WeatherEvent weather = storm.CurrentWeatherEvent;
             Assert.InRange(weather.StartTime, 4f, 16f);

@@ -11,6 +11,9 @@ namespace UnityEngine
 
         public int heightmapWidth { get { return _resolution; } }
         public int heightmapHeight { get { return _resolution; } }
+        // Setting the resolution clears the heights (as Unity).
+        public int heightmapResolution { get { return _resolution; } set { _resolution = value; _heights = new float[value, value]; } }
+        public Vector3 size { get { return _size; } set { _size = value; } }
 
         // A [height, width] block from sample (xBase, yBase), indexed [y, x].
         public float[,] GetHeights(int xBase, int yBase, int width, int height)
@@ -65,6 +68,55 @@ namespace UnityEngine
         public float GetSteepness(float x, float y)
         {
             return (float)(Math.Acos(Mathf.Clamp(GetInterpolatedNormal(x, y).y, -1f, 1f)) * 180.0 / Math.PI);
+        }
+    }
+
+    // The terrain's collider: rays meet the height surface of its TerrainData from above.
+    public class TerrainCollider : Collider
+    {
+        public TerrainData terrainData;
+
+        internal override void LocalBox(out Vector3 c, out Vector3 s) { s = terrainData.size; c = s * 0.5f; }
+
+        // Clips the ray to the terrain's box, steps along it a quarter sample at a time, then halves the step
+        // where it passes below the ground. A ray starting below the ground does not hit.
+        internal override bool Cast(Vector3 origin, Vector3 dir, float radius, float maxDistance, out float distance, out Vector3 normal)
+        {
+            Vector3 size = terrainData.size, o = origin - transform.position;
+            float t0 = 0f, t1 = maxDistance, step = size.x / (terrainData.heightmapResolution - 1) * 0.25f;
+            distance = 0f;
+            normal = Vector3.up;
+            for (int i = 0; i < 3; i++)
+            {
+                float oi = Physics.Axis(o, i), di = Physics.Axis(dir, i), hi = Physics.Axis(size, i);
+                if (Math.Abs(di) < 1e-9f) { if (oi < 0f || oi > hi) return false; continue; }
+                float ta = -oi / di, tb = (hi - oi) / di;
+                t0 = Math.Max(t0, Math.Min(ta, tb));
+                t1 = Math.Min(t1, Math.Max(ta, tb));
+            }
+            for (float t = t0, last = t0; t0 <= t1; last = t, t = Math.Min(t + step, t1))
+            {
+                if (Above(o + dir * t) < 0f)
+                {
+                    if (t == 0f) return false;
+                    float lo = last, high = t;
+                    for (int i = 0; i < 12; i++) { float mid = (lo + high) * 0.5f; if (Above(o + dir * mid) >= 0f) lo = mid; else high = mid; }
+                    Vector3 p = o + dir * high;
+                    distance = high;
+                    normal = terrainData.GetInterpolatedNormal(p.x / size.x, p.z / size.z);
+                    return true;
+                }
+                if (t >= t1) break;
+            }
+            return false;
+        }
+
+        // Height of a local point over the ground; outside the terrain's square it is above.
+        private float Above(Vector3 p)
+        {
+            Vector3 size = terrainData.size;
+            if (p.x < 0f || p.z < 0f || p.x > size.x || p.z > size.z) return 1f;
+            return p.y - terrainData.GetInterpolatedHeight(p.x / size.x, p.z / size.z);
         }
     }
 

@@ -36,12 +36,12 @@ public class FollowSpawn : Singleton<FollowSpawn>, ISaveable {
         
         _transform = transform;
         _transform.position = Vector3.zero;
+        // The new game's start; Load supplies the saved centre instead.
+        _centerGridPos = new Vector3(60, _transform.position.y, -60);
 
         if (!LevelLoader.IsLoading)
         {
-            // Used only when no level is loading. Otherwise Load supplies the centre or the grid
-            // is built once the world is generated.
-            _centerGridPos = new Vector3(60, _transform.position.y, -60);
+            // Otherwise the grid is built once the world is generated.
             CreateGrid();
         }
         else

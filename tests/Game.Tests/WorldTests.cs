@@ -1,48 +1,123 @@
+using System.IO;
 using System.Linq;
+using Prinelix.Serialization;
 using Prinelix.Terrain;
 using UnityEngine;
 using Xunit;
-using Xunit.Abstractions;
 
 namespace Tests
 {
     public class WorldTests
     {
-        readonly ITestOutputHelper _out;
-        public WorldTests(ITestOutputHelper o) { _out = o; }
+        StrandedWorld _world;
+        Transform _player;
+
+        // The world from My Game's calls, then level 2 as the intro hands over to it.
+        void NewGame()
+        {
+            Play.Start();
+            Prefabs.LoadPrefabs();   // the registry is static: a fresh engine needs it filled again
+            if (!World.LoadWorld().Succeeded)
+            {
+                StrandedWorld.SetWorldSeed("12345");
+                World.CreateWorld();
+                Directory.CreateDirectory(World.WORLD_FOLDER_PATH);
+                World.SaveWorld();
+            }
+            global::Game.State = GameState.NewGame;
+            MainMenuController.Instance.LoadLevel(Host.Levels.Game);
+            Engine.Step(1);
+            // What the zones read of the player rig and the weather, where the level has none yet.
+            _player = GameObject.FindGameObjectWithTag("Player").transform;
+            if (!PlayerMovement.Instance) _player.gameObject.AddComponent<PlayerMovement>().enabled = false;
+            if (!AtmosphereStorm.Instance) new GameObject("Storm").AddComponent<AtmosphereStorm>().enabled = false;
+            _world = StrandedWorld.Instance;
+            MoveTo(60f);
+        }
+
+        void MoveTo(float x)
+        {
+            _player.position = new Vector3(x, 0.2f, -60f);
+            Play.Do("wait 0.7");
+        }
+
+        string Layout(Zone zone)
+        {
+            return string.Join(";", zone.SaveContainer.GetComponentsInChildren<SaveablePrefab>().Select(o => o.PrefabId + o.transform.position));
+        }
 
         [Fact]
-        public void Explore()
+        public void A_new_game_starts_in_the_centre_zone_and_streams_the_zones_as_the_player_crosses_a_border()
         {
-            var sw = System.Diagnostics.Stopwatch.StartNew();
-            Play.Start();
-            StrandedWorld.SetWorldSeed("12345");
-            World.CreateWorld();
-            System.IO.Directory.CreateDirectory(World.WORLD_FOLDER_PATH);
-            World.SaveWorld();
-            _out.WriteLine("created " + sw.ElapsedMilliseconds);
-            for (int x = 0; x < 5; x++) for (int y = 0; y < 5; y++) { var m = World.MapList[x, y]; float max = 0; foreach (float h in m.HeightmapData) max = System.Math.Max(max, h); _out.WriteLine(x + "," + y + " " + m.EditorData.Biome + " max " + max * 150); }
-            global::Game.State = GameState.NEW_GAME;
-            LevelLoader.LoadLevel(Host.Levels.Game, null, null);
-            Engine.Step(1);
-            if (!Object.FindObjectOfType<PlayerMovement>()) GameObject.FindGameObjectWithTag("Player").AddComponent<PlayerMovement>().enabled = false;
-            GameObject.FindGameObjectWithTag("Player").transform.position = new Vector3(60, 0.2f, -60);
-            Engine.Step(3);
-            _out.WriteLine("loaded " + sw.ElapsedMilliseconds);
-            Engine.Run(2f);
-            _out.WriteLine("ran " + sw.ElapsedMilliseconds);
-            var w = StrandedWorld.Instance;
-            _out.WriteLine("zone " + (w.CurrentZone ? w.CurrentZone.name + " " + w.CurrentZone.Biome : "none"));
-            foreach (var z in w.Zones) if (z.Loaded) _out.WriteLine(z.name + " loaded " + z.SaveContainer.childCount + " " + string.Join(",", z.SaveContainer.GetComponentsInChildren<SaveablePrefab>().Select(s => s.name).Distinct()));
-            _out.WriteLine("follow " + FollowSpawn.Instance.GetComponentsInChildren<MeshRenderer>().Length);
-            if (!Object.FindObjectOfType<AtmosphereStorm>()) new GameObject("Storm").AddComponent<AtmosphereStorm>().enabled = false;
-            var p = GameObject.FindGameObjectWithTag("Player").transform;
-            foreach (float x in new[] { 249.5f, 250.5f, 251.5f, 279f, 281f })
+            NewGame();
+            Zone start = _world.Zones[12], east = _world.Zones[17];
+            Assert.Equal(25, _world.Zones.Length);
+            Assert.Equal(World.MapList[3, 2].EditorData.Name, east.ZoneName);
+            Assert.Same(start, _world.CurrentZone);
+            Assert.Equal(Zone.BiomeType.ISLAND_SMALL, _world.CurrentBiome);
+            Assert.True(start.Loaded && start.WaveOverlay.enabled);
+            // The generated objects stand on the ground of the zone's heights.
+            var objects = start.SaveContainer.GetComponentsInChildren<SaveablePrefab>();
+            Assert.NotEmpty(objects);
+            foreach (SaveablePrefab o in objects)
             {
-                p.position = new Vector3(x, 0.2f, -60); Engine.Run(0.7f);
-                _out.WriteLine(x + " zone " + w.CurrentZone.name + " loaded: " + string.Join(",", w.Zones.Where(z => z.Loaded).Select(z => z.name + "(" + z.SaveContainer.childCount + ")")));
+                Vector3 p = o.transform.position - start.Terrain.transform.position;
+                Assert.Equal(start.TerrainData.GetInterpolatedHeight(p.x / 500f, p.z / 500f) - 100f, o.transform.position.y, 2);
             }
-            _out.WriteLine(w.Save().ToString().Substring(0, 600));
+            // FollowSpawn has scattered its pooled scenery on the cells around the start.
+            Transform[] scenery = FollowSpawn.Instance.GetComponentsInChildren<MeshRenderer>().Select(r => r.transform).ToArray();
+            Assert.NotEmpty(scenery);
+            Assert.All(scenery, s => Assert.True(Mathf.Abs(s.position.x - 60f) <= 30f && Mathf.Abs(s.position.z + 60f) <= 30f));
+
+            int changes = 0;
+            _world.ZoneChanged += zone => changes++;
+            MoveTo(600f);
+
+            Assert.Same(east, _world.CurrentZone);
+            Assert.True(changes > 0 && east.Loaded && !start.Loaded);
+            Assert.Empty(start.SaveContainer.GetComponentsInChildren<SaveablePrefab>());
+            Assert.Equal(objects.Length, _world.Save().GetField("Zones").Children[12].GetField("Objects").Children.Count);
+        }
+
+        [Fact]
+        public void A_zone_is_entered_within_250_generated_within_249_and_unloaded_beyond_280_then_reloaded_from_its_save()
+        {
+            NewGame();
+            Zone start = _world.Zones[12], east = _world.Zones[17];
+            string layout = Layout(start);
+
+            MoveTo(249.5f);
+            Assert.Same(start, _world.CurrentZone);
+            MoveTo(250.5f);
+            Assert.Same(east, _world.CurrentZone);
+            Assert.False(east.Loaded);
+            MoveTo(251.5f);
+            Assert.True(east.Loaded);
+            MoveTo(279.5f);
+            Assert.True(start.Loaded);
+            MoveTo(280.5f);
+            Assert.False(start.Loaded);
+
+            MoveTo(60f);
+            Assert.True(start.Loaded && !east.Loaded);
+            Assert.Equal(layout, Layout(start));
+        }
+
+        [Fact]
+        public void The_same_seed_puts_the_same_objects_in_the_same_places()
+        {
+            NewGame();
+            Zone zone = _world.CurrentZone;
+            string layout = Layout(zone);
+
+            foreach (Transform child in zone.SaveContainer.Cast<Transform>().ToArray()) Object.DestroyImmediate(child.gameObject);
+            ZoneObjectGenerator.GenerateProceduralObjects(zone, 12);
+            Assert.Equal(layout, Layout(zone));
+
+            foreach (Transform child in zone.SaveContainer.Cast<Transform>().ToArray()) Object.DestroyImmediate(child.gameObject);
+            StrandedWorld.WORLD_SEED++;
+            ZoneObjectGenerator.GenerateProceduralObjects(zone, 12);
+            Assert.NotEqual(layout, Layout(zone));
         }
     }
 }

@@ -294,6 +294,7 @@ namespace Prinelix.Terrain
 	    {
 	        try
 	        {
+                Directory.CreateDirectory(WORLD_FOLDER_PATH);
                 using (FileStream fileStream = new FileStream(WORLD_FOLDER_PATH + WORLD_SEED_FILENAME, FileMode.Create, FileAccess.ReadWrite))
                 using (var writer = new BinaryWriter(fileStream))
                 {

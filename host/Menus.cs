@@ -58,6 +58,8 @@ namespace Host
                 "GraphicsWarningGroup", Widgets.Panel(warnings, "GraphicsWarningGroup", active: false),
                 "SystemWarningGroup", Widgets.Panel(warnings, "SystemWarningGroup", active: false),
                 "DirectX11Reminder", Widgets.Panel(warnings, "DirectX11Reminder", active: false));
+            // Rebinds the keys from the options as each level starts.
+            go.AddComponent<CInputSettings>();
             go.SetActive(true);
             return go.GetComponent<MainMenuController>();
         }
@@ -182,6 +184,7 @@ namespace Host
             var buttons = new System.Collections.Generic.Dictionary<string, Button>();
             foreach (FieldInfo f in typeof(T).GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly))
             {
+                if (!f.IsPublic && !f.IsDefined(typeof(SerializeField))) continue;
                 string name = char.ToUpper(f.Name[1]) + f.Name.Substring(2);
                 Type t = f.FieldType;
                 if (t == typeof(GameObject)) f.SetValue(panel, content);

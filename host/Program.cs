@@ -142,6 +142,13 @@ namespace Host
         {
             Button button = UnityEngine.Object.FindObjectsOfType<Button>()
                 .FirstOrDefault(b => b.gameObject.name == name || b.GetComponentsInChildren<Text>().Any(t => ScreenPrinter.Plain(t.text) == name));
+            // Any other control (a slider) is selected, as a click on it does.
+            Selectable other = UnityEngine.Object.FindObjectsOfType<Selectable>().FirstOrDefault(s => s.gameObject.name == name);
+            if (!button && other && other.IsInteractable())
+            {
+                other.Select();
+                return;
+            }
             if (!button || !button.IsInteractable())
             {
                 Console.WriteLine("? no active button named " + name);
@@ -166,9 +173,11 @@ namespace Host
             {
                 if (c is Transform) continue;
                 sb.Append("  " + c.GetType().Name + ":");
-                for (Type type = c.GetType(); type != null && type.Assembly != typeof(Component).Assembly; type = type.BaseType)
+                // The engine's own components show their serialized values (m_*), as Unity's inspector does.
+                for (Type type = c.GetType(); type != null && type != typeof(Component); type = type.BaseType)
                     foreach (FieldInfo f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     {
+                        if (type.Assembly == typeof(Component).Assembly && !f.Name.StartsWith("m_")) continue;
                         object v = f.GetValue(c);
                         if (v == null || !(v is string || v is bool || v is Enum || v.GetType().IsPrimitive || v is Vector2 || v is Vector3 || v is Quaternion || v is Color)) continue;
                         sb.Append(" " + f.Name.TrimStart('_') + "=" + Convert.ToString(v, CultureInfo.InvariantCulture));

@@ -39,7 +39,7 @@ namespace Tests
             Play.Do("click RESUME");
             Assert.Equal(1f, Time.timeScale);
 
-            Play.Do("press Escape", "click QUIT");
+            Play.Do("press PauseMenu", "click QUIT");
             Assert.Equal("QUIT", Shown("Title"));
             Play.Do("click YES", "wait 2");
             Assert.Equal(GameState.MAIN_MENU, Game.State);
@@ -110,6 +110,23 @@ namespace Tests
             Assert.Equal(GameState.IN_GAME_STATE_PLAYING, Game.State);
             Play.Do("press Escape", "wait 4");
             Assert.Equal(GameState.MAIN_MENU, Game.State);
+        }
+
+        [Fact]
+        public void Sounds_play_through_the_audio_manager_at_the_volumes_applied_in_the_options()
+        {
+            Play.Start();
+            Game.State = GameState.IN_GAME_STATE_WAITING;
+            Engine.LoadLevel(2);
+            AudioManager audio = AudioManager.Instance;
+            audio.enabled = true;   // as the level's player has it
+            Play.Do("wait 1", "press PauseMenu", "click OptionsPauseButton", "click AUDIO", "click MasterVolumeSlider", "press LeftArrow", "click APPLY");
+            var mixer = Scene.Get<UnityEngine.Audio.AudioMixer>(audio, "_audioMixer");
+            Assert.Equal(-8f, Scene.Get<System.Collections.Generic.Dictionary<string, float>>(mixer, "_values")["MasterVolume"], 3);
+
+            AudioClip clip = Resources.Load<AudioClip>("Audio/Test");
+            Prinelix.Events.EventManager.RaiseEvent(new Prinelix.Events.PlayAudioEvent(clip));
+            Assert.Same(clip, Scene.Get<AudioClip>(Scene.Get<AudioSource>(audio, "_filteredAudio"), "_lastOneShot"));
         }
     }
 }

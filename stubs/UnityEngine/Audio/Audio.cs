@@ -41,8 +41,10 @@ namespace UnityEngine
 
         public void Stop() { _playing = false; }
 
-        // One-shots overlay the source without changing its state.
-        public void PlayOneShot(AudioClip clip, float volumeScale = 1f) { }
+        [System.NonSerialized] private AudioClip _lastOneShot;
+
+        // One-shots overlay the source without changing its state; the last one is kept (what was heard).
+        public void PlayOneShot(AudioClip clip, float volumeScale = 1f) { _lastOneShot = clip; }
 
         public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume = 1f) { }
     }

@@ -163,6 +163,16 @@ namespace UnityEngine.UI
         public float value { get { return m_Value; } set { Set(value); } }
         public SliderEvent onValueChanged { get { return m_OnValueChanged; } }
 
+        // Selected, it moves a tenth of its range (1 for whole numbers) with the arrow keys, as Unity's navigation does.
+        private void Update()
+        {
+            EventSystem system = EventSystem.current;
+            if (!system || system.currentSelectedGameObject != gameObject || !IsInteractable()) return;
+            float step = m_WholeNumbers ? 1f : (m_MaxValue - m_MinValue) * 0.1f;
+            if (Input.GetKeyDown(KeyCode.RightArrow)) Set(m_Value + step);
+            if (Input.GetKeyDown(KeyCode.LeftArrow)) Set(m_Value - step);
+        }
+
         // Clamped to the range (rounded for whole numbers); listeners hear only real changes.
         private void Set(float input)
         {

@@ -19,7 +19,7 @@ namespace Host
             Screens();
             Speech();
             MyGame();
-            Options();
+            Settings();
 
             GameObject go = Scene.Create("MainMenu");
             GameObject canvas = Scene.Child(go, "MainMenuCanvas");
@@ -103,7 +103,7 @@ namespace Host
             go.SetActive(true);
             return fader;
         }
-    
+
         // My Game: the 5x5 world grid of map slots, the list of local maps, the selected tile's texts and buttons.
         public static MyGameController MyGame()
         {
@@ -153,10 +153,10 @@ namespace Host
         {
             return Scene.Child(parent, name).AddComponent<TextureViewPresenter>();
         }
-    
+
         // The options: the tabs, Back, Apply and Reset, and the four panels, which wake after OptionsMenu (their Awake
         // finds it). Each control is a child named after its field.
-        public static OptionsMenu Options()
+        public static OptionsMenu Settings()
         {
             GameObject go = Scene.Create("Options");
             GameObject panel = Widgets.Panel(go, "OptionsMenuPanel", active: false);

@@ -23,6 +23,9 @@ namespace Tests
             try
             {
                 Play.Do("click OptionsButton", "click AUDIO", "click MasterVolumeSlider", "press LeftArrow", "click APPLY");
+                // Reset asks, then takes the values back from the file.
+                Play.Do("press LeftArrow", "click RESET", "click YES");
+                Assert.Equal(0.9f, Object.FindObjectsOfType<Slider>().First(s => s.name == "MasterVolumeSlider").value, 3);
                 Play.Do("click INPUT", "click PauseButton");
                 Assert.Equal("PRESS A KEY", Shown("PauseButtonText"));
                 Play.Do("press K", "click APPLY", "click BACK");

@@ -14,6 +14,7 @@ namespace Tests
     public static class Play
     {
         public static string Folder { get; private set; }
+        static readonly string DataFolder = Path.Combine(Path.GetTempPath(), "game-tests-data-" + Environment.ProcessId);
 
         public static void Start()
         {
@@ -21,7 +22,9 @@ namespace Tests
             Folder = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Path.Combine(Folder, "Desktop"));
             Environment.SetEnvironmentVariable("HOME", Folder);
-            Application.dataPath = Path.Combine(Folder, "Data");
+            // The game fixes its world and maps folders from the first dataPath it sees: one folder a run, emptied.
+            if (Directory.Exists(DataFolder)) Directory.Delete(DataFolder, true);
+            Application.dataPath = DataFolder;
             Application.persistentDataPath = Path.Combine(Folder, "Persistent");
             global::Game.State = GameState.MAIN_MENU;
             Program.Start();

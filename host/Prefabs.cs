@@ -7,6 +7,7 @@ namespace Host
     {
         public static void Register()
         {
+            GamePrefabs.Register();
         }
     }
 }

@@ -1,0 +1,89 @@
+// The player's prefabs of Prefabs/Prefabs: the life raft and the starting items, built from the game's components.
+using System;
+using System.Reflection;
+using Prinelix;
+using Prinelix.Crafting;
+using UnityEngine;
+
+namespace Host
+{
+    public static class GamePrefabs
+    {
+        public const string LifeRaft = "Prefabs/StrandedObjects/Other/LIFE_RAFT", Lighter = "Prefabs/StrandedObjects/Tools/LIGHTER",
+            FlareGun = "Prefabs/StrandedObjects/Tools/FLARE_GUN";
+
+        public static void Register()
+        {
+            Engine.RegisterPrefab(LifeRaft, BuildLifeRaft);
+            Engine.RegisterPrefab(Lighter, BuildLighter);
+            Engine.RegisterPrefab(FlareGun, BuildFlareGun);
+        }
+
+        static GameObject BuildLifeRaft()
+        {
+            GameObject go = Body("Life Raft", new Vector3(2f, 0.4f, 2f));
+            Scene.Add<VehicleMovement>(go, "_operatingPosition", Scene.Child(go, "OperatingPosition").transform,
+                "_handle", Scene.Child(go, "Handle").transform, "_rudder", Scene.Child(go, "Rudder").transform, "_powerCurve", new AnimationCurve { keys = new[] { new Keyframe(0f, 0f), new Keyframe(1f, 1f) } });
+            return Item<InteractiveObject_LIFERAFT>(go, InteractiveObjectType.BUILDING_RAFT, "_isInteractive", true, "_invincible", true);
+        }
+
+        static GameObject BuildLighter()
+        {
+            GameObject go = Body("Lighter", new Vector3(0.04f, 0.08f, 0.02f));
+            Item<InteractiveObject_LIGHTER>(go, InteractiveObjectType.TOOLS_LIGHTER, "_canPickup", true, "_canUse", true, "_canUseOnObjects", true,
+                "_lid", Scene.Child(go, "Lid").transform, "_particles", Scene.Child(go, "Flame", false).transform,
+                "_light", go.AddComponent<Light>(), "_description", "A lighter to start fires.");
+            return go;
+        }
+
+        static GameObject BuildFlareGun()
+        {
+            GameObject flare = Body("Flare", new Vector3(0.05f, 0.05f, 0.2f));
+            GameObject go = Body("Flare Gun", new Vector3(0.05f, 0.15f, 0.2f));
+            return Item<InteractiveObject_FLAREGUN>(go, InteractiveObjectType.TOOLS_GUN, "_canPickup", true, "_canUse", true,
+                "_barrel", Scene.Child(go, "Barrel").transform, "_flareProjectile", flare, "_durabilityPoints", 2f,
+                "_description", "Fires a flare into the sky.");
+        }
+
+        // A prefab's body: a rigidbody with a box collider and a renderer, on the interactive objects' layer.
+        static GameObject Body(string name, Vector3 size)
+        {
+            GameObject go = Engine.CreatePrefab(name);
+            go.layer = Layers.INTERACTIVE_OBJECTS;
+            go.AddComponent<Rigidbody>();
+            go.AddComponent<BoxCollider>().size = size;
+            go.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard"));
+            return go;
+        }
+
+        static GameObject Item<T>(GameObject go, InteractiveObjectType type, params object[] fields) where T : InteractiveObject
+        {
+            T item = Scene.Add<T>(go, fields);
+            item.CType = new CraftingType { IType = type };
+            item.DisplayName = go.name;
+            return Process(go);
+        }
+
+        // What the project's prefab processor does in the editor: fills the fields marked PREFAB_PROCESSOR_* from the
+        // object's own components.
+        public static GameObject Process(GameObject go)
+        {
+            foreach (MonoBehaviour c in go.GetComponentsInChildren<MonoBehaviour>(true))
+                for (Type t = c.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
+                    foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    {
+                        string look = f.IsDefined(typeof(PREFAB_PROCESSOR_GetComponentAttribute)) ? "GetComponent"
+                            : f.IsDefined(typeof(PREFAB_PROCESSOR_GetComponentsAttribute)) ? "GetComponents"
+                            : f.IsDefined(typeof(PREFAB_PROCESSOR_GetComponentInChildrenAttribute)) ? "GetComponentInChildren"
+                            : f.IsDefined(typeof(PREFAB_PROCESSOR_GetComponentsInChildrenAttribute)) ? "GetComponentsInChildren"
+                            : f.IsDefined(typeof(PREFAB_PROCESSOR_GetComponentInParent)) ? "GetComponentInParent" : null;
+                        if (look == null) continue;
+                        MethodInfo m = Array.Find(typeof(GameObject).GetMethods(), x => x.Name == look && x.IsGenericMethod);
+                        Type e = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType;
+                        object[] args = m.GetParameters().Length == 0 ? new object[0] : new object[] { true };
+                        f.SetValue(c, m.MakeGenericMethod(e).Invoke(c.gameObject, args));
+                    }
+            return go;
+        }
+    }
+}

@@ -46,6 +46,12 @@ namespace Host
             look.AddComponent<MouseLook>();
             Scene.Add<Cameras>(look, "_mainCamera", look.AddComponent<Camera>());
             look.AddComponent<AudioListener>();
+            group.AddComponent<Animation>();
+            Scene.Add<CameraAnimations>(group, "_controller", go.GetComponent<CharacterController>(), "Mouselook", look.GetComponent<MouseLook>());
+            GameObject torch = Scene.Child(rig, "Torch");
+            Light torchLight = torch.AddComponent<Light>();
+            torchLight.enabled = false;
+            Scene.Add<PlayerTorch>(torch, "_light", torchLight, "_targetTransform", look.transform);
             Scene.Add<CameraMovement>(rig, "cameraGroup", group.transform, "_cameraRotation", rotation.transform,
                 "_playerCameraPosition", cameraPosition);
             rig.SetActive(true);

@@ -42,7 +42,14 @@ namespace Host
             Scene.Add<AtmosphereTemperature>(weather, "_temperatureMinYear", new AnimationCurve(), "_temperatureMaxYear", new AnimationCurve(),
                 "_temperatureApparentMinYear", new AnimationCurve(), "_temperatureApparentMaxYear", new AnimationCurve(),
                 "_oceanTemperatureThermocline", new AnimationCurve());
-            Scene.Add<AtmosphereStorm>(weather, "_weatherEvents", new System.Collections.Generic.List<WeatherEvent>());
+            GameObject storm = Scene.Child(weather, "Storm");
+            var gradient = new Gradient();
+            storm.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("BravaNia/Atmosphere/SphericalFog"));
+            var events = new System.Collections.Generic.List<WeatherEvent> { Scene.Add<WeatherEvent>(storm, "_percentage", 100, "_buildTime", 30f,
+                "_duration", 120f, "_dissipateTime", 30f, "_temperature", 75f, "_humidity", 80f, "_fog", storm.AddComponent<BravaNiaAtmosphericSphericalFogVolume>(),
+                "_particles", new WeatherEvent.Particles[0], "_audio", new WeatherEvent.Audio[0], "_audioEffects", new AudioLowPassFilter[0],
+                "_sunColorGradient", gradient, "_moonColorGradient", gradient, "_ambientSkyColorGradient", gradient, "_ambientGroundColorGradient", gradient) };
+            Scene.Add<AtmosphereStorm>(weather, "_weatherEvents", events);
             weather.SetActive(true);
         }
 

@@ -27,7 +27,7 @@ namespace Host
             Start();
         }
 
-        // The ocean with its underwater parts, the air and sea temperatures, and the weather (no events).
+        // The ocean with its underwater parts and the particle manager (no particles), the air and sea temperatures, and the weather (no events).
         public static void Sea()
         {
             GameObject ocean = Scene.Create("Ocean");
@@ -37,6 +37,7 @@ namespace Host
             ocean.AddComponent<ProjectedGrid>();
             Scene.Add<TempOceanStuff>(ocean, "_causticsProjector", Scene.Child(ocean, "Caustics"),
                 "_aboveVisibilityCurve", new AnimationCurve { keys = new[] { new Keyframe(0f, 1f) } }, "_belowVisibilityCurve", new AnimationCurve { keys = new[] { new Keyframe(0f, 20f) } });
+            Scene.Add<ParticleManager>(ocean, "_trailContainer", Scene.Child(ocean, "Trails").transform);
             ocean.SetActive(true);
             GameObject weather = Scene.Create("Weather");
             Scene.Add<AtmosphereTemperature>(weather, "_temperatureMinYear", new AnimationCurve(), "_temperatureMaxYear", new AnimationCurve(),

@@ -16,6 +16,16 @@ namespace Tests
             return PlayerMovement.Instance;
         }
 
+        // The console's time scale, set at the main menu: one real second is one game hour.
+        static PlayerMovement NewGameHourPerSecond()
+        {
+            Play.Start();
+            Play.Do("press Backslash", "type devtools.testing.timescale 3600", "press Backslash");
+            MainMenuController.Instance.NewGame();
+            Play.Do("wait 6", "press Escape", "wait 1");
+            return PlayerMovement.Instance;
+        }
+
         static HashSet<PlayerEffect> Effects()
         {
             return Scene.Get<HashSet<PlayerEffect>>(PlayerStatistics.Instance, "_playerEffects");
@@ -46,6 +56,48 @@ namespace Tests
             Play.Do("wait 3");
             Assert.Equal(health / 700f, PlayerStatistics.Instance.HealthPercent, 2);
             Assert.Equal(broken, Effects().Contains(StatusEffect.BROKEN_BONES));
+        }
+    
+        [Fact]
+        public void In_a_game_day_the_fluids_run_out_into_dehydration_and_calories_and_sleep_fall_by_a_third()
+        {
+            try
+            {
+                NewGameHourPerSecond();
+                PlayerStatistics stats = PlayerStatistics.Instance;
+                float calories = stats.CaloriesPercent, sleep = stats.SleepPercent;
+                Play.Do("wait 24");
+                Assert.Equal(calories - 1f / 3f, stats.CaloriesPercent, 2);
+                Assert.Equal(sleep - 1f / 3f, stats.SleepPercent, 2);
+                Assert.Equal(0f, stats.FluidsPercent);
+                Assert.Contains(StatusEffect.DEHYDRATION, Effects());
+            }
+            finally { Prinelix.GameTime.TIME_SCALE = 36; }
+        }
+
+        [Fact]
+        public void Poison_takes_a_third_of_health_a_day_and_ends_after_24_hours()
+        {
+            try
+            {
+                NewGameHourPerSecond();
+                PlayerStatistics stats = PlayerStatistics.Instance;
+                stats.ApplyStatusEffect(StatusEffect.POISON);
+                Play.Do("wait 12");
+                Assert.Equal(1f - 1f / 6f, stats.HealthPercent, 2);
+                Play.Do("wait 12.5");
+                Assert.DoesNotContain(StatusEffect.POISON, Effects());
+            }
+            finally { Prinelix.GameTime.TIME_SCALE = 36; }
+        }
+
+        [Fact]
+        public void A_player_who_stays_under_water_drowns_and_the_game_returns_to_the_main_menu()
+        {
+            NewGame();
+            Play.Do("axis Vertical 1", "wait 3", "axis Mouse Y -1", "wait 0.2", "axis Mouse Y 0", "wait 3", "axis Vertical 0", "wait 100");
+            Assert.Equal(GameState.MAIN_MENU, global::Game.State);
+            Assert.Null(Object.FindObjectOfType<PlayerMovement>());
         }
     }
 }

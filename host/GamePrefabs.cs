@@ -10,13 +10,17 @@ namespace Host
     public static class GamePrefabs
     {
         public const string LifeRaft = "Prefabs/StrandedObjects/Other/LIFE_RAFT", Lighter = "Prefabs/StrandedObjects/Tools/LIGHTER",
-            FlareGun = "Prefabs/StrandedObjects/Tools/FLARE_GUN";
+            FlareGun = "Prefabs/StrandedObjects/Tools/FLARE_GUN", Banana = "Prefabs/StrandedObjects/Food/BANANA",
+            WaterBottle = "Prefabs/StrandedObjects/Food/WATER_BOTTLE", SmallMeat = "Prefabs/StrandedObjects/Food/MEAT_SMALL";
 
         public static void Register()
         {
             Engine.RegisterPrefab(LifeRaft, BuildLifeRaft);
             Engine.RegisterPrefab(Lighter, BuildLighter);
             Engine.RegisterPrefab(FlareGun, BuildFlareGun);
+            Engine.RegisterPrefab(Banana, () => Food("Banana", InteractiveObjectType.FOOD_BANANA, 105, 10, 1, "_spoilable", true));
+            Engine.RegisterPrefab(WaterBottle, () => Food("Water Bottle", InteractiveObjectType.FOOD_WATER_BOTTLE, 0, 450, 3));
+            Engine.RegisterPrefab(SmallMeat, () => Food("Raw Meat", InteractiveObjectType.FOOD_MEAT_SMALL, 200, 0, 1, "_cook", true));
         }
 
         static GameObject BuildLifeRaft()
@@ -45,6 +49,18 @@ namespace Host
                 "_description", "Fires a flare into the sky.");
         }
 
+        // Food of so many calories and so much water in so many servings; raw meat cooks in an hour.
+        static GameObject Food(string name, InteractiveObjectType type, int calories, int hydration, int servings, params object[] more)
+        {
+            GameObject go = Body(name, new Vector3(0.1f, 0.1f, 0.2f));
+            bool cook = more.Length > 0 && (string)more[0] == "_cook";
+            Item<InteractiveObject_FOOD>(go, type, "_canPickup", true, "_canUse", true, "_canDrag", true, "_calories", calories, "_hydration", hydration,
+                "_servings", servings, "_classification", InteractiveObjectClassification.Food);
+            if (cook) go.AddComponent<Cooking>();
+            else Scene.Wire(go.GetComponent<InteractiveObject_FOOD>(), more);
+            return Process(go);
+        }
+
         // A prefab's body: a rigidbody with a box collider and a renderer, on the interactive objects' layer.
         static GameObject Body(string name, Vector3 size)
         {
@@ -53,6 +69,7 @@ namespace Host
             go.AddComponent<Rigidbody>();
             go.AddComponent<BoxCollider>().size = size;
             go.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard"));
+            go.AddComponent<Selecting>();
             return go;
         }
 

@@ -20,10 +20,18 @@ namespace Tests
         static PlayerMovement NewGameHourPerSecond()
         {
             Play.Start();
+            // The prefab registry is static: it must let go of the assets of the engine that earlier tests ran.
+            Prinelix.Serialization.Prefabs.LoadPrefabs();
             Play.Do("press Backslash", "type devtools.testing.timescale 3600", "press Backslash");
             MainMenuController.Instance.NewGame();
             Play.Do("wait 6", "press Escape", "wait 1");
             return PlayerMovement.Instance;
+        }
+
+        // Spawned with the testing console in front of the player and picked up into the hands.
+        static void SpawnAndPickUp(string prefab)
+        {
+            Play.Do("press Slash", "click " + prefab, "click CreatePrefabButton", "press Slash", "wait 0.5", "press Pickup", "wait 0.5");
         }
 
         static HashSet<PlayerEffect> Effects()
@@ -98,6 +106,47 @@ namespace Tests
             Play.Do("axis Vertical 1", "wait 3", "axis Mouse Y -1", "wait 0.2", "axis Mouse Y 0", "wait 3", "axis Vertical 0", "wait 100");
             Assert.Equal(GameState.MAIN_MENU, global::Game.State);
             Assert.Null(Object.FindObjectOfType<PlayerMovement>());
+        }
+    
+        [Fact]
+        public void Drinking_from_the_held_bottle_takes_a_serving_and_the_last_one_empties_it()
+        {
+            try
+            {
+                NewGameHourPerSecond();
+                Play.Do("wait 24");
+                SpawnAndPickUp("Water Bottle");
+                var bottle = (InteractiveObject_FOOD)FISingleton<Prinelix.Crafting.Holder>.Instance.CurrentObject;
+                Play.Do("press UseItem", "wait 0.6");
+                Assert.Equal(2, bottle.Servings);
+                Assert.InRange(PlayerStatistics.Instance.FluidsPercent, 0.18f, 0.22f);
+                Play.Do("press UseItem", "wait 1", "press UseItem", "wait 1");
+                Assert.True(bottle == null);
+            }
+            finally { Prinelix.GameTime.TIME_SCALE = 36; }
+        }
+
+        [Fact]
+        public void Raw_meat_and_food_picked_over_a_day_ago_make_the_player_vomit_and_fresh_food_does_not()
+        {
+            try
+            {
+                NewGameHourPerSecond();
+                Play.Do("wait 4");
+                SpawnAndPickUp("Raw Meat");
+                Play.Do("press UseItem", "wait 1");
+                Assert.Equal(1, StatsManager.Instance.statVomit);
+                SpawnAndPickUp("Banana");
+                Play.Do("press UseItem", "wait 1");
+                Assert.Equal(1, StatsManager.Instance.statVomit);
+
+                Play.Do("press Slash", "click Banana", "click CreatePrefabButton", "press Slash", "wait 25", "press Pickup", "wait 0.5");
+                var banana = (InteractiveObject_FOOD)FISingleton<Prinelix.Crafting.Holder>.Instance.CurrentObject;
+                Assert.Equal("Spoiled Banana", banana.GetDisplayName());
+                Play.Do("press UseItem", "wait 1");
+                Assert.Equal(2, StatsManager.Instance.statVomit);
+            }
+            finally { Prinelix.GameTime.TIME_SCALE = 36; }
         }
     }
 }

@@ -83,7 +83,7 @@ namespace Prinelix.Crafting
 				
 				// The item is refused when any of its constraint flags are among the player's
 				// current using constraints.
-				if (Singleton<PlayerMovement>.Instance.UsingContraints.HasFlag(_useable.UsingConstraints)) { return; }
+				if ((Singleton<PlayerMovement>.Instance.UsingContraints & _useable.UsingConstraints) != 0) { return; }
 				
 				DoPrimaryAction(_useable);
 			}
@@ -97,7 +97,7 @@ namespace Prinelix.Crafting
 				
 				if (!chargeable.ValidateSecondary(_raycaster.CurrentObject)) { return; }
 				
-				if (Singleton<PlayerMovement>.Instance.UsingContraints.HasFlag(chargeable.UsingConstraints)) { return; }
+				if ((Singleton<PlayerMovement>.Instance.UsingContraints & chargeable.UsingConstraints) != 0) { return; }
 				
 				DoSecondaryAction(chargeable);
 			}

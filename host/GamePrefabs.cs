@@ -11,12 +11,14 @@ namespace Host
     {
         public const string LifeRaft = "Prefabs/StrandedObjects/Other/LIFE_RAFT", Lighter = "Prefabs/StrandedObjects/Tools/LIGHTER",
             FlareGun = "Prefabs/StrandedObjects/Tools/FLARE_GUN", Banana = "Prefabs/StrandedObjects/Food/BANANA",
-            WaterBottle = "Prefabs/StrandedObjects/Food/WATER_BOTTLE", SmallMeat = "Prefabs/StrandedObjects/Food/MEAT_SMALL";
+            WaterBottle = "Prefabs/StrandedObjects/Food/WATER_BOTTLE", SmallMeat = "Prefabs/StrandedObjects/Food/MEAT_SMALL",
+            Bed = "Prefabs/StrandedObjects/Building/BED";
 
         public static void Register()
         {
             Engine.RegisterPrefab(LifeRaft, BuildLifeRaft);
             Engine.RegisterPrefab(Lighter, BuildLighter);
+            Engine.RegisterPrefab(Bed, BuildBed);
             Engine.RegisterPrefab(FlareGun, BuildFlareGun);
             Engine.RegisterPrefab(Banana, () => Food("Banana", InteractiveObjectType.FOOD_BANANA, 105, 10, 1, "_spoilable", true));
             Engine.RegisterPrefab(WaterBottle, () => Food("Water Bottle", InteractiveObjectType.FOOD_WATER_BOTTLE, 0, 450, 3));
@@ -29,6 +31,17 @@ namespace Host
             Scene.Add<VehicleMovement>(go, "_operatingPosition", Scene.Child(go, "OperatingPosition").transform,
                 "_handle", Scene.Child(go, "Handle").transform, "_rudder", Scene.Child(go, "Rudder").transform, "_powerCurve", new AnimationCurve { keys = new[] { new Keyframe(0f, 0f), new Keyframe(1f, 1f) } });
             return Item<InteractiveObject_LIFERAFT>(go, InteractiveObjectType.BUILDING_RAFT, "_isInteractive", true, "_invincible", true);
+        }
+
+        static GameObject BuildBed()
+        {
+            GameObject go = Body("Bed", new Vector3(2f, 0.4f, 1f));
+            go.layer = Layers.CONSTRUCTIONS;
+            GameObject ghost = Scene.Child(go, "Ghost", false);
+            ghost.AddComponent<MeshFilter>().sharedMesh = new Mesh();
+            ghost.AddComponent<MeshRenderer>();
+            return Item<ConstructionObject_BED>(go, InteractiveObjectType.NONE, "_isInteractive", true, "_ghostObject", ghost,
+                "_ghostColliders", Scene.Child(go, "GhostColliders", false));
         }
 
         static GameObject BuildLighter()

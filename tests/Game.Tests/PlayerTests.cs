@@ -7,25 +7,22 @@ namespace Tests
 {
     public class PlayerTests
     {
-        // New Game, the intro skipped: the player stands on the life raft.
-        static PlayerMovement NewGame()
+        // New Game, the intro skipped: the player stands on the life raft. With the console's time scale, set at the
+        // main menu, one real second is one game hour.
+        static PlayerMovement NewGame(bool hourPerSecond = false)
         {
             Play.Start();
+            // The prefab registry is static: it must let go of the assets of the engine that earlier tests ran.
+            Prinelix.Serialization.Prefabs.LoadPrefabs();
+            if (hourPerSecond) Play.Do("press Backslash", "type devtools.testing.timescale 3600", "press Backslash");
             MainMenuController.Instance.NewGame();
             Play.Do("wait 6", "press Escape", "wait 1");
             return PlayerMovement.Instance;
         }
 
-        // The console's time scale, set at the main menu: one real second is one game hour.
-        static PlayerMovement NewGameHourPerSecond()
+        static void SpawnAndHoldPickupOn(string prefab)
         {
-            Play.Start();
-            // The prefab registry is static: it must let go of the assets of the engine that earlier tests ran.
-            Prinelix.Serialization.Prefabs.LoadPrefabs();
-            Play.Do("press Backslash", "type devtools.testing.timescale 3600", "press Backslash");
-            MainMenuController.Instance.NewGame();
-            Play.Do("wait 6", "press Escape", "wait 1");
-            return PlayerMovement.Instance;
+            Play.Do("press Slash", "click " + prefab, "click CreatePrefabButton", "press Slash", "wait 0.5", "hold Pickup 0.5");
         }
 
         // Spawned with the testing console in front of the player and picked up into the hands.
@@ -71,7 +68,7 @@ namespace Tests
         {
             try
             {
-                NewGameHourPerSecond();
+                NewGame(true);
                 PlayerStatistics stats = PlayerStatistics.Instance;
                 float calories = stats.CaloriesPercent, sleep = stats.SleepPercent;
                 Play.Do("wait 24");
@@ -88,7 +85,7 @@ namespace Tests
         {
             try
             {
-                NewGameHourPerSecond();
+                NewGame(true);
                 PlayerStatistics stats = PlayerStatistics.Instance;
                 stats.ApplyStatusEffect(StatusEffect.POISON);
                 Play.Do("wait 12");
@@ -113,7 +110,7 @@ namespace Tests
         {
             try
             {
-                NewGameHourPerSecond();
+                NewGame(true);
                 Play.Do("wait 24");
                 SpawnAndPickUp("Water Bottle");
                 var bottle = (InteractiveObject_FOOD)FISingleton<Prinelix.Crafting.Holder>.Instance.CurrentObject;
@@ -131,7 +128,7 @@ namespace Tests
         {
             try
             {
-                NewGameHourPerSecond();
+                NewGame(true);
                 Play.Do("wait 4");
                 SpawnAndPickUp("Raw Meat");
                 Play.Do("press UseItem", "wait 1");
@@ -147,6 +144,32 @@ namespace Tests
                 Assert.Equal(2, StatsManager.Instance.statVomit);
             }
             finally { Prinelix.GameTime.TIME_SCALE = 36; }
+        }
+    
+        [Fact]
+        public void Sleeping_in_a_bed_moves_the_clock_on_nine_hours_and_a_second_sleep_is_refused()
+        {
+            NewGame();
+            Play.Do("wait 3");
+            SpawnAndHoldPickupOn("Bed");
+            Play.Do("click SLEEP", "wait 10");
+            Assert.Equal(20, Prinelix.GameTime.Instance.Hours);
+            Assert.Equal(1f, PlayerStatistics.Instance.SleepPercent, 2);
+
+            Play.Do("hold Pickup 0.5", "click SLEEP");
+            Assert.Contains(NotificationSystem.Instance.Notifications, n => n.Text == "You can't sleep again so soon.");
+        }
+
+        [Fact]
+        public void A_bed_under_water_refuses_sleep()
+        {
+            NewGame();
+            Play.Do("axis Vertical 1", "wait 3", "axis Mouse Y -1", "wait 0.2", "axis Mouse Y 0", "wait 2", "axis Vertical 0",
+                "axis Mouse Y 1", "wait 0.2", "axis Mouse Y 0", "wait 1");
+            SpawnAndHoldPickupOn("Bed");
+            Play.Do("click SLEEP");
+            Assert.Contains(NotificationSystem.Instance.Notifications, n => n.Text == "You can't sleep underwater.");
+            Assert.Equal(11, Prinelix.GameTime.Instance.Hours);
         }
     }
 }

@@ -171,5 +171,23 @@ namespace Tests
             Assert.Contains(NotificationSystem.Instance.Notifications, n => n.Text == "You can't sleep underwater.");
             Assert.Equal(11, Prinelix.GameTime.Instance.Hours);
         }
+    
+        [Fact]
+        public void Holding_the_watch_shows_the_time_date_days_and_temperature_and_UseItem_turns_its_face()
+        {
+            NewGame();
+            Play.Do("hold Watch 0.5");
+            PlayerWatch watch = PlayerWatch.Instance;
+            Assert.Equal("11:00", Scene.Get<UnityEngine.UI.Text>(watch, "_clockText").text);
+            Assert.Equal("0 DAYS SURVIVED", Scene.Get<UnityEngine.UI.Text>(watch, "_daysText").text);
+            Assert.EndsWith("F", Scene.Get<UnityEngine.UI.Text>(watch, "_temperatureText").text);
+            Assert.Equal(1f, Scene.Get<UnityEngine.UI.Slider>(watch, "_healthBar").value);
+
+            // Two keys at once: the watch held while UseItem is pressed.
+            Input.SetKey(KeyCode.T, true);
+            Play.Do("press UseItem");
+            Input.SetKey(KeyCode.T, false);
+            Assert.True(Scene.Get<GameObject>(watch, "_watchMode2").activeSelf);
+        }
     }
 }

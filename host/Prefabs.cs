@@ -8,6 +8,7 @@ namespace Host
         public static void Register()
         {
             WorldPrefabs.Register();
+            GamePrefabs.Register();
         }
     }
 }

@@ -1,4 +1,4 @@
-// Level 2's weather, temperature, tide, ocean and clouds, and the main camera's image effects (the stand-in
+// The weather, temperature, tide, ocean and clouds of levels 1 and 2, and the main camera's image effects (the stand-in
 // renders nothing, so these only compute).
 using System.Collections.Generic;
 using Prinelix.PostEffects;

@@ -22,7 +22,7 @@ namespace Tests
         [Fact]
         public void The_main_menu_opens_options_and_the_pause_menu_pauses_the_game_and_quits_to_the_main_menu()
         {
-            Play.Start();
+            Play.Start(world: true);
             MainMenuViewPresenter view = Object.FindObjectOfType<MainMenuViewPresenter>();
             Play.Do("click OptionsButton");
             Assert.True(OptionsMenu.Instance.IsOpen);
@@ -90,7 +90,7 @@ namespace Tests
         [Fact]
         public void The_death_screen_waits_for_escape_and_subtitles_show_for_their_time()
         {
-            Play.Start();
+            Play.Start(world: true);
             Game.State = GameState.IN_GAME_STATE_PLAYING;
             Engine.LoadLevel(2);
             Play.Do("wait 1");
@@ -116,7 +116,7 @@ namespace Tests
         [Fact]
         public void Sounds_play_through_the_audio_manager_at_the_volumes_applied_in_the_options()
         {
-            Play.Start();
+            Play.Start(world: true);
             Game.State = GameState.IN_GAME_STATE_WAITING;
             Engine.LoadLevel(2);
             AudioManager audio = AudioManager.Instance;

@@ -18,7 +18,7 @@ namespace Tests
         [Fact]
         public void Applied_options_are_saved_reloaded_and_a_rebound_key_answers_in_the_next_level()
         {
-            Play.Start();
+            Play.Start(world: true);
             Options.Load();
             try
             {

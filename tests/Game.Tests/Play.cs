@@ -16,7 +16,8 @@ namespace Tests
         public static string Folder { get; private set; }
         static readonly string DataFolder = Path.Combine(Path.GetTempPath(), "game-tests-data-" + Environment.ProcessId);
 
-        public static void Start()
+        // world: the world that My Game makes from the seed 12345 is on disk (made once a run, then copied).
+        public static void Start(bool world = false)
         {
             Engine.Reset();
             Folder = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
@@ -27,7 +28,32 @@ namespace Tests
             Application.dataPath = DataFolder;
             Application.persistentDataPath = Path.Combine(Folder, "Persistent");
             global::Game.State = GameState.MAIN_MENU;
+            if (world) World();
             Program.Start();
+            // The prefab registry is static: it must let go of the assets of the engine that earlier tests ran.
+            Prinelix.Serialization.Prefabs.LoadPrefabs();
+        }
+
+        static void World()
+        {
+            string folder = Prinelix.Terrain.World.WORLD_FOLDER_PATH, made = DataFolder + "-world/";
+            if (!Directory.Exists(made))
+            {
+                StrandedWorld.SetWorldSeed("12345");
+                Prinelix.Terrain.World.CreateWorld();
+                Prinelix.Terrain.World.SaveWorld();
+                Copy(folder, made);
+            }
+            else Copy(made, folder);
+        }
+
+        static void Copy(string from, string to)
+        {
+            foreach (string dir in Directory.GetDirectories(from, "*", SearchOption.AllDirectories))
+                Directory.CreateDirectory(dir.Replace(from, to));
+            Directory.CreateDirectory(to);
+            foreach (string file in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
+                File.Copy(file, file.Replace(from, to));
         }
 
         // Runs player commands (press, hold, axis, type, click, wait) as the host reads them.

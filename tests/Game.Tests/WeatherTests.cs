@@ -9,10 +9,10 @@ namespace Tests
     {
         static void StartGame()
         {
-            Play.Start();
+            Play.Start(world: true);
             global::Game.State = GameState.NEW_GAME;
-            Engine.LoadLevel(2);
-            Engine.Step(1);
+            MainMenuController.Instance.LoadLevel(Host.Levels.Game);
+            Engine.Step(2);
         }
 
         [Fact]

@@ -15,15 +15,7 @@ namespace Tests
         // The world from My Game's calls, then level 2 as the intro hands over to it.
         void NewGame()
         {
-            Play.Start();
-            Prefabs.LoadPrefabs();   // the registry is static: a fresh engine needs it filled again
-            if (!World.LoadWorld().Succeeded)
-            {
-                StrandedWorld.SetWorldSeed("12345");
-                World.CreateWorld();
-                Directory.CreateDirectory(World.WORLD_FOLDER_PATH);
-                World.SaveWorld();
-            }
+            Play.Start(world: true);
             global::Game.State = GameState.NewGame;
             MainMenuController.Instance.LoadLevel(Host.Levels.Game);
             Engine.Step(1);

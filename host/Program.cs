@@ -214,7 +214,9 @@ namespace Host
                 string before;
                 _shown.TryGetValue(text, out before);
                 if (now.Length == 0 || now == before) continue;
-                string part = before != null && before.Length > 0 && now.StartsWith(before) ? now.Substring(before.Length).TrimStart('\n') : now;
+                // A text that grew by whole lines (a log) shows only its new lines.
+                bool grown = before != null && before.Length > 0 && now.StartsWith(before + "\n");
+                string part = grown ? now.Substring(before.Length).TrimStart('\n') : now;
                 _out.WriteLine("[" + text.gameObject.name + "] " + part.Replace("\n", "\n  "));
             }
             _shown.Clear();

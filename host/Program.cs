@@ -88,8 +88,11 @@ namespace Host
                 case "show":
                     Show(arg);
                     break;
+                case "drag":
+                    Drag(arg);
+                    break;
                 default:
-                    Console.WriteLine("? unknown command: " + parts[0] + " (press, hold, axis, type, click, wait, show, quit)");
+                    Console.WriteLine("? unknown command: " + parts[0] + " (press, hold, axis, type, click, drag, wait, show, quit)");
                     break;
             }
             return true;
@@ -133,17 +136,18 @@ namespace Host
 
         static void Show(string name)
         {
-            GameObject go = UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).FirstOrDefault(g => g.name == name);
+            GameObject go = Find(name, g => true);
             Console.WriteLine(go ? Inspector.Describe(go) : "? no active object named " + name);
         }
 
-        // Clicks the active button whose object or label has that name; a click on an input field focuses it.
+        // Clicks the active button whose object or label has that name; a click on another control selects it.
         static void Click(string name)
         {
-            Button button = UnityEngine.Object.FindObjectsOfType<Button>()
-                .FirstOrDefault(b => b.gameObject.name == name || b.GetComponentsInChildren<Text>().Any(t => ScreenPrinter.Plain(t.text) == name));
+            GameObject go = Find(name, g => g.GetComponent<Button>());
+            Button button = go ? go.GetComponent<Button>() : null;
             // Any other control (an input field, a slider) is selected, as a click on it does.
-            Selectable other = UnityEngine.Object.FindObjectsOfType<Selectable>().FirstOrDefault(s => s.gameObject.name == name);
+            GameObject control = Find(name, g => g.GetComponent<Selectable>());
+            Selectable other = control ? control.GetComponent<Selectable>() : null;
             if (!button && other && other.IsInteractable())
             {
                 other.Select();
@@ -158,6 +162,40 @@ namespace Host
             try { button.OnPointerClick(null); }
             catch (Exception e) { Debug.LogException(e); }
             Engine.Step(1, FrameTime);
+        }
+
+        // Drags one active object onto another as the pointer does: begin, drag, drop on the target, end.
+        static void Drag(string arg)
+        {
+            int onto = arg.IndexOf(" onto ");
+            GameObject from = onto < 0 ? null : Find(arg.Substring(0, onto), g => g.GetComponent<IBeginDragHandler>() != null);
+            GameObject to = onto < 0 ? null : Find(arg.Substring(onto + 6), g => g.GetComponent<IDropHandler>() != null);
+            if (!from || !to)
+            {
+                Console.WriteLine("? drag NAME onto NAME: no such objects to drag and drop onto");
+                return;
+            }
+            var data = new PointerEventData();
+            try
+            {
+                from.GetComponent<IBeginDragHandler>().OnBeginDrag(data);
+                from.GetComponent<IDragHandler>()?.OnDrag(data);
+                to.GetComponent<IDropHandler>().OnDrop(data);
+                from.GetComponent<IEndDragHandler>()?.OnEndDrag(data);
+            }
+            catch (Exception e) { Debug.LogException(e); }
+            Engine.Step(1, FrameTime);
+        }
+
+        // The active object of that name or label that fits; NAME#N is the N-th of several.
+        static GameObject Find(string name, Func<GameObject, bool> fits)
+        {
+            int n = 1, hash = name.LastIndexOf('#');
+            if (hash > 0 && int.TryParse(name.Substring(hash + 1), out n)) name = name.Substring(0, hash);
+            else n = 1;
+            return UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.gameObject)
+                .Where(g => fits(g) && (g.name == name || g.GetComponent<Selectable>() && g.GetComponentsInChildren<Text>().Any(t => ScreenPrinter.Plain(t.text) == name)))
+                .Skip(n - 1).FirstOrDefault();
         }
     }
 

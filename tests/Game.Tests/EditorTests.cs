@@ -50,6 +50,19 @@ namespace Tests
         }
 
         [Fact]
+        public void A_saved_map_dropped_onto_a_world_slot_is_saved_with_the_world_once()
+        {
+            Play.Start(world: true);
+            Map map = NewMap("REEF", 0.5f);
+            Maps.SaveMap(map, Maps.MAPS_FOLDER_PATH);
+            Play.Do("click MyGameButton", "wait 2", "drag REEF onto MapSlot(Clone)#1", "click SAVE", "wait 1");
+            Assert.True(Directory.Exists(World.WORLD_FOLDER_PATH + "0_0/MAP_" + map.EditorData.Id));
+
+            Play.Do("drag REEF onto MapSlot(Clone)#2");
+            Assert.Equal("SORRY", Object.FindObjectsOfType<DialogueBoxViewPresenter>().Single().Title.Text);
+        }
+
+        [Fact]
         public void A_map_chosen_in_the_edit_tab_is_edited_saved_over_and_deleted()
         {
             Start();

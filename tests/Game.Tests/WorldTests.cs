@@ -1,6 +1,7 @@
 using System.IO;
 using System.Linq;
 using Prinelix.Serialization;
+using Prinelix.Serialization.Json;
 using Prinelix.Terrain;
 using UnityEngine;
 using Xunit;
@@ -13,7 +14,7 @@ namespace Tests
         Transform _player;
 
         // The world from My Game's calls, then level 2 as the intro hands over to it.
-        void NewGame()
+        void NewGame(Map custom = null)
         {
             Play.Start();
             Prefabs.LoadPrefabs();   // the registry is static: a fresh engine needs it filled again
@@ -22,6 +23,11 @@ namespace Tests
                 StrandedWorld.SetWorldSeed("12345");
                 World.CreateWorld();
                 Directory.CreateDirectory(World.WORLD_FOLDER_PATH);
+                World.SaveWorld();
+            }
+            if (custom != null)
+            {
+                World.ReplaceMap(World.MapList[2, 2], custom);
                 World.SaveWorld();
             }
             global::Game.State = GameState.NewGame;
@@ -118,6 +124,33 @@ namespace Tests
             StrandedWorld.WORLD_SEED++;
             ZoneObjectGenerator.GenerateProceduralObjects(zone, 12);
             Assert.NotEqual(layout, Layout(zone));
+        }
+    
+        [Fact]
+        public void A_custom_map_in_a_world_slot_brings_its_own_objects_instead_of_generated_ones()
+        {
+            Transform placed = new GameObject("Rock").transform;
+            placed.position = new Vector3(10f, -20f, 30f);
+            JObject rock = new JObject();
+            rock.AddField("_E", "_");
+            rock.AddField("prefab", "ROCK");
+            rock.AddField("Transform", JSerializer.Serialize(placed));
+            var custom = new Map { HeightmapData = new float[513, 513], ObjectData = new JObject() };
+            custom.ObjectData.AddField("[0]Rock", rock);
+            custom.EditorData.Biome = Zone.BiomeType.ISLAND_SMALL;
+            try
+            {
+                NewGame(custom);
+                Zone zone = _world.CurrentZone;
+                Assert.Equal(custom.EditorData.Name, zone.ZoneName);
+                // The map keeps its objects' places in the zone's frame.
+                Assert.Equal("ROCK" + (zone.SaveContainer.position + placed.position), Layout(zone));
+            }
+            finally
+            {
+                World.ReplaceMapWithProceduralMap(World.MapList[2, 2]);
+                World.SaveWorld();
+            }
         }
     }
 }

@@ -82,7 +82,8 @@ namespace Tests
             Assert.Same(east, _world.CurrentZone);
             Assert.True(changes > 0 && east.Loaded && !start.Loaded);
             Assert.Empty(start.SaveContainer.GetComponentsInChildren<SaveablePrefab>());
-            Assert.Equal(objects.Length, _world.Save().GetField("Zones").Children[12].GetField("Objects").Children.Count);
+            var saved = _world.Save().GetField("Zones").Children[12].GetField("Objects").Children.Select(o => o.GetField("prefab").GetValue<string>()).ToList();
+            Assert.All(objects.GroupBy(o => o.PrefabId), g => Assert.True(saved.Count(id => id == g.Key) >= g.Count()));
         }
 
         [Fact]

@@ -1,5 +1,5 @@
 // The world of level 2: StrandedWorld with its 25 zones, each a Terrain with its TerrainData, the rules of
-// the generated objects, and the world systems (scattered scenery, felled palms, loot, particles).
+// the generated objects, and the world systems (scattered scenery, felled palms, loot).
 using System.Collections.Generic;
 using UnityEngine;
 using static Zone;
@@ -39,7 +39,6 @@ namespace Host
                 "_treeTopSegment", Log(WorldPrefabs.PalmTop));
             Scene.Add<LootContainerManager>(systems, "_slotType", new[] { new LootContainerManager.Slot { Name = "Hardcase", container = LootContainerManager.Containers.Hardcase,
                 items = new[] { new LootContainerManager.SlotItem { Name = "Coconut", prefab = Resources.Load<GameObject>(WorldPrefabs.Coconut), rarity = 60f } } } });
-            Scene.Add<ParticleManager>(systems, "_trailContainer", Scene.Child(systems, "Trails").transform);
             systems.SetActive(true);
             return world;
         }

@@ -11,9 +11,7 @@ namespace UnityEngine
 
         public int heightmapWidth { get { return _resolution; } }
         public int heightmapHeight { get { return _resolution; } }
-        // Setting the resolution clears the heights (as Unity).
         public int heightmapResolution { get { return _resolution; } set { _resolution = value; _heights = new float[value, value]; } }
-        public Vector3 size { get { return _size; } set { _size = value; } }
 
         // A [height, width] block from sample (xBase, yBase), indexed [y, x].
         public float[,] GetHeights(int xBase, int yBase, int width, int height)
@@ -35,6 +33,8 @@ namespace UnityEngine
             for (int y = 0; y < h; y++)
                 for (int x = 0; x < w; x++) _heights[yBase + y, xBase + x] = Mathf.Clamp01(heights[y, x]);
         }
+
+        public Vector3 size { get { return _size; } set { _size = value; } }
 
         // The world height (0..size.y) of sample (x, y), clamped to the map.
         public float GetHeight(int x, int y)

@@ -134,7 +134,8 @@ namespace Tests
             placed.position = new Vector3(10f, -20f, 30f);
             JObject rock = new JObject();
             rock.AddField("_E", "_");
-            rock.AddField("prefab", "ROCK");
+            string id = Resources.Load<GameObject>(Host.WorldPrefabs.Rock).GetComponent<SaveablePrefab>().PrefabId;
+            rock.AddField("prefab", id);
             rock.AddField("Transform", JSerializer.Serialize(placed));
             var custom = new Map { HeightmapData = new float[513, 513], ObjectData = new JObject() };
             custom.ObjectData.AddField("[0]Rock", rock);
@@ -145,7 +146,7 @@ namespace Tests
                 Zone zone = _world.CurrentZone;
                 Assert.Equal(custom.EditorData.Name, zone.ZoneName);
                 // The map keeps its objects' places in the zone's frame.
-                Assert.Equal("ROCK" + (zone.SaveContainer.position + placed.position), Layout(zone));
+                Assert.Equal(id + (zone.SaveContainer.position + placed.position), Layout(zone));
             }
             finally
             {

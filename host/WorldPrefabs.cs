@@ -13,38 +13,40 @@ namespace Host
             Crab = "Prefabs/StrandedObjects/Animals/CRAB", Crate = "Prefabs/StrandedObjects/Containers/CRATE",
             Wreck = "Prefabs/StrandedObjects/Shipwrecks/SHIPWRECK", Grass = "Prefabs/Scenery/GRASS", Seaweed = "Prefabs/Scenery/SEAWEED";
 
+        const string Id = "b7e3c2d4-6f1a-4e8b-9d25-3c0a5e7f9b";
+
         public static void Register()
         {
             Engine.RegisterPrefab(Palm, () =>
             {
-                InteractiveObject_PALM palm = Item<InteractiveObject_PALM>("b7e3c2d4-6f1a-4e8b-9d25-3c0a5e7f9b01", "Palm Tree", InteractiveObjectType.NONE, 100f);
+                InteractiveObject_PALM palm = Item<InteractiveObject_PALM>(Id + "01", "Palm Tree", InteractiveObjectType.NONE, 100f);
                 GameObject spawner = Engine.CreatePrefab("FruitSpawner");
                 for (int i = 0; i < 3; i++) Scene.Child(spawner, "Point" + i).transform.localPosition = new Vector3(i - 1, 0f, 0.3f);
                 return Scene.Wire(palm, "_treeNumber", 3, "_treeTrunk", Scene.Child(palm.gameObject, "Trunk").transform,
                     "_fruit", Load<InteractiveObject_FOOD>(Coconut), "_fruitSpawnerPrefab", spawner,
                     "_stump", Scene.Child(palm.gameObject, "Stump"), "_landingSpot", Scene.Child(palm.gameObject, "LandingSpot")).gameObject;
             });
-            Engine.RegisterPrefab(PalmLog, () => Item<InteractiveObject_PALM_LOG>("b7e3c2d4-6f1a-4e8b-9d25-3c0a5e7f9b02", "Palm Log", InteractiveObjectType.CRAFTING_STICK_LOG, 50f).gameObject);
-            Engine.RegisterPrefab(PalmTop, () => Item<InteractiveObject_PALM_LOG>("b7e3c2d4-6f1a-4e8b-9d25-3c0a5e7f9b03", "Palm Top", InteractiveObjectType.CRAFTING_STICK_LOG, 50f).gameObject);
-            Engine.RegisterPrefab(Coconut, () => Item<InteractiveObject_FOOD>("b7e3c2d4-6f1a-4e8b-9d25-3c0a5e7f9b04", "Coconut", InteractiveObjectType.FOOD_COCONUT, 10f, "_canPickup", true).gameObject);
-            Engine.RegisterPrefab(Rock, () => Scene.Wire(Item<InteractiveObject_HARVESTRESOURCE>("b7e3c2d4-6f1a-4e8b-9d25-3c0a5e7f9b05", "Rock", InteractiveObjectType.NONE, 100f),
+            Engine.RegisterPrefab(PalmLog, () => Item<InteractiveObject_PALM_LOG>(Id + "02", "Palm Log", InteractiveObjectType.CRAFTING_STICK_LOG, 50f).gameObject);
+            Engine.RegisterPrefab(PalmTop, () => Item<InteractiveObject_PALM_LOG>(Id + "03", "Palm Top", InteractiveObjectType.CRAFTING_STICK_LOG, 50f).gameObject);
+            Engine.RegisterPrefab(Coconut, () => Item<InteractiveObject_FOOD>(Id + "04", "Coconut", InteractiveObjectType.FOOD_COCONUT, 10f, "_canPickup", true).gameObject);
+            Engine.RegisterPrefab(Rock, () => Scene.Wire(Item<InteractiveObject_HARVESTRESOURCE>(Id + "05", "Rock", InteractiveObjectType.NONE, 100f),
                 "_resources", new GameObject[0], "_resourceSpawns", new Transform[0]).gameObject);
             Engine.RegisterPrefab(Plant, () =>
             {
-                InteractiveObject_HARVESTPLANT plant = Item<InteractiveObject_HARVESTPLANT>("b7e3c2d4-6f1a-4e8b-9d25-3c0a5e7f9b06", "Yucca", InteractiveObjectType.NONE, 20f);
+                InteractiveObject_HARVESTPLANT plant = Item<InteractiveObject_HARVESTPLANT>(Id + "06", "Yucca", InteractiveObjectType.NONE, 20f);
                 return Scene.Wire(plant, "_harvestPrefabs", new GameObject[0], "_harvestPrefabsPosition", plant.transform,
                     "_fullModel", Scene.Child(plant.gameObject, "Full"), "_harvestedModel", Scene.Child(plant.gameObject, "Harvested")).gameObject;
             });
             Engine.RegisterPrefab(Crab, () =>
             {
-                InteractiveObject_CRAB crab = Item<InteractiveObject_CRAB>("b7e3c2d4-6f1a-4e8b-9d25-3c0a5e7f9b07", "Crab", InteractiveObjectType.ANIMALS_CRAB, 10f);
+                InteractiveObject_CRAB crab = Item<InteractiveObject_CRAB>(Id + "07", "Crab", InteractiveObjectType.ANIMALS_CRAB, 10f);
                 crab.gameObject.AddComponent<AudioSource>();
                 LandCrab ai = Scene.Add<LandCrab>(crab.gameObject, "anim", crab.gameObject.AddComponent<Animation>());
                 return Scene.Wire(crab, "_crab", ai).gameObject;
             });
             Engine.RegisterPrefab(Crate, () =>
             {
-                InteractiveObject_CONTAINER crate = Item<InteractiveObject_CONTAINER>("b7e3c2d4-6f1a-4e8b-9d25-3c0a5e7f9b08", "Crate", InteractiveObjectType.CONTAINER, 100f);
+                InteractiveObject_CONTAINER crate = Item<InteractiveObject_CONTAINER>(Id + "08", "Crate", InteractiveObjectType.CONTAINER, 100f);
                 LootContainer loot = Scene.Add<LootContainer>(crate.gameObject, "_slots", new[] { new LootContainer.Slot {
                     slotType = LootContainerManager.Containers.Hardcase, slotPosition = Scene.Child(crate.gameObject, "Slot").transform } });
                 return Scene.Wire(crate, "_doors", new Door[0], "_objectSpawner", loot).gameObject;
@@ -54,7 +56,7 @@ namespace Host
                 GameObject go = Engine.CreatePrefab("Shipwreck");
                 GameObject point = Scene.Child(go, "ContainerSpawn");
                 point.transform.localPosition = new Vector3(2f, 1f, 0f);
-                Scene.Add<LootContainerSpawner>(go, "_prefabId", "b7e3c2d4-6f1a-4e8b-9d25-3c0a5e7f9b09", "_shipwreckMarker", Scene.Child(go, "Marker").AddComponent<Shipwreck_Marker>().transform,
+                Scene.Add<LootContainerSpawner>(go, "_prefabId", Id + "09", "_shipwreckMarker", Scene.Child(go, "Marker").AddComponent<Shipwreck_Marker>().transform,
                     "_containerSpawn", new System.Collections.Generic.List<LootContainerSpawner.Spawn> { new LootContainerSpawner.Spawn { position = point.transform,
                         containers = new[] { new LootContainerSpawner.Container { prefab = Resources.Load<GameObject>(Crate), rarity = 70f } } } });
                 return go;

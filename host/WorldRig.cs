@@ -30,7 +30,7 @@ namespace Host
             go.SetActive(true);
 
             GameObject systems = Scene.Create("WorldSystems");
-            Scene.Add<FollowSpawn>(systems, "GridObjects2", new[] { new FollowSpawn.BiomeGrid { name = "Shore", allBiomes = true, biomeParameters = new[] {
+            Scene.Add<FollowSpawn>(systems, "GridObjects2", new[] { new FollowSpawn.BiomeGrid { name = "Scenery", allBiomes = true, biomeParameters = new[] {
                 new FollowSpawn.GridObject { Name = "Grass", gridCheckDensity = 4, maxObjects = 12, minHeight = 0.5f, maxHeight = 30f, maxslope = 40f, rarity = 30,
                     cycleGrid = true, randomYRotation = true, grass = true, objectsToSpawn = new[] { Resources.Load<GameObject>(WorldPrefabs.Grass) }, rayCastMasks = 1 << Layers.TERRAIN },
                 new FollowSpawn.GridObject { Name = "Seaweed", maxObjects = 6, minHeight = -60f, maxHeight = -1f, rarity = 60, randomYRotation = true,

@@ -487,8 +487,8 @@ public class FollowSpawn : Singleton<FollowSpawn>, ISaveable {
 
         Vector3 pos = JSerializer.Deserialize<Vector3>(data.GetField("CenterGridPos"));
 
+        // The world's loading raises WorldGenerated, which builds the grid around it.
         _centerGridPos = pos;
-        CreateGrid();
     }
 
     private class SpawnGrid

@@ -18,6 +18,13 @@ namespace Tests
         {
             Play.Start();
             Prefabs.LoadPrefabs();   // the registry is static: a fresh engine needs it filled again
+            // What the zones read of the player rig and the weather, where the level has none yet.
+            Engine.RegisterLevel(Host.Levels.Game, () =>
+            {
+                Host.GameLevel.Build();
+                if (!PlayerMovement.Instance) GameObject.FindGameObjectWithTag("Player").AddComponent<PlayerMovement>().enabled = false;
+                if (!AtmosphereStorm.Instance) new GameObject("Storm").AddComponent<AtmosphereStorm>().enabled = false;
+            });
             if (!World.LoadWorld().Succeeded)
             {
                 StrandedWorld.SetWorldSeed("12345");
@@ -32,13 +39,15 @@ namespace Tests
             }
             global::Game.State = GameState.NewGame;
             MainMenuController.Instance.LoadLevel(Host.Levels.Game);
-            Engine.Step(1);
-            // What the zones read of the player rig and the weather, where the level has none yet.
-            _player = GameObject.FindGameObjectWithTag("Player").transform;
-            if (!PlayerMovement.Instance) _player.gameObject.AddComponent<PlayerMovement>().enabled = false;
-            if (!AtmosphereStorm.Instance) new GameObject("Storm").AddComponent<AtmosphereStorm>().enabled = false;
-            _world = StrandedWorld.Instance;
+            Started();
             MoveTo(60f);
+        }
+
+        void Started()
+        {
+            Engine.Step(1);
+            _player = GameObject.FindGameObjectWithTag("Player").transform;
+            _world = StrandedWorld.Instance;
         }
 
         void MoveTo(float x)
@@ -153,6 +162,24 @@ namespace Tests
                 World.ReplaceMapWithProceduralMap(World.MapList[2, 2]);
                 World.SaveWorld();
             }
+        }
+    
+        [Fact]
+        public void A_continued_game_scatters_one_grid_of_scenery_around_the_saved_centre()
+        {
+            NewGame();
+            MoveTo(80f);   // into the next cell: the grid follows
+            Vector3 centre = FollowSpawn.Instance.transform.Cast<Transform>().First(g => g.name == "Spawn_Grid_1_1").position;
+            Assert.Equal(80f, centre.x);
+            SaveManager.Save();
+            MainMenuController.Instance.ContinueGame();
+            Play.Do("wait 2");
+            Started();
+
+            Assert.True(_world.CurrentZone.Loaded);
+            Transform[] grids = FollowSpawn.Instance.transform.Cast<Transform>().ToArray();
+            Assert.Equal(9, grids.Length);
+            Assert.Equal(centre, grids.First(g => g.name == "Spawn_Grid_1_1").position);
         }
     }
 }

@@ -1,5 +1,5 @@
 // The world of level 2: StrandedWorld with its 25 zones, each a Terrain with its TerrainData, the rules of
-// the generated objects, and the world systems (scattered scenery, felled palms, loot, particles).
+// the generated objects, and the world systems (scattered scenery, felled palms, loot).
 using System.Collections.Generic;
 using UnityEngine;
 using static Zone;
@@ -30,7 +30,7 @@ namespace Host
             go.SetActive(true);
 
             GameObject systems = Scene.Create("WorldSystems");
-            Scene.Add<FollowSpawn>(systems, "GridObjects2", new[] { new FollowSpawn.BiomeGrid { name = "Shore", allBiomes = true, biomeParameters = new[] {
+            Scene.Add<FollowSpawn>(systems, "GridObjects2", new[] { new FollowSpawn.BiomeGrid { name = "Scenery", allBiomes = true, biomeParameters = new[] {
                 new FollowSpawn.GridObject { Name = "Grass", gridCheckDensity = 4, maxObjects = 12, minHeight = 0.5f, maxHeight = 30f, maxslope = 40f, rarity = 30,
                     cycleGrid = true, randomYRotation = true, grass = true, objectsToSpawn = new[] { Resources.Load<GameObject>(WorldPrefabs.Grass) }, rayCastMasks = 1 << Layers.TERRAIN },
                 new FollowSpawn.GridObject { Name = "Seaweed", maxObjects = 6, minHeight = -60f, maxHeight = -1f, rarity = 60, randomYRotation = true,
@@ -39,7 +39,6 @@ namespace Host
                 "_treeTopSegment", Log(WorldPrefabs.PalmTop));
             Scene.Add<LootContainerManager>(systems, "_slotType", new[] { new LootContainerManager.Slot { Name = "Hardcase", container = LootContainerManager.Containers.Hardcase,
                 items = new[] { new LootContainerManager.SlotItem { Name = "Coconut", prefab = Resources.Load<GameObject>(WorldPrefabs.Coconut), rarity = 60f } } } });
-            Scene.Add<ParticleManager>(systems, "_trailContainer", Scene.Child(systems, "Trails").transform);
             systems.SetActive(true);
             return world;
         }

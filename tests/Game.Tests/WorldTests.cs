@@ -1,6 +1,7 @@
 using System.IO;
 using System.Linq;
 using Prinelix.Serialization;
+using Prinelix.Serialization.Json;
 using Prinelix.Terrain;
 using UnityEngine;
 using Xunit;
@@ -13,18 +14,26 @@ namespace Tests
         Transform _player;
 
         // The world from My Game's calls, then level 2 as the intro hands over to it.
-        void NewGame()
+        void NewGame(Map custom = null)
         {
             Play.Start(world: true);
+            if (custom != null)
+            {
+                World.LoadWorld();
+                World.ReplaceMap(World.MapList[2, 2], custom);
+                World.SaveWorld();
+            }
             global::Game.State = GameState.NewGame;
             MainMenuController.Instance.LoadLevel(Host.Levels.Game);
-            Engine.Step(1);
-            // What the zones read of the player rig and the weather, where the level has none yet.
-            _player = GameObject.FindGameObjectWithTag("Player").transform;
-            if (!PlayerMovement.Instance) _player.gameObject.AddComponent<PlayerMovement>().enabled = false;
-            if (!AtmosphereStorm.Instance) new GameObject("Storm").AddComponent<AtmosphereStorm>().enabled = false;
-            _world = StrandedWorld.Instance;
+            Started();
             MoveTo(60f);
+        }
+
+        void Started()
+        {
+            Engine.Step(1);
+            _player = GameObject.FindGameObjectWithTag("Player").transform;
+            _world = StrandedWorld.Instance;
         }
 
         void MoveTo(float x)
@@ -68,7 +77,8 @@ namespace Tests
             Assert.Same(east, _world.CurrentZone);
             Assert.True(changes > 0 && east.Loaded && !start.Loaded);
             Assert.Empty(start.SaveContainer.GetComponentsInChildren<SaveablePrefab>());
-            Assert.Equal(objects.Length, _world.Save().GetField("Zones").Children[12].GetField("Objects").Children.Count);
+            var saved = _world.Save().GetField("Zones").Children[12].GetField("Objects").Children.Select(o => o.GetField("prefab").GetValue<string>()).ToList();
+            Assert.All(objects.GroupBy(o => o.PrefabId), g => Assert.True(saved.Count(id => id == g.Key) >= g.Count()));
         }
 
         [Fact]
@@ -110,6 +120,52 @@ namespace Tests
             StrandedWorld.WORLD_SEED++;
             ZoneObjectGenerator.GenerateProceduralObjects(zone, 12);
             Assert.NotEqual(layout, Layout(zone));
+        }
+    
+        [Fact]
+        public void A_custom_map_in_a_world_slot_brings_its_own_objects_instead_of_generated_ones()
+        {
+            Transform placed = new GameObject("Rock").transform;
+            placed.position = new Vector3(10f, -20f, 30f);
+            JObject rock = new JObject();
+            rock.AddField("_E", "_");
+            string id = Resources.Load<GameObject>(Host.WorldPrefabs.Rock).GetComponent<SaveablePrefab>().PrefabId;
+            rock.AddField("prefab", id);
+            rock.AddField("Transform", JSerializer.Serialize(placed));
+            var custom = new Map { HeightmapData = new float[513, 513], ObjectData = new JObject() };
+            custom.ObjectData.AddField("[0]Rock", rock);
+            custom.EditorData.Biome = Zone.BiomeType.ISLAND_SMALL;
+            try
+            {
+                NewGame(custom);
+                Zone zone = _world.CurrentZone;
+                Assert.Equal(custom.EditorData.Name, zone.ZoneName);
+                // The map keeps its objects' places in the zone's frame.
+                Assert.Equal(id + (zone.SaveContainer.position + placed.position), Layout(zone));
+            }
+            finally
+            {
+                World.ReplaceMapWithProceduralMap(World.MapList[2, 2]);
+                World.SaveWorld();
+            }
+        }
+    
+        [Fact]
+        public void A_continued_game_scatters_one_grid_of_scenery_around_the_saved_centre()
+        {
+            NewGame();
+            MoveTo(80f);   // into the next cell: the grid follows
+            Vector3 centre = FollowSpawn.Instance.transform.Cast<Transform>().First(g => g.name == "Spawn_Grid_1_1").position;
+            Assert.Equal(80f, centre.x);
+            SaveManager.Save();
+            MainMenuController.Instance.ContinueGame();
+            Play.Do("wait 2");
+            Started();
+
+            Assert.True(_world.CurrentZone.Loaded);
+            Transform[] grids = FollowSpawn.Instance.transform.Cast<Transform>().ToArray();
+            Assert.Equal(9, grids.Length);
+            Assert.Equal(centre, grids.First(g => g.name == "Spawn_Grid_1_1").position);
         }
     }
 }

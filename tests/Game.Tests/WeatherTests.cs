@@ -10,6 +10,7 @@ namespace Tests
         static void StartGame()
         {
             Play.Start(world: true);
+            Play.Do("wait 1");   // the main menu's fade-in ends before its level goes
             global::Game.State = GameState.NEW_GAME;
             MainMenuController.Instance.LoadLevel(Host.Levels.Game);
             Engine.Step(2);

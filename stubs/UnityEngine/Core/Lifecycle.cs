@@ -198,6 +198,9 @@ namespace UnityEngine
             go.destroyed = true;
             foreach (Component c in go.components) c.destroyed = true;
             foreach (Transform child in go.transform.children) MarkDestroyed(child.gameObject);
+            // As the engine frees a destroyed object's native side: a reference kept to it holds no more of the scene.
+            foreach (Transform child in go.transform.children.ToArray()) child.Unlink();
+            go.components.RemoveAll(c => !(c is Transform));
         }
     }
 }

@@ -21,6 +21,7 @@ namespace Host
             Rigs.Console();
             Menus.Canvas();
             WorldRig.Build();
+            CreatureRig.Build();
             Crafting(player);
             Tools();
             Start();

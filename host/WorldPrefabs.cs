@@ -22,7 +22,7 @@ namespace Host
                 for (int i = 0; i < 3; i++) Scene.Child(spawner, "Point" + i).transform.localPosition = new Vector3(i - 1, 0f, 0.3f);
                 return Scene.Wire(palm, "_treeNumber", 3, "_treeTrunk", Scene.Child(palm.gameObject, "Trunk").transform,
                     "_fruit", Load<InteractiveObject_FOOD>(Coconut), "_fruitSpawnerPrefab", spawner,
-                    "_stump", Scene.Child(palm.gameObject, "Stump"), "_landingSpot", Scene.Child(palm.gameObject, "LandingSpot")).gameObject;
+                    "_stump", Scene.Child(palm.gameObject, "Stump"), "_landingSpot", Scene.Add<LandingSpot>(Scene.Child(palm.gameObject, "LandingSpot"), "_species", FlockSpecies.Seagull).gameObject).gameObject;
             });
             Engine.RegisterPrefab(PalmLog, () => Item<InteractiveObject_PALM_LOG>("PALM_LOG", "Palm Log", InteractiveObjectType.CRAFTING_STICK_LOG, 50f).gameObject);
             Engine.RegisterPrefab(PalmTop, () => Item<InteractiveObject_PALM_LOG>("PALM_TOP", "Palm Top", InteractiveObjectType.CRAFTING_STICK_LOG, 50f).gameObject);

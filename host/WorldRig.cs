@@ -61,7 +61,7 @@ namespace Host
         }
 
         // Procedural rules scan every step-th grid point: spawn chance in percent, world height and steepness limits.
-        static ZoneObjects Rule(GameObject rules, string prefab, BiomeType[] biomes, float minHeight, float maxHeight, float maxSteepness,
+        public static ZoneObjects Rule(GameObject rules, string prefab, BiomeType[] biomes, float minHeight, float maxHeight, float maxSteepness,
             int step, int chance, int cap, params object[] fields)
         {
             GameObject prefabObject = Resources.Load<GameObject>(prefab);

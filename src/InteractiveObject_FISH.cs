@@ -8,7 +8,7 @@ using FullInspector;
 /// <summary>
 /// A fish object that starts alive and can be skinned only once it is dead.
 /// </summary>
-public class InteractiveObject_FISH : InteractiveObject, ISkinnable, INeedSkills
+public class InteractiveObject_FISH : InteractiveObject, ISkinnable, INeedSkills, IKillable
 {
 
 	[PREFAB_PROCESSOR_GetComponent]

@@ -111,6 +111,15 @@ namespace UnityEngine
             return false;
         }
 
+        // Overlaps meet the height surface too: over the square, the height above the ground (none below it).
+        internal override float SqrDistance(Vector3 point)
+        {
+            Vector3 p = point - transform.position, size = terrainData.size;
+            if (p.x < 0f || p.z < 0f || p.x > size.x || p.z > size.z) return base.SqrDistance(point);
+            float above = Above(p);
+            return above > 0f ? above * above : 0f;
+        }
+
         // Height of a local point over the ground; outside the terrain's square it is above.
         private float Above(Vector3 p)
         {

@@ -39,6 +39,7 @@ namespace Host
             {
                 InteractiveObject_CRAB crab = Item<InteractiveObject_CRAB>("CRAB", "Crab", InteractiveObjectType.ANIMALS_CRAB, 10f);
                 crab.gameObject.AddComponent<AudioSource>();
+                crab.GetComponent<Rigidbody>().isKinematic = false;
                 LandCrab ai = Scene.Add<LandCrab>(crab.gameObject, "anim", crab.gameObject.AddComponent<Animation>());
                 return Scene.Wire(crab, "_crab", ai).gameObject;
             });

@@ -84,7 +84,7 @@ namespace UnityEngine
             {
                 fixedAccumulator -= step;
                 Time.BeginFixedStep();
-                try { Pass(i => i.FixedUpdate); }
+                try { Pass(i => i.FixedUpdate); Rigidbody.Simulate(step); }
                 finally { Time.EndFixedStep(); }
             }
         }

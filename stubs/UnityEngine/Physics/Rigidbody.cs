@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's Rigidbody and joints (engine is absent): values are kept and forces change the velocity at once; nothing is integrated.
+// Stand-in for UnityEngine's Rigidbody and joints (engine is absent): values are kept and forces change the velocity at once; only bodies steered by hand move.
 using System;
 
 namespace UnityEngine
@@ -47,6 +47,26 @@ namespace UnityEngine
 
         public void MovePosition(Vector3 position) { transform.position = position; }
         public void MoveRotation(Quaternion rot) { transform.rotation = rot; }
+
+        // A body that the game steers by hand (neither kinematic nor under the engine's gravity) goes at its velocity
+        // each physics step; landing on a solid collider below (not its own) stops it there.
+        internal static void Simulate(float dt)
+        {
+            foreach (Object o in Engine.LiveObjects(typeof(Rigidbody)))
+            {
+                var b = (Rigidbody)o;
+                if (b.isKinematic || b.useGravity || b.velocity == Vector3.zero) continue;
+                Vector3 start = b.position, target = start + b.velocity * dt;
+                foreach (RaycastHit hit in Physics.CastAll(new Vector3(target.x, start.y + 0.5f, target.z), Vector3.down, 0f, 0.5f + Mathf.Max(0f, start.y - target.y),
+                    Physics.DefaultRaycastLayers, QueryTriggerInteraction.Ignore))
+                {
+                    if (hit.collider.transform.IsChildOf(b.transform) || hit.point.y < target.y) continue;
+                    target.y = hit.point.y;
+                    b.velocity = Vector3.zero;
+                }
+                b.position = target;
+            }
+        }
 
         public Vector3 GetPointVelocity(Vector3 worldPoint)
         {

@@ -44,7 +44,7 @@ namespace Host
             Transform mouth = Scene.Child(go, "Mouth").transform, hold = Scene.Child(go, "MouthHold").transform;
             mouth.localPosition = new Vector3(0f, 0f, 1.5f);
             hold.localPosition = new Vector3(0f, -0.5f, 1.5f);
-            Scene.Add<Piscus_Creature>(go, "Species", PiscusInspectionManager.PiscusType.SHARK_TIGER, "attackHumans", true, "_triggerSize", 30f, "_circleRadius", 12f,
+            Scene.Add<Piscus_Creature>(go, "Species", PiscusInspectionManager.PiscusType.SHARK_TIGER, "attackHumans", true, "_triggerSize", 30f, "_circleRadius", 12f, "_aggression", 10f,
                 "_collisionLayermask", (LayerMask)(1 << Layers.TERRAIN | 1 << Layers.CONSTRUCTIONS), "_attackingCollisionLayermask", (LayerMask)(1 << Layers.TERRAIN),
                 "_anim", go.AddComponent<Animation>(), "_mouthPosition", mouth, "_mouthPlayerPosition", hold,
                 "_sharkTracker", Scene.Child(go, "Tracker", false));

@@ -26,7 +26,7 @@ namespace Host
                 biomes.Add(new FishSystem.BiomePopulation { Name = biome.ToString(), Biome = biome, FishSpecies = fish });
             }
             Scene.Add<FishSystem>(Scene.Child(go, "FishSystem"), "_width", 40, "_fishCollisionDetectionLayerMask", (LayerMask)(1 << Layers.TERRAIN),
-                "_pooledParent", Scene.Child(go, "FishPool").transform, "_biomePopulations", biomes);
+                "_pooledParent", Scene.Child(go, "FishPool").transform, "_allowPoolGrowth", true, "_biomePopulations", biomes);
 
             // Seagulls by day, bats by night, over the zone the player is in.
             GameObject flocks = Scene.Child(go, "Flocks");

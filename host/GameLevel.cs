@@ -21,6 +21,7 @@ namespace Host
             Rigs.Console();
             Menus.Canvas();
             WorldRig.Build();
+            GatherPrefabs.Rig();
             Crafting(player);
             Tools();
             Start();

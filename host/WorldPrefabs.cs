@@ -27,12 +27,15 @@ namespace Host
             Engine.RegisterPrefab(PalmLog, () => Item<InteractiveObject_PALM_LOG>("PALM_LOG", "Palm Log", InteractiveObjectType.CRAFTING_STICK_LOG, 50f).gameObject);
             Engine.RegisterPrefab(PalmTop, () => Item<InteractiveObject_PALM_LOG>("PALM_TOP", "Palm Top", InteractiveObjectType.CRAFTING_STICK_LOG, 50f).gameObject);
             Engine.RegisterPrefab(Coconut, () => Item<InteractiveObject_FOOD>("COCONUT", "Coconut", InteractiveObjectType.FOOD_COCONUT, 10f, "_canPickup", true).gameObject);
-            Engine.RegisterPrefab(Rock, () => Scene.Wire(Item<InteractiveObject_HARVESTRESOURCE>("ROCK", "Rock", InteractiveObjectType.NONE, 100f),
-                "_resources", new GameObject[0], "_resourceSpawns", new Transform[0]).gameObject);
+            Engine.RegisterPrefab(Rock, () =>
+            {
+                InteractiveObject_HARVESTRESOURCE rock = Item<InteractiveObject_HARVESTRESOURCE>("ROCK", "Rock", InteractiveObjectType.NONE, 100f);
+                return Scene.Wire(rock, "_resources", new[] { Resources.Load<GameObject>(GatherPrefabs.Stone) }, "_resourceSpawns", new[] { Scene.Child(rock.gameObject, "Spawn").transform }).gameObject;
+            });
             Engine.RegisterPrefab(Plant, () =>
             {
                 InteractiveObject_HARVESTPLANT plant = Item<InteractiveObject_HARVESTPLANT>("YUCCA", "Yucca", InteractiveObjectType.NONE, 20f);
-                return Scene.Wire(plant, "_harvestPrefabs", new GameObject[0], "_harvestPrefabsPosition", plant.transform,
+                return Scene.Wire(plant, "_harvestPrefabs", new[] { Resources.Load<GameObject>(GatherPrefabs.Leaves) }, "_harvestPrefabsPosition", plant.transform,
                     "_fullModel", Scene.Child(plant.gameObject, "Full"), "_harvestedModel", Scene.Child(plant.gameObject, "Harvested")).gameObject;
             });
             Engine.RegisterPrefab(Crab, () =>
@@ -80,7 +83,7 @@ namespace Host
             Renderer renderer = go.AddComponent<MeshRenderer>();
             T item = Scene.Add<T>(go, "_prefabId", id, "_displayName", name, "_cType", new CraftingType { IType = type },
                 "_isDamageable", true, "_healthPoints", health, "_isInteractive", true, "_rigidbody", body,
-                "_colliders", new[] { box }, "_allColliders", new[] { box }, "_renderers", new[] { renderer });
+                "_colliders", new[] { box }, "_allColliders", new[] { box }, "_renderers", new[] { renderer }, "_selecting", go.AddComponent<Selecting>());
             return Scene.Wire(item, fields);
         }
 

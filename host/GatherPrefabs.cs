@@ -1,0 +1,89 @@
+// Gathering: axe and knife, the fish trap and the fish it catches, what plants and rocks yield; the skinner's meat and proxies and the fish schools in level 2.
+using System.Collections.Generic;
+using Prinelix;
+using Prinelix.AI;
+using Prinelix.Crafting;
+using UnityEngine;
+
+namespace Host
+{
+    public static class GatherPrefabs
+    {
+        public const string Axe = "Prefabs/StrandedObjects/Tools/AXE", Knife = "Prefabs/StrandedObjects/Tools/REFINED_KNIFE",
+            FishTrap = "Prefabs/StrandedObjects/Building/FISH_TRAP", Fish = "Prefabs/StrandedObjects/Animals/FISH",
+            Leaves = "Prefabs/StrandedObjects/Crafting/FIBROUS_LEAVES", Stone = "Prefabs/StrandedObjects/Crafting/STONE";
+
+        public static void Register()
+        {
+            Engine.RegisterPrefab(Axe, () => Tool("Axe", InteractiveObjectType.TOOLS_AXE, 25f, "Fells trees and breaks rocks."));
+            Engine.RegisterPrefab(Knife, () => Tool("Refined Knife", InteractiveObjectType.TOOLS_REFINED_KNIFE, 10f, "Skins animals."));
+            Engine.RegisterPrefab(Leaves, () => Item<InteractiveObject>(Body("Fibrous Leaves"), InteractiveObjectType.CRAFTING_FIBROUS_PLANT, "_canPickup", true));
+            Engine.RegisterPrefab(Stone, () => Item<InteractiveObject>(Body("Stone"), InteractiveObjectType.CRAFTING_ROCK, "_canPickup", true));
+            Engine.RegisterPrefab(FishTrap, () =>
+            {
+                GameObject go = Body("Fish Trap");
+                go.layer = Layers.CONSTRUCTIONS;
+                GameObject ghost = Scene.Child(go, "Ghost", false);
+                ghost.AddComponent<MeshFilter>().sharedMesh = new Mesh();
+                ghost.AddComponent<MeshRenderer>();
+                return Item<InteractiveObject_FISHTRAP>(go, InteractiveObjectType.BUILDING_TRAP_FISH, "_isInteractive", true, "_ghostObject", ghost,
+                    "_ghostColliders", Scene.Child(go, "GhostColliders", false), "_foodPlacementPos", Scene.Child(go, "Bait").transform);
+            });
+            Engine.RegisterPrefab(Fish, () =>
+            {
+                GameObject go = Body("Fish");
+                go.AddComponent<Animator>();
+                Scene.Add<Fish>(go, "_species", FishSystem.FishSpecies.SARDINE, "_minimumHeight", -0.5f, "_maximumHeight", -30f,
+                    "_minimumSwimmingSpeed", 0.5f, "_maximumSwimmingSpeed", 1f);
+                return Item<InteractiveObject_FISH>(go, InteractiveObjectType.ANIMALS_FISH, "_isDamageable", true, "_healthPoints", 5f, "_quantity", 1);
+            });
+        }
+
+        // Level 2: the skinner's meat, blood and hand proxies, and the fish schools of the seas when no other rig made them.
+        public static void Rig()
+        {
+            Skinner skinner = Object.FindObjectOfType<Skinner>();
+            Scene.Wire(skinner, "_smallMeatPrefab", Resources.Load<GameObject>(GamePrefabs.SmallMeat).GetComponent<InteractiveObject>(),
+                "_bloodPrefab", Engine.CreatePrefab("Blood"));
+            EventItemProxies proxies = Object.FindObjectOfType<EventItemProxies>();
+            var list = new List<EventItemProxies.ItemProxy>(Scene.Get<EventItemProxies.ItemProxy[]>(proxies, "_proxies"));
+            foreach (InteractiveObjectType type in new[] { InteractiveObjectType.TOOLS_REFINED_KNIFE, InteractiveObjectType.FOOD_MEAT_SMALL })
+                list.Add(new EventItemProxies.ItemProxy { Type = type, Proxy = Scene.Child(proxies.gameObject, type.ToString(), false) });
+            Scene.Wire(proxies, "_proxies", list.ToArray());
+            if (Object.FindObjectOfType<FishSystem>()) return;
+            GameObject go = Scene.Create("FishSystem");
+            var biomes = new List<FishSystem.BiomePopulation>();
+            foreach (Zone.BiomeType biome in System.Enum.GetValues(typeof(Zone.BiomeType)))
+                biomes.Add(new FishSystem.BiomePopulation { Name = biome.ToString(), Biome = biome, FishSpecies = biome > Zone.BiomeType.SHALLOW ? new List<FishSystem.FishPopulation>()
+                    : new List<FishSystem.FishPopulation> { new FishSystem.FishPopulation { FishComponent = Resources.Load<GameObject>(Fish).GetComponent<Fish>(), MaxPopulation = 4, ActiveFish = new List<Fish>() } } });
+            Scene.Add<FishSystem>(go, "_width", 20, "_pooledParent", Scene.Child(go, "Pool").transform, "_biomePopulations", biomes,
+                "_fishCollisionDetectionLayerMask", (LayerMask)(1 << Layers.TERRAIN));
+            go.SetActive(true);
+        }
+
+        static GameObject Tool(string name, InteractiveObjectType type, float damage, string description)
+        {
+            return Item<InteractiveObject>(Body(name), type, "_canPickup", true, "_canUse", true, "_canUseOnObjects", true, "_canDamage", true,
+                "_damage", damage, "_durabilityPoints", 100f, "_originalDurabilityPoints", 100f, "_description", description);
+        }
+
+        static GameObject Body(string name)
+        {
+            GameObject go = Engine.CreatePrefab(name);
+            go.layer = Layers.INTERACTIVE_OBJECTS;
+            go.AddComponent<Rigidbody>();
+            go.AddComponent<BoxCollider>().size = new Vector3(0.2f, 0.2f, 0.4f);
+            go.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard"));
+            go.AddComponent<Selecting>();
+            return go;
+        }
+
+        static GameObject Item<T>(GameObject go, InteractiveObjectType type, params object[] fields) where T : InteractiveObject
+        {
+            T item = Scene.Add<T>(go, fields);
+            item.CType = new CraftingType { IType = type };
+            item.DisplayName = go.name;
+            return GamePrefabs.Process(go);
+        }
+    }
+}

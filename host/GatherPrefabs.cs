@@ -44,7 +44,8 @@ namespace Host
         {
             Skinner skinner = Object.FindObjectOfType<Skinner>();
             Scene.Wire(skinner, "_smallMeatPrefab", Resources.Load<GameObject>(GamePrefabs.SmallMeat).GetComponent<InteractiveObject>(),
-                "_bloodPrefab", Engine.CreatePrefab("Blood"));
+                "_bloodPrefab", Engine.CreatePrefab("Blood"), "_successAudioClips", new[] { Resources.Load<AudioClip>("Audio/Skinned") },
+                "_failureAudioClips", new[] { Resources.Load<AudioClip>("Audio/SkinningFailed") });
             EventItemProxies proxies = Object.FindObjectOfType<EventItemProxies>();
             var list = new List<EventItemProxies.ItemProxy>(Scene.Get<EventItemProxies.ItemProxy[]>(proxies, "_proxies"));
             foreach (InteractiveObjectType type in new[] { InteractiveObjectType.TOOLS_REFINED_KNIFE, InteractiveObjectType.FOOD_MEAT_SMALL })
@@ -54,9 +55,9 @@ namespace Host
             GameObject go = Scene.Create("FishSystem");
             var biomes = new List<FishSystem.BiomePopulation>();
             foreach (Zone.BiomeType biome in System.Enum.GetValues(typeof(Zone.BiomeType)))
-                biomes.Add(new FishSystem.BiomePopulation { Name = biome.ToString(), Biome = biome, FishSpecies = biome > Zone.BiomeType.SHALLOW ? new List<FishSystem.FishPopulation>()
+                biomes.Add(new FishSystem.BiomePopulation { Name = biome.ToString(), Biome = biome, FishSpecies = biome == Zone.BiomeType.DEEP_SEA ? new List<FishSystem.FishPopulation>()
                     : new List<FishSystem.FishPopulation> { new FishSystem.FishPopulation { FishComponent = Resources.Load<GameObject>(Fish).GetComponent<Fish>(), MaxPopulation = 4, ActiveFish = new List<Fish>() } } });
-            Scene.Add<FishSystem>(go, "_width", 20, "_pooledParent", Scene.Child(go, "Pool").transform, "_biomePopulations", biomes,
+            Scene.Add<FishSystem>(go, "_width", 20, "_allowPoolGrowth", true, "_pooledParent", Scene.Child(go, "Pool").transform, "_biomePopulations", biomes,
                 "_fishCollisionDetectionLayerMask", (LayerMask)(1 << Layers.TERRAIN));
             go.SetActive(true);
         }

@@ -40,7 +40,7 @@ namespace Host
             });
             Engine.RegisterPrefab(Crab, () =>
             {
-                InteractiveObject_CRAB crab = Item<InteractiveObject_CRAB>("CRAB", "Crab", InteractiveObjectType.ANIMALS_CRAB, 10f);
+                InteractiveObject_CRAB crab = Item<InteractiveObject_CRAB>("CRAB", "Crab", InteractiveObjectType.ANIMALS_CRAB, 10f, "_quantity", 1);
                 crab.gameObject.AddComponent<AudioSource>();
                 LandCrab ai = Scene.Add<LandCrab>(crab.gameObject, "anim", crab.gameObject.AddComponent<Animation>());
                 return Scene.Wire(crab, "_crab", ai).gameObject;

@@ -20,7 +20,7 @@ public class InteractiveObject_FISHTRAP : ConstructionObject
 
 	[SerializeField] Transform _foodPlacementPos;
 
-	InteractiveObject_FOOD _currentBait;
+	InteractiveObject _currentBait;
 	DateTime _startedTime;
 	bool _caughtFish = false;
 	string _originalDisplayName;
@@ -56,7 +56,7 @@ public class InteractiveObject_FISHTRAP : ConstructionObject
 		return false;
 	}
 
-	private void Attach(InteractiveObject_FOOD food)
+	private void Attach(InteractiveObject food)
 	{
 		_currentBait = food;
 		_currentBait.DisablePhysics();
@@ -140,6 +140,9 @@ public class InteractiveObject_FISHTRAP : ConstructionObject
 	void CatchFish(InteractiveObject_FISH fish)
 	{
 		_currentBait.gameObject.Destroy();
+		// The caught fish leaves its school and takes the bait's place.
+		fish.Kill();
+		_currentBait = fish;
 		_currentBait.SetRenderer(true);
 		Attach(_currentBait);
 		_caughtFish = true;
@@ -176,7 +179,7 @@ public class InteractiveObject_FISHTRAP : ConstructionObject
 			string baitReferenceId = currentBaitData.GetValue<string>();
 			LevelLoader.CurrentLoader.DeferredLoading.Add(() =>
 			{
-				InteractiveObject_FOOD storedBait = SavingUtilities.FindObjectByReferenceIdOfType<InteractiveObject_FOOD>(baitReferenceId);
+				InteractiveObject storedBait = SavingUtilities.FindObjectByReferenceIdOfType<InteractiveObject>(baitReferenceId);
 				if (storedBait)
 				{
 					Attach(storedBait);

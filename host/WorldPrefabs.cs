@@ -48,8 +48,10 @@ namespace Host
             Engine.RegisterPrefab(Crate, () =>
             {
                 InteractiveObject_CONTAINER crate = Item<InteractiveObject_CONTAINER>("CRATE", "Crate", InteractiveObjectType.CONTAINER, 100f);
+                Transform slot = Scene.Child(crate.gameObject, "Slot").transform;
+                slot.localPosition = new Vector3(0f, 0f, -0.8f);
                 LootContainer loot = Scene.Add<LootContainer>(crate.gameObject, "_slots", new[] { new LootContainer.Slot {
-                    slotType = LootContainerManager.Containers.Hardcase, slotPosition = Scene.Child(crate.gameObject, "Slot").transform } });
+                    slotType = LootContainerManager.Containers.Hardcase, slotPosition = slot } });
                 return Scene.Wire(crate, "_doors", new Door[0], "_objectSpawner", loot).gameObject;
             });
             Engine.RegisterPrefab(Wreck, () =>

@@ -39,7 +39,7 @@ namespace Host
             });
         }
 
-        // Level 2: the skinner's meat, blood and hand proxies, and the fish schools of the seas when no other rig made them.
+        // Level 2: the skinner's meat, blood and hand proxies, knife and axe among the hardcases' loot, and the fish schools of the seas when no other rig made them.
         public static void Rig()
         {
             Skinner skinner = Object.FindObjectOfType<Skinner>();
@@ -51,6 +51,9 @@ namespace Host
             foreach (InteractiveObjectType type in new[] { InteractiveObjectType.TOOLS_REFINED_KNIFE, InteractiveObjectType.FOOD_MEAT_SMALL })
                 list.Add(new EventItemProxies.ItemProxy { Type = type, Proxy = Scene.Child(proxies.gameObject, type.ToString(), false) });
             Scene.Wire(proxies, "_proxies", list.ToArray());
+            LootContainerManager.Slot hardcase = Object.FindObjectOfType<LootContainerManager>().slotType[0];
+            hardcase.items = new List<LootContainerManager.SlotItem>(hardcase.items) { new LootContainerManager.SlotItem { Name = "Knife", prefab = Resources.Load<GameObject>(Knife), rarity = 20f },
+                new LootContainerManager.SlotItem { Name = "Axe", prefab = Resources.Load<GameObject>(Axe), rarity = 20f } }.ToArray();
             if (Object.FindObjectOfType<FishSystem>()) return;
             GameObject go = Scene.Create("FishSystem");
             var biomes = new List<FishSystem.BiomePopulation>();

@@ -56,7 +56,7 @@ namespace Host
             });
             Engine.RegisterPrefab(Wreck, () =>
             {
-                GameObject go = Engine.CreatePrefab("SHIPWRECK");
+                GameObject go = Engine.CreatePrefab("Shipwreck");
                 GameObject point = Scene.Child(go, "ContainerSpawn");
                 point.transform.localPosition = new Vector3(2f, 1f, 0f);
                 Scene.Add<LootContainerSpawner>(go, "_prefabId", "SHIPWRECK", "_shipwreckMarker", Scene.Child(go, "Marker").AddComponent<Shipwreck_Marker>().transform,
@@ -76,7 +76,7 @@ namespace Host
         // A physical object of the game: body, box, blank mesh and the class with its saved id, name and health.
         static T Item<T>(string id, string name, InteractiveObjectType type, float health, params object[] fields) where T : InteractiveObject
         {
-            GameObject go = Engine.CreatePrefab(id);
+            GameObject go = Engine.CreatePrefab(name);
             go.layer = Layers.INTERACTIVE_OBJECTS;
             Rigidbody body = go.AddComponent<Rigidbody>();
             body.isKinematic = true;

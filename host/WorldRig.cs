@@ -38,9 +38,7 @@ namespace Host
             Scene.Add<TreeManager>(systems, "_treeSegments", new[] { Log(WorldPrefabs.PalmLog), Log(WorldPrefabs.PalmLog), Log(WorldPrefabs.PalmLog) },
                 "_treeTopSegment", Log(WorldPrefabs.PalmTop));
             Scene.Add<LootContainerManager>(systems, "_slotType", new[] { new LootContainerManager.Slot { Name = "Hardcase", container = LootContainerManager.Containers.Hardcase,
-                items = new[] { new LootContainerManager.SlotItem { Name = "Coconut", prefab = Resources.Load<GameObject>(WorldPrefabs.Coconut), rarity = 60f },
-                    new LootContainerManager.SlotItem { Name = "Knife", prefab = Resources.Load<GameObject>(GatherPrefabs.Knife), rarity = 20f },
-                    new LootContainerManager.SlotItem { Name = "Axe", prefab = Resources.Load<GameObject>(GatherPrefabs.Axe), rarity = 20f } } } });
+                items = new[] { new LootContainerManager.SlotItem { Name = "Coconut", prefab = Resources.Load<GameObject>(WorldPrefabs.Coconut), rarity = 60f } } } });
             Scene.Add<ParticleManager>(systems, "_trailContainer", Scene.Child(systems, "Trails").transform);
             systems.SetActive(true);
             return world;

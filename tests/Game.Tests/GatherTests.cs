@@ -43,7 +43,7 @@ namespace Tests
             NewGame();
             Spawn<InteractiveObject>("Refined Knife");
             Play.Do("press Pickup", "wait 0.5");
-            InteractiveObject_CRAB crab = Spawn<InteractiveObject_CRAB>("CRAB");
+            InteractiveObject_CRAB crab = Spawn<InteractiveObject_CRAB>("Crab");
             Play.Do("press UseItem", "wait 1");
             Assert.False(crab.IsAlive);
             Look("Mouse X", 1f);
@@ -57,7 +57,7 @@ namespace Tests
             NewGame();
             InteractiveObject axe = Spawn<InteractiveObject>("Axe");
             Play.Do("press Pickup", "wait 0.5");
-            InteractiveObject_PALM palm = Spawn<InteractiveObject_PALM>("PALM_TREE");
+            InteractiveObject_PALM palm = Spawn<InteractiveObject_PALM>("Palm Tree");
             Play.Do("hold UseItem 6", "wait 1");
             Assert.False(palm);
             InteractiveObject_PALM_LOG[] logs = Object.FindObjectsOfType<InteractiveObject_PALM_LOG>();
@@ -80,7 +80,7 @@ namespace Tests
             NewGame();
             Spawn<InteractiveObject>("Axe");
             Play.Do("press Pickup", "wait 0.5");
-            InteractiveObject_HARVESTPLANT yucca = Spawn<InteractiveObject_HARVESTPLANT>("YUCCA");
+            InteractiveObject_HARVESTPLANT yucca = Spawn<InteractiveObject_HARVESTPLANT>("Yucca");
             Play.Do("press UseItem", "wait 1");
             Assert.Equal(1, Object.FindObjectsOfType<InteractiveObject>().Count(o => o.DisplayName == "Fibrous Leaves"));
             Assert.False(Scene.Get<GameObject>(yucca, "_fullModel").activeSelf);
@@ -89,7 +89,7 @@ namespace Tests
             yucca.Damage(100f);
             Assert.Equal(1, Object.FindObjectsOfType<InteractiveObject>().Count(o => o.DisplayName == "Fibrous Leaves"));
 
-            InteractiveObject_HARVESTRESOURCE rock = Spawn<InteractiveObject_HARVESTRESOURCE>("ROCK");
+            InteractiveObject_HARVESTRESOURCE rock = Spawn<InteractiveObject_HARVESTRESOURCE>("Rock");
             Play.Do("hold UseItem 6", "wait 1");
             Assert.False(rock);
             Assert.Single(Object.FindObjectsOfType<InteractiveObject>(), o => o.DisplayName == "Stone");
@@ -99,7 +99,7 @@ namespace Tests
         public void Holding_pickup_opens_a_crate_whose_loot_the_player_takes_into_the_inventory()
         {
             NewGame();
-            InteractiveObject_CONTAINER crate = Spawn<InteractiveObject_CONTAINER>("CRATE");
+            InteractiveObject_CONTAINER crate = Spawn<InteractiveObject_CONTAINER>("Crate");
             Vector3 slot = crate.transform.position + new Vector3(0f, 0f, -0.8f);
             Func<InteractiveObject[]> atSlot = () => Object.FindObjectsOfType<InteractiveObject>().Where(o => (o.transform.position - slot).magnitude < 0.01f).ToArray();
             Assert.Empty(atSlot());

@@ -22,6 +22,7 @@ namespace Host
             Menus.Canvas();
             WorldRig.Build();
             CreatureRig.Build();
+            GatherPrefabs.Rig();
             Crafting(player);
             Tools();
             Start();

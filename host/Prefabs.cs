@@ -10,6 +10,7 @@ namespace Host
             WorldPrefabs.Register();
             GamePrefabs.Register();
             CreaturePrefabs.Register();
+            GatherPrefabs.Register();
         }
     }
 }

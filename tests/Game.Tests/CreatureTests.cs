@@ -70,7 +70,7 @@ namespace Tests
             Assert.InRange(Health(), health - 76f, health - 70f);
             Assert.Equal(LandAnimalState.Flee, snake.CurrentState);
 
-            InteractiveObject_CRAB crab = Spawn<InteractiveObject_CRAB>("CRAB");
+            InteractiveObject_CRAB crab = Spawn<InteractiveObject_CRAB>("Crab");
             crab.Damage(10f);
             Play.Do("press Pickup", "wait 0.5");
             Assert.False(crab.IsAlive);

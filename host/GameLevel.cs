@@ -82,10 +82,10 @@ namespace Host
 
         static GameObject Slot(GameObject go, Category category)
         {
-            string name = go.name;
-            Scene.Add<CombinationUISlot>(go, "_category", category, "_nameLabel", Widgets.TextAdapter(go, "Name"),
-                "_previewImage", Widgets.Image(go, "Preview").gameObject.AddComponent<ImageViewAdapter>(),
-                "_button", Widgets.ButtonPresenter<ButtonViewPresenter>(go, name + "Button", ""));
+            // The name on the button, so that a click finds the slot by its recipe's name.
+            var button = Widgets.ButtonPresenter<ButtonViewPresenter>(go, go.name + "Button", "");
+            Scene.Add<CombinationUISlot>(go, "_category", category, "_nameLabel", Widgets.TextAdapter(button.gameObject, "Name"),
+                "_previewImage", Widgets.Image(go, "Preview").gameObject.AddComponent<ImageViewAdapter>(), "_button", button);
             return go;
         }
 

@@ -28,6 +28,7 @@ namespace Host
         static GameObject BuildLifeRaft()
         {
             GameObject go = Body("Life Raft", new Vector3(2f, 0.4f, 2f));
+            go.GetComponent<Rigidbody>().drag = 1f;
             Scene.Add<VehicleMovement>(go, "_operatingPosition", Scene.Child(go, "OperatingPosition").transform,
                 "_handle", Scene.Child(go, "Handle").transform, "_rudder", Scene.Child(go, "Rudder").transform, "_powerCurve", new AnimationCurve { keys = new[] { new Keyframe(0f, 0f), new Keyframe(1f, 1f) } });
             return Item<InteractiveObject_LIFERAFT>(go, InteractiveObjectType.BUILDING_RAFT, "_isInteractive", true, "_invincible", true);

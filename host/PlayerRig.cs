@@ -16,6 +16,7 @@ namespace Host
         {
             GameObject go = Scene.Create("Player");
             go.tag = "Player";
+            go.layer = Layers.PLAYER;
             go.AddComponent<CharacterController>().height = 1.8f;
             go.AddComponent<AudioSource>();
             AudioClip[] none = new AudioClip[0];

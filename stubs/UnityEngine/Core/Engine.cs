@@ -84,7 +84,7 @@ namespace UnityEngine
             {
                 fixedAccumulator -= step;
                 Time.BeginFixedStep();
-                try { Pass(i => i.FixedUpdate); }
+                try { Pass(i => i.FixedUpdate); foreach (Rigidbody r in Object.FindObjectsOfType<Rigidbody>()) r.Step(step); }
                 finally { Time.EndFixedStep(); }
             }
         }

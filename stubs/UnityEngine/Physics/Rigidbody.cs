@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's Rigidbody and joints (engine is absent): values are kept and forces change the velocity at once; nothing is integrated.
+// Stand-in for UnityEngine's Rigidbody and joints (engine is absent): values are kept and forces change the velocity at once; each physics step moves a body by its velocity, slowed by its drag (no gravity, no collisions).
 using System;
 
 namespace UnityEngine
@@ -44,6 +44,13 @@ namespace UnityEngine
         public Vector3 position { get { return transform.position; } set { transform.position = value; } }
         public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
         public Vector3 worldCenterOfMass { get { return transform.TransformPoint(centerOfMass); } }
+
+        internal void Step(float dt)
+        {
+            if (isKinematic || velocity == Vector3.zero) return;
+            velocity *= Mathf.Clamp01(1f - drag * dt);
+            transform.position += velocity * dt;
+        }
 
         public void MovePosition(Vector3 position) { transform.position = position; }
         public void MoveRotation(Quaternion rot) { transform.rotation = rot; }

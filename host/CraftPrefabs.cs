@@ -28,9 +28,16 @@ namespace Host
             Engine.RegisterPrefab(P + "Building/ARCH", Arch);
             Engine.RegisterPrefab(P + "Building/DOOR", Door);
             Engine.RegisterPrefab(P + "Building/STEPS", Steps);
-            Engine.RegisterPrefab(P + "Rafts/RAFT", () => Raft(false));
-            Engine.RegisterPrefab(P + "Rafts/RAFT_FLOOR", () => Raft(true));
-            Engine.RegisterPrefab(P + "Rafts/RAFT_PADDLE", Propulsion);
+            Engine.RegisterPrefab(P + "Building/RAFT", () => Raft(false));
+            Engine.RegisterPrefab(P + "Building/RAFT_FLOOR", () => Raft(true));
+            Engine.RegisterPrefab(P + "Building/RAFT_PADDLE", Propulsion);
+            Engine.RegisterPrefab(P + "Building/CAMPFIRE", Campfire);
+            Engine.RegisterPrefab(P + "Building/SPIT", Spit);
+            Engine.RegisterPrefab(P + "Building/SMOKER", () => Extension<Constructing_SMOKER>("SMOKER", "Smoker", InteractiveObjectType.NONE, ConnectorType.CAMPFIRE_EXTENSION_LEVEL_2));
+            Engine.RegisterPrefab(P + "Building/WATER_COLLECTOR", () => Collector<Constructing_WATER_COLLECTOR>("WATER_COLLECTOR", "Water Collector", ConnectorType.CAMPFIRE_EXTENSION_LEVEL_3, "_attachedPosition"));
+            Engine.RegisterPrefab(P + "Building/RAIN_COLLECTOR", () => Collector<Constructing_RAIN_COLLECTOR>("RAIN_COLLECTOR", "Rain Collector", ConnectorType.NONE, "_containerPosition"));
+            Engine.RegisterPrefab(P + "Farming/FARMING_PLOT", Plot);
+            Engine.RegisterPrefab(P + "Other/FISH_TRAP", FishTrap);
         }
 
         static void Material(string path, string name, InteractiveObjectType type)
@@ -88,7 +95,9 @@ namespace Host
         {
             GameObject go = Engine.CreatePrefab("STRUCTURE_RAFT");
             go.layer = Layers.CONSTRUCTIONS_RAFTS;
-            go.AddComponent<Rigidbody>().mass = 200f;
+            Rigidbody body = go.AddComponent<Rigidbody>();
+            body.mass = 200f;
+            body.drag = 1f;
             Scene.Add<StructureBuoyancy>(go, "_bouyancyCollider", go.AddComponent<BoxCollider>());
             go.AddComponent<Selecting>();
             return Item<Construction_STRUCTURE_RAFT>(go, "Raft", InteractiveObjectType.NONE, MaterialType.NONE, "_structureBuoyancy", go.GetComponent<StructureBuoyancy>());
@@ -197,6 +206,74 @@ namespace Host
                 Connect(go, ConnectorType.VEHICLE_MOTOR, new Vector3(0f, 0f, -1.5f), 180f, Layers.CONNECTOR_FOUNDATION);
             }
             return GamePrefabs.Process(go);
+        }
+
+        // The campfire stands on the ground; the spit and the smoker snap to its extension points, the water collector to the spit's.
+        static GameObject Campfire()
+        {
+            GameObject go = Piece<Construction_CAMPFIRE>("CAMPFIRE", "Campfire", InteractiveObjectType.CRAFTING_FIRE, new Vector3(1f, 0.4f, 1f), new Vector3(0f, 0.2f, 0f),
+                ConnectorType.NONE, 0, true, "STRUCTURE");
+            go.layer = Layers.CONSTRUCTIONS_SMALL;
+            go.AddComponent<PlacementModifier_SnapToTerrain>();
+            Scene.Wire(go.GetComponent<Construction_CAMPFIRE>(), "_canInteract", true, "_sticksTransforms", new[] { Scene.Child(go, "Sticks").transform },
+                "_particles", new[] { Scene.Child(go, "Flames").AddComponent<ParticleSystem>() }, "_light", Scene.Child(go, "Light", false),
+                "_cookingAudio", Scene.Child(go, "Cooking").AddComponent<AudioSource>(), "_burningAudio", Scene.Child(go, "Burning").AddComponent<AudioSource>());
+            Connect(go, ConnectorType.CAMPFIRE_EXTENSION_LEVEL_1, new Vector3(0f, 0.1f, 0f), 0f, Layers.CONNECTOR_PANEL);
+            Connect(go, ConnectorType.CAMPFIRE_EXTENSION_LEVEL_2, new Vector3(0f, 0.2f, 0f), 0f, Layers.CONNECTOR_PANEL);
+            return GamePrefabs.Process(go);
+        }
+
+        static GameObject Extension<T>(string id, string name, InteractiveObjectType type, ConnectorType own, params object[] fields) where T : Constructing
+        {
+            GameObject go = Piece<T>(id, name, type, new Vector3(1.2f, 1.2f, 1.2f), new Vector3(0f, 0.5f, 0f), own, Panels, false, "STRUCTURE", fields);
+            go.layer = Layers.CONSTRUCTIONS_SMALL;
+            go.AddComponent<ConnectorCheck_FoundationBelow>();
+            return GamePrefabs.Process(go);
+        }
+
+        static GameObject Spit()
+        {
+            GameObject go = Extension<Constructing_SPIT>("SPIT", "Spit", InteractiveObjectType.CRAFTING_FIRE_SPIT, ConnectorType.CAMPFIRE_EXTENSION_LEVEL_1, "_canInteract", true);
+            Scene.Wire(go.GetComponent<Constructing_SPIT>(), "_attachedPosition", Scene.Child(go, "Attached").transform);
+            Connect(go, ConnectorType.CAMPFIRE_EXTENSION_LEVEL_3, new Vector3(0f, 1f, 0f), 0f, Layers.CONNECTOR_PANEL);
+            return go;
+        }
+
+        // A collector on a spit, or on the ground (own type NONE), with its water drops.
+        static GameObject Collector<T>(string id, string name, ConnectorType own, string position) where T : Constructing
+        {
+            GameObject go = own == ConnectorType.NONE
+                ? Piece<T>(id, name, InteractiveObjectType.NONE, new Vector3(0.8f, 1f, 0.8f), new Vector3(0f, 0.5f, 0f), own, 0, true, "STRUCTURE")
+                : Extension<T>(id, name, InteractiveObjectType.NONE, own);
+            go.layer = Layers.CONSTRUCTIONS_SMALL;
+            if (own == ConnectorType.NONE) go.AddComponent<PlacementModifier_SnapToTerrain>();
+            Scene.Wire(go.GetComponent<T>(), "_canInteract", true, position, Scene.Child(go, "Container").transform,
+                "_collectingAudio", go.AddComponent<AudioSource>(), "_waterUI", Water(go));
+            return GamePrefabs.Process(go);
+        }
+
+        static WaterUI Water(GameObject go)
+        {
+            GameObject ui = Scene.Child(go, "WaterUI", false);
+            return Scene.Add<WaterUI>(ui, "_fullDropPrefab", Widgets.Image(ui, "FullDrop"), "_emptyDropPrefab", Widgets.Image(ui, "EmptyDrop"),
+                "_fullDropContainer", Scene.Child(ui, "Full").transform, "_emptyDropContainer", Scene.Child(ui, "Empty").transform, "_dropCanvas", ui.AddComponent<Canvas>());
+        }
+
+        static GameObject Plot()
+        {
+            GameObject go = Body("FARMING_PLOT", new Vector3(2f, 0.3f, 2f), Layers.CONSTRUCTIONS_SMALL);
+            go.AddComponent<PlacementModifier_SnapToTerrain>();
+            Item<Farming_PLOT>(go, "Farming Plot", InteractiveObjectType.NONE, MaterialType.NONE, "_isInteractive", true, "_ghostObject", Ghost(go), "_canPlace", true);
+            var positions = new PlantPosition { Positions = new[] { Scene.Child(go, "Plant").transform } };
+            Scene.Wire(go.GetComponent<Plot>(), "_plantPositions", new[] { positions }, "_waterUI", Water(go));
+            return go;
+        }
+
+        static GameObject FishTrap()
+        {
+            GameObject go = Body("FISH_TRAP", new Vector3(0.8f, 0.5f, 0.8f), Layers.INTERACTIVE_OBJECTS);
+            return Item<InteractiveObject_FISHTRAP>(go, "Fish Trap", InteractiveObjectType.BUILDING_TRAP_FISH, MaterialType.NONE, "_canPickup", true, "_canDrag", true,
+                "_isInteractive", true, "_foodPlacementPos", Scene.Child(go, "Bait").transform, "_ghostObject", Ghost(go), "_canPlace", true);
         }
 
         static GameObject Propulsion()

@@ -88,8 +88,10 @@ namespace Host
             Scene.Wire(interacter, "_action", Action("use", interacter.DoInteraction));
             GameObject holding = Scene.Child(look, "HoldingContainer");
             var paddle = new EventItemProxies.ItemProxy { Type = InteractiveObjectType.TOOLS_PADDLE, Proxy = Scene.Child(holding, "Paddle", false) };
+            var drill = new EventItemProxies.ItemProxy { Type = InteractiveObjectType.TOOLS_HAND_DRILL, Proxy = Scene.Child(holding, "HandDrill", false) };
+            drill.Proxy.AddComponent<Animation>();
             Scene.Add<Holder>(go, "_holdingContainer", holding.transform, "_storage", inventory,
-                "_proxies", Scene.Add<EventItemProxies>(go, "_proxies", new[] { paddle }));
+                "_proxies", Scene.Add<EventItemProxies>(go, "_proxies", new[] { paddle, drill }));
             go.AddComponent<User>();
             GameObject joint = Scene.Child(go, "DraggingJoint");
             joint.AddComponent<Rigidbody>().isKinematic = true;

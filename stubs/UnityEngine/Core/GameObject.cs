@@ -75,11 +75,6 @@ namespace UnityEngine
                 return null;
             }
             if (type == typeof(Transform)) return _transform;
-            foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
-            {
-                Type t = req.m_Type0;
-                if (t != null && !t.IsAbstract && GetComponent(t) == null) AddComponent(t);
-            }
             Component c;
             try { c = (Component)Activator.CreateInstance(type, true); }
             catch (System.Reflection.TargetInvocationException e)
@@ -87,7 +82,13 @@ namespace UnityEngine
                 Debug.LogException(e.InnerException ?? e, this);
                 return null;
             }
+            // Attached before its required components are added, so that two components that require each other end.
             Attach(c);
+            foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
+            {
+                Type t = req.m_Type0;
+                if (t != null && !t.IsAbstract && GetComponent(t) == null) AddComponent(t);
+            }
             if (c is MonoBehaviour mb && IsLive) Lifecycle.Activate(mb);
             return c;
         }

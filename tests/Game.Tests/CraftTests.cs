@@ -1,0 +1,187 @@
+using System.Linq;
+using Host;
+using Prinelix.Crafting;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+    public class CraftTests
+    {
+        const string P = "Prefabs/StrandedObjects/";
+
+        static void NewGame()
+        {
+            Play.Start(world: true);
+            // The recipes are static: they let go of the prefabs of the engine that earlier tests ran.
+            CraftingCombinations.LoadCraftingCombinations();
+            CraftingCombinations.LoadBuildingCombinations();
+            MainMenuController.Instance.NewGame();
+            Play.Do("wait 6", "press Escape", "wait 1");
+        }
+
+        static void Spawn(params string[] prefabs)
+        {
+            Play.Do("press Slash");
+            foreach (string prefab in prefabs) Play.Do("click " + prefab, "click CreatePrefabButton");
+            Play.Do("press Slash");
+        }
+
+        static string[] Available()
+        {
+            return Object.FindObjectOfType<Crafter>().AvailableCombinations.Select(c => c.Name).ToArray();
+        }
+
+        static bool Told(string text)
+        {
+            return NotificationSystem.Instance.Notifications.Any(n => n.Text == text);
+        }
+
+        static T Piece<T>(string prefab, Vector3 position, Connector snapTo = null) where T : Constructing
+        {
+            T piece = Object.Instantiate(Resources.Load<GameObject>(P + prefab), position, snapTo ? snapTo.transform.rotation : Quaternion.identity).GetComponent<T>();
+            piece.SnappedConnector = snapTo;
+            piece.Place();
+            return piece;
+        }
+
+        static Connector ConnectorOf(Constructing piece, ConnectorType type)
+        {
+            return piece.MyConnectors.First(c => c.Type == type);
+        }
+
+        [Fact]
+        public void Materials_at_hand_cover_the_recipes_by_type_and_count_and_crafting_takes_them()
+        {
+            NewGame();
+            Spawn("STICK", "STONE", "LASHING");
+            Play.Do("press Crafting", "wait 0.5");
+            Assert.Contains("Crude Hammer", Available());
+            Assert.DoesNotContain("Hand Drill", Available());
+
+            Play.Do("click Crude Hammer", "click CRAFT", "wait 0.5", "hold UseItem 0.2", "wait 0.5");
+            Assert.NotNull(Object.FindObjectOfType<ConstructionObject_HAMMER>());
+            Assert.DoesNotContain(Object.FindObjectsOfType<InteractiveObject>(), o => o.CType.IType == InteractiveObjectType.CRAFTING_STICK);
+        }
+
+        // With the hammer, dive to the sea floor, lay a foundation, snap a wall to its edge, and fail to take the foundation down.
+        [Fact]
+        public void A_wall_snaps_to_the_foundation_which_then_refuses_to_be_destroyed()
+        {
+            NewGame();
+            Play.Do("wait 2");
+            Spawn("CRUDE_HAMMER");
+            Play.Do("wait 0.5", "press Pickup", "wait 0.5", "axis Mouse Y -1", "wait 0.1", "axis Mouse Y 0", "axis Vertical 1", "wait 8", "axis Vertical 0");
+            Spawn("PALM_LOG", "PALM_LOG", "LASHING");
+            Play.Do("press Crafting", "click BuildingTab", "click FoundationButton", "click CRAFT", "wait 0.5", "hold UseItem 0.2", "wait 0.5");
+            var foundation = Object.FindObjectOfType<Construction_FOUNDATION>();
+            Spawn("STICK", "STICK", "STICK", "STICK", "PALM_FROND", "PALM_FROND", "LASHING");
+            Play.Do("axis Mouse Y -1", "wait 0.065", "axis Mouse Y 0", "press Crafting", "click BuildingTab", "click WallButton", "click CRAFT", "wait 0.5", "hold UseItem 0.2", "wait 0.5");
+            var wall = Object.FindObjectOfType<Construction_PANEL>();
+            Assert.True(Vector3.Distance(foundation.transform.position + new Vector3(0f, 0f, -1.5f), wall.transform.position) < 0.01f);
+            Assert.Same(foundation.Structure, wall.Structure);
+
+            Play.Do("axis Mouse Y 1", "wait 0.17", "axis Mouse Y 0", "axis Vertical 1", "wait 1.5", "axis Mouse Y -1", "wait 0.3", "axis Mouse Y 0", "wait 1", "axis Vertical 0", "press UseItem", "wait 1.5");
+            Assert.True(Told("I can't destroy this. It supports building's above it.") && foundation);
+        }
+
+        [Fact]
+        public void Holding_pickup_on_the_life_raft_boards_it_the_axis_paddles_it_and_holding_again_leaves()
+        {
+            NewGame();
+            var raft = Object.FindObjectOfType<InteractiveObject_LIFERAFT>();
+            Vector3 start = raft.transform.position;
+            Play.Do("axis Mouse Y -1", "wait 0.3", "axis Mouse Y 0", "hold Pickup 1");
+            Assert.Same(raft, PlayerMovement.Instance.Vehicle);
+            Play.Do("axis Vertical 1", "wait 3", "axis Vertical 0", "wait 1");
+            Assert.True(raft.transform.position.z > start.z + 1f);
+            Assert.Equal(raft.transform.position, PlayerMovement.Instance.transform.position);
+            Play.Do("hold Pickup 1");
+            Assert.Null(PlayerMovement.Instance.Vehicle);
+        }
+
+        // A raft tile on the water with the paddle on its stern: using the paddle boards it, and the axis rows the whole raft.
+        [Fact]
+        public void The_paddle_on_a_built_raft_boards_and_rows_it()
+        {
+            NewGame();
+            var raft = Piece<Construction_RAFT>("Building/RAFT", new Vector3(40f, 0.4f, -40f));
+            Connector stern = ConnectorOf(raft, ConnectorType.VEHICLE_MOTOR);
+            var paddle = Piece<Constructing_VEHICLE>("Building/RAFT_PADDLE", stern.transform.position, stern);
+            Transform structure = raft.Structure.transform;
+            Vector3 start = structure.position;
+            Assert.True(paddle.Interact());
+            Assert.Same(paddle, PlayerMovement.Instance.Vehicle);
+            Play.Do("axis Vertical 1", "wait 2", "axis Vertical 0");
+            Assert.True(Vector3.Distance(structure.position, start) > 0.5f && paddle.transform.parent == structure);
+            paddle.Interact();
+            Assert.Null(PlayerMovement.Instance.Vehicle);
+        }
+
+        [Fact]
+        public void A_connector_takes_a_free_connector_of_its_type_within_its_tier()
+        {
+            Play.Start();
+            var a = Object.Instantiate(Resources.Load<GameObject>(P + "Building/FOUNDATION")).GetComponent<Construction_FOUNDATION>();
+            var b = Object.Instantiate(Resources.Load<GameObject>(P + "Building/FOUNDATION"), new Vector3(10f, 0f, 0f), Quaternion.identity).GetComponent<Construction_FOUNDATION>();
+            Connector own = a.GetComponent<Connector>(), side = ConnectorOf(b, ConnectorType.FOUNDATION);
+            var placement = new Placement { Position = Vector3.zero, Rotation = Quaternion.identity };
+            Assert.False(own.ConnectTo(ConnectorOf(b, ConnectorType.WALL), placement));
+            Assert.True(own.ConnectTo(side, placement));
+            Assert.Equal(side.transform.position, placement.Position);
+            side.IsValid = false;
+            Assert.False(own.ConnectTo(side, placement));
+            side.IsValid = true;
+            Scene.Wire(own, "_maximumTier", MaterialType.DRIFTWOOD);
+            Assert.False(own.ConnectTo(side, placement));
+        }
+
+        // Each recipe names a listed prefab that the crafter can place: it wakes without errors and its BaseObject is an ICraftable.
+        [Fact]
+        public void Every_recipe_names_a_listed_prefab_that_wakes_as_a_craftable()
+        {
+            NewGame();
+            var errors = new System.Collections.Generic.List<string>();
+            Application.LogCallback log = (text, trace, type) => { if (type != LogType.Log && type != LogType.Warning) errors.Add(text); };
+            Application.logMessageReceived += log;
+            foreach (ConstructionCombination c in CraftingCombinations.CraftingCombos.Concat(CraftingCombinations.BuildingCombinations))
+            {
+                Assert.Contains(Prinelix.Serialization.Prefabs.PrefabReferences, r => r.GameObject == c.Prefab);
+                Assert.True(Object.Instantiate(c.Prefab).GetComponent<BaseObject>() is ICraftable, c.Name);
+            }
+            Play.Do("wait 0.1");
+            Application.logMessageReceived -= log;
+            Assert.Empty(errors);
+        }
+
+        // Pieces placed where the crafter would put them: a piece that others rest on refuses, and goes once they are gone.
+        [Fact]
+        public void Pieces_that_others_rest_on_refuse_to_be_destroyed_until_those_are_gone()
+        {
+            NewGame();
+            var foundation = Piece<Construction_FOUNDATION>("Building/FOUNDATION", new Vector3(0f, -50f, 0f));
+            Connector edge = ConnectorOf(foundation, ConnectorType.WALL);
+            var arch = Piece<Construction_ARCH>("Building/ARCH", edge.transform.position, edge);
+            Connector doorway = Scene.Get<Connector>(arch, "_doorConnector");
+            Piece<Construction_DOOR>("Building/DOOR", doorway.transform.position, doorway);
+            Assert.False(edge.IsValid || doorway.IsValid);
+
+            arch.Damage(1000f);
+            Assert.True(Told("I can't destroy this. It supports a door.") && arch);
+            foundation.Damage(1000f);
+            Assert.True(Told("I can't destroy this. It supports building's above it.") && foundation);
+
+            var raft = Piece<Construction_RAFT>("Building/RAFT", new Vector3(20f, 0f, 0f));
+            Connector deck = ConnectorOf(raft, ConnectorType.RAFT_FLOOR);
+            var floor = Piece<Construction_RAFT>("Building/RAFT_FLOOR", deck.transform.position, deck);
+            raft.Damage(1000f);
+            Assert.True(Told("I can't destroy this. It supports other buildings.") && raft);
+            Construction_STRUCTURE structure = raft.Structure;
+            floor.Damage(1000f);
+            Play.Do("wait 0.1");
+            raft.Damage(1000f);
+            Play.Do("wait 0.1");
+            Assert.False(raft || structure);
+        }
+    }
+}

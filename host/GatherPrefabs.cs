@@ -18,7 +18,6 @@ namespace Host
             Engine.RegisterPrefab(Axe, () => Tool("Axe", InteractiveObjectType.TOOLS_AXE, 25f, "Fells trees and breaks rocks."));
             Engine.RegisterPrefab(Knife, () => Tool("Refined Knife", InteractiveObjectType.TOOLS_REFINED_KNIFE, 10f, "Skins animals."));
             Engine.RegisterPrefab(Leaves, () => Item<InteractiveObject>(Body("Fibrous Leaves"), InteractiveObjectType.CRAFTING_FIBROUS_PLANT, "_canPickup", true));
-            Engine.RegisterPrefab(Stone, () => Item<InteractiveObject>(Body("Stone"), InteractiveObjectType.CRAFTING_ROCK, "_canPickup", true));
             Engine.RegisterPrefab(FishTrap, () =>
             {
                 GameObject go = Body("Fish Trap");
@@ -26,7 +25,7 @@ namespace Host
                 GameObject ghost = Scene.Child(go, "Ghost", false);
                 ghost.AddComponent<MeshFilter>().sharedMesh = new Mesh();
                 ghost.AddComponent<MeshRenderer>();
-                return Item<InteractiveObject_FISHTRAP>(go, InteractiveObjectType.BUILDING_TRAP_FISH, "_isInteractive", true, "_ghostObject", ghost,
+                return Item<InteractiveObject_FISHTRAP>(go, InteractiveObjectType.BUILDING_TRAP_FISH, "_isInteractive", true, "_canPlace", true, "_ghostObject", ghost,
                     "_ghostColliders", Scene.Child(go, "GhostColliders", false), "_foodPlacementPos", Scene.Child(go, "Bait").transform);
             });
             Engine.RegisterPrefab(Fish, () =>

@@ -11,6 +11,7 @@ namespace Host
             GamePrefabs.Register();
             CreaturePrefabs.Register();
             GatherPrefabs.Register();
+            CraftPrefabs.Register();
         }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's Rigidbody and joints (engine is absent): values are kept and forces change the velocity at once; only bodies steered by hand move.
+// Stand-in for UnityEngine's Rigidbody and joints (engine is absent): values are kept and forces change the velocity at once; each physics step moves a body by its velocity, slowed by its drag, onto the colliders below (no gravity).
 using System;
 
 namespace UnityEngine
@@ -48,14 +48,15 @@ namespace UnityEngine
         public void MovePosition(Vector3 position) { transform.position = position; }
         public void MoveRotation(Quaternion rot) { transform.rotation = rot; }
 
-        // A body that the game steers by hand (neither kinematic nor under the engine's gravity) goes at its velocity
-        // each physics step; landing on a solid collider below (not its own) stops it there.
+        // A body that is not kinematic goes at its velocity each physics step, slowed by its drag; landing on a solid
+        // collider below (not its own) stops it there.
         internal static void Simulate(float dt)
         {
             foreach (Object o in Engine.LiveObjects(typeof(Rigidbody)))
             {
                 var b = (Rigidbody)o;
-                if (b.isKinematic || b.useGravity || b.velocity == Vector3.zero) continue;
+                if (b.isKinematic || b.velocity == Vector3.zero) continue;
+                b.velocity *= Mathf.Clamp01(1f - b.drag * dt);
                 Vector3 start = b.position, target = start + b.velocity * dt;
                 foreach (RaycastHit hit in Physics.CastAll(new Vector3(target.x, start.y + 0.5f, target.z), Vector3.down, 0f, 0.5f + Mathf.Max(0f, start.y - target.y),
                     Physics.DefaultRaycastLayers, QueryTriggerInteraction.Ignore))

@@ -16,13 +16,19 @@ namespace Host
 
         public static void Register()
         {
-            Engine.RegisterPrefab(LifeRaft, BuildLifeRaft);
-            Engine.RegisterPrefab(Lighter, BuildLighter);
-            Engine.RegisterPrefab(Bed, BuildBed);
-            Engine.RegisterPrefab(FlareGun, BuildFlareGun);
-            Engine.RegisterPrefab(Banana, () => Food("Banana", InteractiveObjectType.FOOD_BANANA, 105, 10, 1, "_spoilable", true));
-            Engine.RegisterPrefab(WaterBottle, () => Food("Water Bottle", InteractiveObjectType.FOOD_WATER_BOTTLE, 0, 450, 3));
-            Engine.RegisterPrefab(SmallMeat, () => Food("Raw Meat", InteractiveObjectType.FOOD_MEAT_SMALL, 200, 0, 1, "_cook", true));
+            Register(LifeRaft, BuildLifeRaft);
+            Register(Lighter, BuildLighter);
+            Register(Bed, BuildBed);
+            Register(FlareGun, BuildFlareGun);
+            Register(Banana, () => Food("Banana", InteractiveObjectType.FOOD_BANANA, 105, 10, 1, "_spoilable", true));
+            Register(WaterBottle, () => Food("Water Bottle", InteractiveObjectType.FOOD_WATER_BOTTLE, 0, 450, 3));
+            Register(SmallMeat, () => Food("Raw Meat", InteractiveObjectType.FOOD_MEAT_SMALL, 200, 0, 1, "_cook", true));
+        }
+
+        // The prefab's id in Prefabs/Prefabs, as the asset keeps it.
+        static void Register(string path, Func<GameObject> build)
+        {
+            Engine.RegisterPrefab(path, () => { GameObject go = build(); go.GetComponent<SaveablePrefab>().PrefabId = path.Substring(path.LastIndexOf('/') + 1); return go; });
         }
 
         static GameObject BuildLifeRaft()

@@ -1,7 +1,14 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using Host;
 using Prinelix;
 using Prinelix.Crafting;
+using Prinelix.Serialization;
+using Prinelix.Serialization.Json;
 using UnityEngine;
+using Object = UnityEngine.Object;
 using Xunit;
 
 namespace Tests
@@ -22,6 +29,51 @@ namespace Tests
             Play.Do("press Slash", "click " + prefab, "click CreatePrefabButton", "press Slash", "wait 0.5");
         }
 
+        // Saves, lets edit the file as a later game would find it, and continues from the main menu.
+        static void SaveAndContinue(Action<JObject> edit)
+        {
+            SaveManager.Save();
+            var save = SaveManager.LoadSaveFile();
+            edit(save);
+            File.WriteAllText(Path.Combine(Application.persistentDataPath, SaveManager.SAVE_FILE_NAME), save.ToString());
+            Play.Do("press P", "click QUIT", "click YES", "wait 2");
+            MainMenuController.Instance.ContinueGame();
+            Play.Do("wait 5");
+        }
+
+        [Fact]
+        public void Continue_relinks_a_palm_to_its_coconuts_by_reference_and_generates_afresh_a_zone_whose_map_version_changed()
+        {
+            NewGame();
+            Zone start = StrandedWorld.Instance.Zones[12];
+            GameObject palm = Prefabs.CreatePrefabFromId("PALM_TREE");
+            palm.transform.SetParent(start.SaveContainer);
+            palm.transform.position = new Vector3(70f, 0f, -60f);
+            Play.Do("wait 0.5");
+            string[] fruits = Fruits().Select(f => f.ReferenceId).ToArray();
+            // The zone east of the start holds the raft in the save, under a map version that is no longer its map's.
+            SaveAndContinue(save =>
+            {
+                JObject zones = save.GetField("StrandedWorld").GetField("Zones"), east = zones.Children[17], objects = new JObject();
+                objects.AddField("[0]LIFE_RAFT", zones.Children[12].GetField("Objects").Children.First(o => o.GetField("prefab").GetValue<string>() == "LIFE_RAFT"));
+                east.AddField("Objects", objects);
+                east.AddField("Version", 1);
+            });
+
+            Assert.Equal(fruits, Fruits().Select(f => f.ReferenceId));
+            Assert.All(Fruits(), f => Assert.True(f.IsAttached));
+            PlayerMovement.Instance.transform.position = new Vector3(600f, 0.2f, -60f);
+            Play.Do("wait 1");
+            SaveablePrefab[] generated = StrandedWorld.Instance.Zones[17].SaveContainer.GetComponentsInChildren<SaveablePrefab>();
+            Assert.NotEmpty(generated);
+            Assert.DoesNotContain(generated, o => o.PrefabId == "LIFE_RAFT");
+        }
+
+        static List<InteractiveObject_FOOD> Fruits()
+        {
+            return Scene.Get<List<InteractiveObject_FOOD>>(Object.FindObjectOfType<InteractiveObject_PALM>(), "_fruits");
+        }
+
         [Fact]
         public void A_game_saved_from_the_pause_menu_continues_from_My_Game_with_its_clock_player_items_and_objects()
         {
@@ -35,7 +87,10 @@ namespace Tests
             Vector3 position = PlayerMovement.Instance.transform.position;
             float calories = PlayerStatistics.Instance.CaloriesPercent;
 
-            Play.Do("press P", "click QUIT", "click YES", "wait 3", "click MyGameButton", "wait 2", "click ContinueGameButton", "wait 5");
+            Play.Do("press P", "click QUIT", "click YES", "wait 2");
+            // What My Game's Continue button calls (the host run goes through the button).
+            MainMenuController.Instance.ContinueGame();
+            Play.Do("wait 5");
             Assert.Equal(GameState.IN_GAME_STATE_PLAYING, global::Game.State);
             // Afloat, the player rides the waves up and down.
             Assert.True(Vector3.Distance(position, PlayerMovement.Instance.transform.position) < 0.3f);

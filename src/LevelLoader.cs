@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using MovementEffects;
 using Prinelix;
 using Prinelix.Serialization;
@@ -70,7 +71,8 @@ public static class LevelLoader
         {
             var asyncLoads = new List<KeyValuePair<IAsyncLoadable, JObject>>();
 
-            foreach (MonoBehaviour component in Object.FindObjectsOfType<MonoBehaviour>())
+            // The clock and calendar first: the items that others load measure their age by them.
+            foreach (MonoBehaviour component in Object.FindObjectsOfType<MonoBehaviour>().OrderBy(c => c is GameTime || c is GameCalendar ? 0 : 1))
             {
                 // Saved prefabs are restored by their zone, not by type name.
                 if (component is ISaveablePrefab)

@@ -59,6 +59,8 @@ namespace Tests
                 objects.AddField("[0]LIFE_RAFT", zones.Children[12].GetField("Objects").Children.First(o => o.GetField("prefab").GetValue<string>() == "LIFE_RAFT"));
                 east.AddField("Objects", objects);
                 east.AddField("Version", 1);
+                // An id that no prefab has is logged and skipped; the zone loads on.
+                zones.Children[12].GetField("Objects").AddField("[99]GONE", new JObject("{\"prefab\":\"GONE\"}"));
             });
 
             Assert.Equal(fruits, Fruits().Select(f => f.ReferenceId));
@@ -79,13 +81,13 @@ namespace Tests
         public void A_game_saved_from_the_pause_menu_continues_with_its_clock_player_items_and_a_dropped_item()
         {
             NewGame();
-            Spawn("Banana");
-            Play.Do("press Pickup", "wait 1", "press DropItem", "wait 1");
             Spawn("Water Bottle");
+            Play.Do("press Pickup", "wait 1", "press DropItem", "wait 1");
+            Spawn("Banana");
             Play.Do("press Pickup", "wait 1", "axis Vertical 1", "wait 1", "axis Vertical 0", "wait 1");
             Play.Do("press Backslash", "type devtools.time 15", "press Backslash", "press P", "click SaveGamePauseButton");
             Assert.Contains(NotificationSystem.Instance.Notifications, n => n.Text == "Game saved.");
-            Vector3 position = PlayerMovement.Instance.transform.position, banana = Object.FindObjectOfType<InteractiveObject_FOOD>().transform.position;
+            Vector3 position = PlayerMovement.Instance.transform.position, bottle = Object.FindObjectOfType<InteractiveObject_FOOD>().transform.position;
             float calories = PlayerStatistics.Instance.CaloriesPercent;
 
             QuitAndContinue();
@@ -94,9 +96,10 @@ namespace Tests
             Assert.True(Vector3.Distance(position, PlayerMovement.Instance.transform.position) < 0.3f);
             Assert.Equal(15, GameTime.Instance.Hours);
             Assert.Equal(calories, PlayerStatistics.Instance.CaloriesPercent, 2);
-            Assert.Equal("Water Bottle", ((BaseObject)Hands.CurrentObject).DisplayName);
+            // Fresh: the clock is loaded before the held food measures its age.
+            Assert.Equal("Banana", ((InteractiveObject)Hands.CurrentObject).GetDisplayName());
             Assert.Equal(new[] { "Lighter", "Flare Gun" }, Hands.Storage.Storage.Select(i => ((BaseObject)i).DisplayName));
-            Assert.True(Vector3.Distance(banana, Object.FindObjectsOfType<InteractiveObject_FOOD>().Single(f => f.DisplayName == "Banana").transform.position) < 0.01f);
+            Assert.True(Vector3.Distance(bottle, Object.FindObjectsOfType<InteractiveObject_FOOD>().Single(f => f.DisplayName == "Water Bottle").transform.position) < 0.01f);
             Assert.True(Vector3.Distance(new Vector3(60f, 0.2f, -60f), Object.FindObjectOfType<InteractiveObject_LIFERAFT>().transform.position) < 0.01f);
         }
 

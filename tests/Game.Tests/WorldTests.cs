@@ -68,7 +68,8 @@ namespace Tests
             Assert.Same(east, _world.CurrentZone);
             Assert.True(changes > 0 && east.Loaded && !start.Loaded);
             Assert.Empty(start.SaveContainer.GetComponentsInChildren<SaveablePrefab>());
-            Assert.Equal(objects.Length, _world.Save().GetField("Zones").Children[12].GetField("Objects").Children.Count);
+            // With the life raft, which lay in the dynamic container.
+            Assert.Equal(objects.Length + 1, _world.Save().GetField("Zones").Children[12].GetField("Objects").Children.Count);
         }
 
         [Fact]
@@ -76,6 +77,7 @@ namespace Tests
         {
             NewGame();
             Zone start = _world.Zones[12], east = _world.Zones[17];
+            _world.Save();
             string layout = Layout(start);
 
             MoveTo(249.5f);

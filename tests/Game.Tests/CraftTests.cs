@@ -72,7 +72,7 @@ namespace Tests
             Play.Do("wait 2");
             Spawn("CRUDE_HAMMER");
             Play.Do("wait 0.5", "press Pickup", "wait 0.5", "axis Mouse Y -1", "wait 0.1", "axis Mouse Y 0", "axis Vertical 1", "wait 8", "axis Vertical 0");
-            Spawn("PALM_LOG", "PALM_LOG", "LASHING");
+            Spawn("Palm Log", "Palm Log", "LASHING");
             Play.Do("press Crafting", "click BuildingTab", "click FoundationButton", "click CRAFT", "wait 0.5", "hold UseItem 0.2", "wait 0.5");
             var foundation = Object.FindObjectOfType<Construction_FOUNDATION>();
             Spawn("STICK", "STICK", "STICK", "STICK", "PALM_FROND", "PALM_FROND", "LASHING");

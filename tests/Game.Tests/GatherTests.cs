@@ -234,7 +234,7 @@ namespace Tests
             GameObject log = Resources.Load<GameObject>(WorldPrefabs.PalmLog);
             for (int i = 0; i < 15; i++) Holder.Instance.Storage.Push(Object.Instantiate(log).GetComponent<InteractiveObject>());
             Play.Do("hold Pickup 0.5", "wait 0.5");
-            Assert.Equal("Not enough room in inventory.", Scene.Get<Text>(NotificationSystem.Instance, "_notificationText").text);
+            Assert.Contains(NotificationSystem.Instance.Notifications, n => n.Text == "Not enough room in inventory.");
             Play.Do("wait 4.5");
             Assert.Equal(0, crab.Skinned);
             Assert.True(crab);

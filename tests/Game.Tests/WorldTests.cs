@@ -86,6 +86,7 @@ namespace Tests
         {
             NewGame();
             Zone start = _world.Zones[12], east = _world.Zones[17];
+            _world.Save();
             string layout = Layout(start);
 
             MoveTo(249.5f);

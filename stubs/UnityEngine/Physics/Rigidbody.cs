@@ -48,8 +48,8 @@ namespace UnityEngine
         public void MovePosition(Vector3 position) { transform.position = position; }
         public void MoveRotation(Quaternion rot) { transform.rotation = rot; }
 
-        // A body that is not kinematic goes at its velocity each physics step, slowed by its drag; landing on a solid
-        // collider below (not its own) stops it there.
+        // A body that is not kinematic goes at its velocity each physics step, slowed by its drag; one that the game
+        // steers by hand (not under the engine's gravity) stops where it lands on a solid collider below (not its own).
         internal static void Simulate(float dt)
         {
             foreach (Object o in Engine.LiveObjects(typeof(Rigidbody)))
@@ -58,13 +58,14 @@ namespace UnityEngine
                 if (b.isKinematic || b.velocity == Vector3.zero) continue;
                 b.velocity *= Mathf.Clamp01(1f - b.drag * dt);
                 Vector3 start = b.position, target = start + b.velocity * dt;
-                foreach (RaycastHit hit in Physics.CastAll(new Vector3(target.x, start.y + 0.5f, target.z), Vector3.down, 0f, 0.5f + Mathf.Max(0f, start.y - target.y),
-                    Physics.DefaultRaycastLayers, QueryTriggerInteraction.Ignore))
-                {
-                    if (hit.collider.transform.IsChildOf(b.transform) || hit.point.y < target.y) continue;
-                    target.y = hit.point.y;
-                    b.velocity = Vector3.zero;
-                }
+                if (!b.useGravity)
+                    foreach (RaycastHit hit in Physics.CastAll(new Vector3(target.x, start.y + 0.5f, target.z), Vector3.down, 0f, 0.5f + Mathf.Max(0f, start.y - target.y),
+                        Physics.DefaultRaycastLayers, QueryTriggerInteraction.Ignore))
+                    {
+                        if (hit.collider.transform.IsChildOf(b.transform) || hit.point.y < target.y) continue;
+                        target.y = hit.point.y;
+                        b.velocity = Vector3.zero;
+                    }
                 b.position = target;
             }
         }

@@ -47,9 +47,10 @@ namespace Host
         static GameObject BuildLighter()
         {
             GameObject go = Body("Lighter", new Vector3(0.04f, 0.08f, 0.02f));
+            go.AddComponent<Light>().enabled = false;
             Item<InteractiveObject_LIGHTER>(go, InteractiveObjectType.TOOLS_LIGHTER, "_canPickup", true, "_canUse", true, "_canUseOnObjects", true,
                 "_lid", Scene.Child(go, "Lid").transform, "_particles", Scene.Child(go, "Flame", false).transform,
-                "_light", go.AddComponent<Light>(), "_description", "A lighter to start fires.");
+                "_light", go.GetComponent<Light>(), "_description", "A lighter to start fires.");
             return go;
         }
 
@@ -75,7 +76,7 @@ namespace Host
         }
 
         // A prefab's body: a rigidbody with a box collider and a renderer, on the interactive objects' layer.
-        static GameObject Body(string name, Vector3 size)
+        public static GameObject Body(string name, Vector3 size)
         {
             GameObject go = Engine.CreatePrefab(name);
             go.layer = Layers.INTERACTIVE_OBJECTS;
@@ -86,7 +87,7 @@ namespace Host
             return go;
         }
 
-        static GameObject Item<T>(GameObject go, InteractiveObjectType type, params object[] fields) where T : InteractiveObject
+        public static GameObject Item<T>(GameObject go, InteractiveObjectType type, params object[] fields) where T : InteractiveObject
         {
             T item = Scene.Add<T>(go, fields);
             item.CType = new CraftingType { IType = type };

@@ -9,6 +9,7 @@ namespace Host
         {
             WorldPrefabs.Register();
             GamePrefabs.Register();
+            ItemPrefabs.Register();
         }
     }
 }

@@ -172,7 +172,7 @@ namespace Host
             foreach (Component c in go.GetComponents<Component>())
             {
                 if (c is Transform) continue;
-                sb.Append("  " + c.GetType().Name + ":");
+                sb.Append("  " + c.GetType().Name + ":" + (c is Behaviour b ? " enabled=" + b.enabled : ""));
                 // The engine's own components show their serialized values (m_*), as Unity's inspector does.
                 for (Type type = c.GetType(); type != null && type != typeof(Component); type = type.BaseType)
                     foreach (FieldInfo f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))

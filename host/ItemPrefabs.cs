@@ -1,0 +1,108 @@
+// The hand tools, label maker, spear, bow and arrow of Prefabs/Prefabs, built from the game's components.
+using Prinelix.Crafting;
+using UnityEngine;
+using static Host.GamePrefabs;
+
+namespace Host
+{
+    public static class ItemPrefabs
+    {
+        const string Tools = "Prefabs/StrandedObjects/Tools/";
+
+        public static void Register()
+        {
+            Engine.RegisterPrefab(Tools + "FLASHLIGHT", () => Item<InteractiveObject_FLASHLIGHT>(Lit(Body("Flashlight", new Vector3(0.05f, 0.05f, 0.2f))),
+                InteractiveObjectType.TOOLS_FLASHLIGHT, "_canPickup", true, "_canUse", true, "_durabilityPoints", 100f, "_classification", InteractiveObjectClassification.Tool, "_description", "A battery flashlight."));
+            Engine.RegisterPrefab(Tools + "LANTERN", () =>
+            {
+                GameObject go = Body("Lantern", new Vector3(0.2f, 0.3f, 0.2f));
+                return Item<InteractiveObject_LANTERN>(go, InteractiveObjectType.TOOLS_LANTERN, "_canPickup", true, "_canUse", true, "_isInteractive", true,
+                    "_light", Lit(go).GetComponentInChildren<Light>(), "_particles", Scene.Child(go, "Flame", false));
+            });
+            Engine.RegisterPrefab(Tools + "TORCH", () => Item<Interactive_TORCH>(Body("Torch", new Vector3(0.05f, 0.05f, 0.5f)), InteractiveObjectType.TOOLS_TORCH,
+                "_canPickup", true, "_canUse", true));
+            Engine.RegisterPrefab(Tools + "FLARE", () =>
+            {
+                GameObject go = Body("Flare", new Vector3(0.04f, 0.04f, 0.25f));
+                GameObject sparks = Scene.Child(go, "Sparks", false);
+                sparks.AddComponent<ParticleSystem>();
+                return Item<InteractiveObject_FLARE>(go, InteractiveObjectType.TOOLS_FLARE, "_canPickup", true, "_canUse", true, "_singleUse", true,
+                    "_flareLid", Scene.Child(go, "Lid"), "_particles", sparks);
+            });
+            Engine.RegisterPrefab(Tools + "COMPASS", () =>
+            {
+                GameObject go = Body("Compass", new Vector3(0.08f, 0.02f, 0.08f));
+                return Item<InteractiveObject_COMPASS>(go, InteractiveObjectType.TOOLS_COMPASS, "_canPickup", true, "_canUse", true,
+                    "_lid", Scene.Child(go, "Lid").transform, "compassPointer", Scene.Child(go, "Needle").transform, "_waypoint", Scene.Child(go, "Waypoint", false).transform);
+            });
+            Engine.RegisterPrefab(Tools + "LABEL_MAKER", () => Item<InteractiveObject_LABELMAKER>(Body("Label Maker", new Vector3(0.1f, 0.05f, 0.15f)),
+                InteractiveObjectType.TOOLS_LABEL_MAKER, "_canPickup", true, "_canUse", true, "_canUseOnObjects", true));
+            Engine.RegisterPrefab(Tools + "CRUDE_AXE", () => Item<InteractiveObject>(Body("Crude Axe", new Vector3(0.1f, 0.05f, 0.5f)), InteractiveObjectType.TOOLS_CRUDE_AXE,
+                "_canPickup", true, "_canUse", true, "_canUseOnObjects", true, "_canDamage", true, "_damage", 10f, "_durabilityPoints", 3f, "_classification", InteractiveObjectClassification.Tool, "_canSplit", true,
+                "_splittingPrefabs", new[] { new InteractiveObject.SplittingPrefab { Quantity = 2, Prefab = Resources.Load<GameObject>(WorldPrefabs.PalmTop) } },
+                "_description", "A stone lashed to a stick."));
+            Engine.RegisterPrefab(Tools + "CRUDE_SPEAR", () =>
+            {
+                GameObject go = Projectile(Body("Crude Spear", new Vector3(0.05f, 0.05f, 1f)), 1f);
+                return Item<ConstructionObject_SPEAR>(go, InteractiveObjectType.TOOLS_CRUDE_SPEAR, "_canPickup", true, "_canUse", true, "_canUseOnObjects", true,
+                    "_canDamage", true, "_damage", 20f, "_durabilityPoints", 10f, "_canUseSecondary", true, "_spearSpeed", 20f,
+                    "_attachingAnchor", Scene.Child(go, "Anchor").transform, "_ghostObject", Ghost(go));
+            });
+            Engine.RegisterPrefab(Tools + "ARROW", () =>
+            {
+                GameObject go = Projectile(Body("Arrow", new Vector3(0.02f, 0.02f, 0.7f)), 0.4f);
+                return Item<Interacting_ARROW>(go, InteractiveObjectType.TOOLS_ARROW, "_canPickup", true, "_damage", 10f, "_ghostObject", Ghost(go),
+                    "_proxy", Proxy(go, true));
+            });
+            Engine.RegisterPrefab(Tools + "BOW", () =>
+            {
+                GameObject go = Body("Bow", new Vector3(0.05f, 1.2f, 0.1f));
+                return Item<Interacting_BOW>(go, InteractiveObjectType.TOOLS_BOW, "_canPickup", true, "_canUseSecondary", true, "_arrowSpeed", 30f,
+                    "_arrowPrefab", Resources.Load<GameObject>(Tools + "ARROW").GetComponent<Interacting_ARROW>(), "_arrowProxy", Proxy(go, false), "_ghostObject", Ghost(go));
+            });
+        }
+
+        static GameObject Lit(GameObject go)
+        {
+            Scene.Child(go, "Light").AddComponent<Light>();
+            return go;
+        }
+
+        static GameObject Ghost(GameObject go)
+        {
+            GameObject ghost = Scene.Child(go, "Ghost", false);
+            ghost.AddComponent<MeshFilter>().sharedMesh = new Mesh();
+            ghost.AddComponent<MeshRenderer>();
+            return ghost;
+        }
+
+        static BaseObjectProxy Proxy(GameObject go, bool active)
+        {
+            GameObject proxy = Scene.Child(go, "Proxy", active);
+            return Scene.Add<BaseObjectProxy>(proxy, "MeshFilter", proxy.AddComponent<MeshFilter>(), "MeshRenderer", proxy.AddComponent<MeshRenderer>());
+        }
+
+        // A projectile flies by its rigidbody (moved by Flight, the engine's part) and looks ahead of its tip for what it hits.
+        static GameObject Projectile(GameObject go, float head)
+        {
+            go.AddComponent<AudioSource>();
+            Scene.Add<ProjectileMovement>(go, "_collisionDetection", new RaycastProjectileCollisionDetection(), "_projectileHead", head,
+                "_collisionLayermask", (LayerMask)~(1 << Layers.PLAYER | 1 << Layers.IGNORE_RAYCAST), "_autoAimLayermask", (LayerMask)0,
+                "_audio", go.GetComponent<AudioSource>(), "_trailRenderer", Scene.Child(go, "Trail").AddComponent<TrailRenderer>(), "_gib", Engine.CreatePrefab("Gib"));
+            go.AddComponent<Flight>();
+            return go;
+        }
+    }
+
+    // The engine's integration of a body in flight: a fired projectile falls and moves along its velocity each physics step.
+    public class Flight : MonoBehaviour
+    {
+        void FixedUpdate()
+        {
+            Rigidbody body = GetComponent<Rigidbody>();
+            if (!body || body.isKinematic || !GetComponent<ProjectileMovement>().enabled) return;
+            if (body.useGravity) body.velocity += Physics.gravity * Time.fixedDeltaTime;
+            body.position += body.velocity * Time.fixedDeltaTime;
+        }
+    }
+}

@@ -30,15 +30,18 @@ namespace Tests
             return item;
         }
 
-        // Two keys at once: the first held while the second is pressed (or held a while).
-        static void With(string held, params string[] commands)
+        // An action's key held down through the commands; check runs before it is let go.
+        static void With(string held, System.Action check, params string[] commands)
         {
             KeyCode key = CInput.GetPrimaryKeyCode(held).Value;
             Input.SetKey(key, true);
             Play.Do(commands);
+            check();
             Input.SetKey(key, false);
             Play.Do("wait 0.1");
         }
+
+        static Light Light(Component item) => Scene.Get<Light>(item, "_light");
 
         [Fact]
         public void Looking_at_an_item_selects_it_a_held_Pickup_runs_its_action_and_a_tap_picks_it_up()
@@ -93,6 +96,79 @@ namespace Tests
             Assert.False(last.IsPickedUp);
             Play.Do("press FreeHands", "wait 0.1");
             Assert.IsType<InteractiveObject_FLAREGUN>(Hands.CurrentObject);
+        }
+    
+        [Fact]
+        public void Each_hit_of_the_axe_damages_the_target_and_costs_a_durability_point_and_the_last_breaks_it_into_pieces()
+        {
+            NewGame();
+            var axe = Spawn<InteractiveObject>("Crude Axe");
+            var crate = Spawn<InteractiveObject_CONTAINER>("CRATE", false);
+            int pieces = Object.FindObjectsOfType<InteractiveObject_PALM_LOG>().Length;
+            Play.Do("press UseItem", "wait 1");
+            Assert.Equal(90f, crate.HealthPoints);
+            Assert.Equal(2f, axe.DurabilityPoints);
+            Play.Do("press UseItem", "wait 1", "press UseItem", "wait 1");
+            Assert.True(axe == null && Hands.CurrentObject == null);
+            Assert.Equal(pieces + 2, Object.FindObjectsOfType<InteractiveObject_PALM_LOG>().Length);
+        }
+
+        [Fact]
+        public void In_the_water_an_item_is_refused_only_when_it_is_constrained_under_water()
+        {
+            NewGame();
+            Play.Do("press Alpha1", "axis Vertical 1", "wait 3", "axis Vertical 0", "wait 1");
+            var lighter = (InteractiveObject_LIGHTER)Hands.CurrentObject;
+            Scene.Wire(lighter, "_usingConstraints", UsingConstraint.Underwater);
+            With("UseItem", () => Assert.False(Light(lighter).enabled), "wait 0.2");
+            Scene.Wire(lighter, "_usingConstraints", UsingConstraint.None);
+            With("UseItem", () => Assert.True(Light(lighter).enabled), "wait 0.2");
+            Assert.False(Light(lighter).enabled);
+        }
+
+        [Fact]
+        public void The_hand_tools_light_burn_fire_and_point_as_their_classes_say()
+        {
+            NewGame();
+            var flashlight = Spawn<InteractiveObject_FLASHLIGHT>("Flashlight");
+            // Held, the use repeats (no clip paces it here), and each use drains its own second a second.
+            With("UseItem", () => Assert.True(flashlight.GetComponentInChildren<Light>().enabled), "wait 0.5");
+            Assert.InRange(flashlight.DurabilityPoints, 50f, 99.5f);
+            Assert.False(flashlight.GetComponentInChildren<Light>().enabled);
+
+            Play.Do("press FreeHands");
+            Spawn<Interactive_TORCH>("Torch");
+            Play.Do("press UseItem", "wait 1");
+            Assert.True(Light(PlayerTorch.Instance).enabled);
+            Play.Do("press FreeHands", "wait 0.1");
+            Assert.False(Light(PlayerTorch.Instance).enabled);
+
+            var flare = Spawn<InteractiveObject_FLARE>("Flare");
+            Play.Do("press UseItem", "wait 1", "press FreeHands");
+            Assert.True(Scene.Get<GameObject>(flare, "_particles").activeSelf && !Scene.Get<GameObject>(flare, "_flareLid").activeSelf);
+
+            var compass = Spawn<InteractiveObject_COMPASS>("Compass");
+            Vector3 here = PlayerMovement.Instance.transform.position;
+            Play.Do("press UseItem", "wait 1", "press FreeHands", "press Alpha6", "wait 0.5");
+            Assert.Equal(here, Scene.Get<Transform>(compass, "_waypoint").position);
+
+            Play.Do("press Alpha2", "wait 0.5", "press UseItem", "wait 1");
+            Assert.Equal(1f, ((InteractiveObject)Hands.CurrentObject).DurabilityPoints);
+            Assert.Contains(Object.FindObjectsOfType<Rigidbody>(), b => b.name == "Flare(Clone)" && b.velocity.magnitude == 50f);
+        }
+
+        [Fact]
+        public void The_label_maker_renames_the_target_from_the_typed_text_and_Escape_closes_it_unchanged()
+        {
+            NewGame();
+            Spawn<InteractiveObject_LABELMAKER>("Label Maker");
+            var bed = Spawn<ConstructionObject_BED>("Bed", false);
+            Play.Do("press UseItem", "wait 1", "type CAMP");
+            Assert.Equal("CAMP", bed.DisplayName);
+            Assert.Equal("CAMP", bed.Selecting.DisplayName);
+            Play.Do("press UseItem", "wait 1", "press Escape", "wait 0.1");
+            Assert.False(Scene.Get<GameObject>(Labelmaker.Instance, "_labelMakerGameObject").activeSelf);
+            Assert.Equal("CAMP", bed.DisplayName);
         }
     }
 }

@@ -43,21 +43,21 @@ namespace Host
                 "_description", "A stone lashed to a stick."));
             Engine.RegisterPrefab(Tools + "CRUDE_SPEAR", () =>
             {
-                GameObject go = Projectile(Body("Crude Spear", new Vector3(0.05f, 0.05f, 1f)), 1f);
+                GameObject go = Projectile(Body("Crude Spear", new Vector3(0.05f, 0.05f, 1f)), 0.5f);
                 return Item<ConstructionObject_SPEAR>(go, InteractiveObjectType.TOOLS_CRUDE_SPEAR, "_canPickup", true, "_canUse", true, "_canUseOnObjects", true,
                     "_canDamage", true, "_damage", 20f, "_durabilityPoints", 10f, "_canUseSecondary", true, "_spearSpeed", 20f,
                     "_attachingAnchor", Scene.Child(go, "Anchor").transform, "_ghostObject", Ghost(go));
             });
             Engine.RegisterPrefab(Tools + "ARROW", () =>
             {
-                GameObject go = Projectile(Body("Arrow", new Vector3(0.02f, 0.02f, 0.7f)), 0.4f);
+                GameObject go = Projectile(Body("Arrow", new Vector3(0.02f, 0.02f, 0.7f)), 0.35f);
                 return Item<Interacting_ARROW>(go, InteractiveObjectType.TOOLS_ARROW, "_canPickup", true, "_damage", 10f, "_ghostObject", Ghost(go),
                     "_proxy", Proxy(go, true));
             });
             Engine.RegisterPrefab(Tools + "BOW", () =>
             {
                 GameObject go = Body("Bow", new Vector3(0.05f, 1.2f, 0.1f));
-                return Item<Interacting_BOW>(go, InteractiveObjectType.TOOLS_BOW, "_canPickup", true, "_canUseSecondary", true, "_arrowSpeed", 30f,
+                return Item<Interacting_BOW>(go, InteractiveObjectType.TOOLS_BOW, "_canPickup", true, "_canUseSecondary", true, "_arrowSpeed", 15f,
                     "_arrowPrefab", Resources.Load<GameObject>(Tools + "ARROW").GetComponent<Interacting_ARROW>(), "_arrowProxy", Proxy(go, false), "_ghostObject", Ghost(go));
             });
         }

@@ -170,5 +170,39 @@ namespace Tests
             Assert.False(Scene.Get<GameObject>(Labelmaker.Instance, "_labelMakerGameObject").activeSelf);
             Assert.Equal("CAMP", bed.DisplayName);
         }
+    
+        [Fact]
+        public void The_spear_kills_and_carries_a_crab_and_a_use_collects_the_catch()
+        {
+            NewGame();
+            var spear = Spawn<ConstructionObject_SPEAR>("Crude Spear");
+            var crab = Spawn<InteractiveObject_CRAB>("CRAB", false);
+            Play.Do("press UseItem", "wait 1");
+            Assert.False(crab.IsAlive);
+            Assert.Same(spear.AttachingAnchor, crab.transform.parent);
+            Play.Do("press UseItem", "wait 1");
+            Assert.True(Bag.Has(crab));
+            Assert.Same(spear, Hands.CurrentObject);
+        }
+
+        [Fact]
+        public void A_thrown_spear_and_an_arrow_loosed_from_the_bow_fly_and_stick_in_what_they_hit()
+        {
+            NewGame();
+            var spear = Spawn<ConstructionObject_SPEAR>("Crude Spear");
+            var crate = Spawn<InteractiveObject_CONTAINER>("CRATE", false);
+            With("DragObject", () => { }, "wait 0.3", "press UseItem", "wait 1");
+            Assert.Null(Hands.CurrentObject);
+            Assert.Same(crate.transform, spear.transform.parent);
+
+            Play.Do("axis Mouse X 1", "wait 0.5", "axis Mouse X 0", "wait 1");
+            var bow = Spawn<Interacting_BOW>("Bow");
+            Spawn<Interacting_ARROW>("Arrow");
+            var arrow = Spawn<Interacting_ARROW>("Arrow");
+            crate = Spawn<InteractiveObject_CONTAINER>("CRATE", false);
+            With("DragObject", () => Assert.True(bow.Reloaded), "wait 0.3", "press UseItem", "wait 1");
+            Assert.Single(Bag.SlotData, s => s.Objects.Count == 1 && s.Objects[0] is Interacting_ARROW);
+            Assert.Contains(Object.FindObjectsOfType<Interacting_ARROW>(), a => a.transform.parent == crate.transform);
+        }
     }
 }

@@ -204,5 +204,18 @@ namespace Tests
             Assert.Single(Bag.SlotData, s => s.Objects.Count == 1 && s.Objects[0] is Interacting_ARROW);
             Assert.Contains(Object.FindObjectsOfType<Interacting_ARROW>(), a => a.transform.parent == crate.transform);
         }
+    
+        [Fact]
+        public void DragObject_drags_an_item_with_the_view_and_UseItem_throws_it_free()
+        {
+            NewGame();
+            var banana = Spawn<InteractiveObject_FOOD>("Banana", false);
+            Vector3 start = banana.transform.position;
+            With("DragObject", () => Assert.False(banana.IsDragging), "wait 0.2", "axis Mouse X 1", "wait 0.3", "axis Mouse X 0", "wait 1",
+                "press UseItem", "wait 0.1");
+            Assert.True(Vector3.Distance(start, banana.transform.position) > 0.5f);
+            Assert.Equal(0f, banana.rigidbody.drag);
+            Assert.Equal(6f, banana.rigidbody.velocity.magnitude, 1);
+        }
     }
 }

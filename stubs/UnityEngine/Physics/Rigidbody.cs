@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's Rigidbody and joints (engine is absent): values are kept and forces change the velocity at once; nothing is integrated.
+// Stand-in for UnityEngine's Rigidbody and joints (engine is absent): values are kept and forces change the velocity at once; nothing is integrated; a spring joint's body follows its moves.
 using System;
 
 namespace UnityEngine
@@ -45,7 +45,14 @@ namespace UnityEngine
         public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
         public Vector3 worldCenterOfMass { get { return transform.TransformPoint(centerOfMass); } }
 
-        public void MovePosition(Vector3 position) { transform.position = position; }
+        // A spring joint on this body carries its connected body along by the same move (a stiff spring).
+        public void MovePosition(Vector3 position)
+        {
+            Vector3 moved = position - transform.position;
+            transform.position = position;
+            foreach (SpringJoint joint in GetComponents<SpringJoint>())
+                if (joint.connectedBody) joint.connectedBody.position += moved;
+        }
         public void MoveRotation(Quaternion rot) { transform.rotation = rot; }
 
         public Vector3 GetPointVelocity(Vector3 worldPoint)

@@ -12,6 +12,7 @@ namespace Host
             CreaturePrefabs.Register();
             GatherPrefabs.Register();
             CraftPrefabs.Register();
+            ItemPrefabs.Register();
         }
     }
 }

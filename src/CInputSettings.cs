@@ -78,8 +78,7 @@ public class CInputSettings : Singleton<CInputSettings> {
 
     /// <summary>
     /// Updates the keys that already exist without clearing, then defines the axes again. Scroll
-    /// keys are left as they are, and PauseMenu is changed through the short overload, without
-    /// Escape.
+    /// keys are left as they are, and PauseMenu keeps Escape as its fixed primary key.
     /// </summary>
     public static void ReloadInput(InputSettings settings)
     {
@@ -100,7 +99,7 @@ public class CInputSettings : Singleton<CInputSettings> {
         CInput.ChangeKey("EDITOR_Clone", settings.KEYS_CLONE_MAP_EDITOR);
         CInput.ChangeKey("EDITOR_Delete", settings.KEYS_DELETE_MAP_EDITOR);
  
-        CInput.ChangeKey("PauseMenu", settings.KEYS_PAUSE_MENU);
+        CInput.SetKey("PauseMenu", "Escape", settings.KEYS_PAUSE_MENU);
 
         CInput.ChangeKey("Inventory", settings.KEYS_INVENTORY);
         CInput.ChangeKey("Crafting", settings.KEYS_CRAFTING);

@@ -63,21 +63,12 @@ namespace Host
 
         static GameObject Body(string name)
         {
-            GameObject go = Engine.CreatePrefab(name);
-            go.layer = Layers.INTERACTIVE_OBJECTS;
-            go.AddComponent<Rigidbody>();
-            go.AddComponent<BoxCollider>().size = new Vector3(0.2f, 0.2f, 0.4f);
-            go.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard"));
-            go.AddComponent<Selecting>();
-            return go;
+            return GamePrefabs.Body(name, new Vector3(0.2f, 0.2f, 0.4f));
         }
 
         static GameObject Item<T>(GameObject go, InteractiveObjectType type, params object[] fields) where T : InteractiveObject
         {
-            T item = Scene.Add<T>(go, fields);
-            item.CType = new CraftingType { IType = type };
-            item.DisplayName = go.name;
-            return GamePrefabs.Process(go);
+            return GamePrefabs.Item<T>(go, type, fields);
         }
     }
 }

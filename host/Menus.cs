@@ -112,13 +112,7 @@ namespace Host
             slot.AddComponent<Button>();
             Scene.Add<MapSlot>(slot, "PreviewImage", Texture(slot, "Preview"));
 
-            GameObject entry = Engine.CreatePrefab("MapEntry");
-            entry.AddComponent<Button>();
-            Scene.Add<MapEntry>(entry,
-                "Name", Widgets.TextAdapter(entry, "MapName"),
-                "Author", Widgets.TextAdapter(entry, "MapAuthor"),
-                "Description", Widgets.TextAdapter(entry, "MapDescription"),
-                "SmallImagePreview", Texture(entry, "Preview"));
+            GameObject entry = EditorMenus.MapEntryPrefab();
 
             GameObject go = Scene.Create("MyGame");
             GameObject panel = Widgets.Panel(go, "MyGamePanel");

@@ -96,7 +96,8 @@ namespace Tests
             Engine.Run(0.5f);
             Assert.Equal(LandAnimalState.Hide, crab.CurrentState);
             Assert.Same(crab, near.HideChild);
-            Engine.Run(15f);
+            for (int i = 0; i < 150 && Equals(crab.CurrentState, LandAnimalState.Hide); i++)
+                Engine.Run(0.1f);
             Assert.Equal(LandAnimalState.Idle, crab.CurrentState);
             Assert.InRange(Vector3.Distance(crab.transform.position, near.transform.position), 0f, 1f);
             Assert.False(near.Occupied);

@@ -12,9 +12,6 @@ namespace Host
             Rigs.Systems();
             Rigs.Sky();
             WeatherRig.Build();
-            GameObject particles = Scene.Create("Particles");
-            Scene.Add<ParticleManager>(particles, "_trailContainer", Scene.Child(particles, "Trails").transform);
-            particles.SetActive(true);
             Rigs.Console();
             Menus.Canvas();
             PlaneSet();

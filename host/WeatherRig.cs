@@ -1,4 +1,4 @@
-// The weather, temperature, tide, ocean and clouds of levels 1 and 2, and the main camera's image effects (the stand-in
+// The weather, temperature, tide, ocean, particles and clouds of levels 1 and 2, and the main camera's image effects (the stand-in
 // renders nothing, so these only compute).
 using System.Collections.Generic;
 using Prinelix.PostEffects;
@@ -44,6 +44,7 @@ namespace Host
                 "_middayWaterColor", new Color(0.1f, 0.4f, 0.5f),
                 "_morningUnderwaterColor", new Color(0.02f, 0.1f, 0.15f),
                 "_middayUnderwaterColor", new Color(0.05f, 0.3f, 0.4f));
+            Scene.Add<ParticleManager>(ocean, "_trailContainer", Scene.Child(ocean, "Trails").transform);
 
             GameObject clouds = Scene.Child(go, "Clouds");
             clouds.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("BravaNia/Atmosphere/Clouds"));

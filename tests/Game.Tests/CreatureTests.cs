@@ -29,7 +29,7 @@ namespace Tests
             return Host.Scene.Get<float>(PlayerStatistics.Instance, "_health");
         }
 
-        [Fact(Skip = "Fails since the creatures, gathering, items and crafting rigs were joined in one level; open in its issue")]
+        [Fact]
         public void Fish_a_whale_and_birds_move_around_the_swimmer_and_a_shark_circles_and_bites_then_flees_when_hurt()
         {
             PlayerMovement player = NewGame();

@@ -52,7 +52,7 @@ namespace Tests
             return crab;
         }
 
-        [Fact(Skip = "Fails since the creatures, gathering, items and crafting rigs were joined in one level; open in its issue")]
+        [Fact]
         public void The_axe_fells_a_palm_into_joined_logs_and_splits_off_a_loose_log()
         {
             NewGame();

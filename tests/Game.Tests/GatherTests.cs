@@ -20,9 +20,9 @@ namespace Tests
         }
 
         // Spawned with the testing console one step in front of the player.
-        static T Spawn<T>(string label) where T : Component
+        static T Spawn<T>(string label, string then = "wait 0.5") where T : Component
         {
-            Play.Do("press Slash", "click " + label, "click CreatePrefabButton", "press Slash", "wait 0.5");
+            Play.Do("press Slash", "click " + label, "click CreatePrefabButton", "press Slash", then);
             return Object.FindObjectsOfType<T>().OrderBy(c => (c.transform.position - new Vector3(60f, 2f, -59f)).sqrMagnitude).First();
         }
 
@@ -36,19 +36,17 @@ namespace Tests
             Play.Do("axis " + axis + " " + value, "wait 0.2", "axis " + axis + " 0", "wait 0.5");
         }
 
-        // A dead crab in front of the player, who holds the refined knife and looks at it again (the skin action is offered
-        // as the look enters a skinnable object).
+        // A dead crab on the raft before the player, who holds the refined knife and looks down at it (the skin action is
+        // offered as the look enters a skinnable object). The crab flees off the raft: a step back, and a blow as it appears.
         static InteractiveObject_CRAB DeadCrabBeforeKnife()
         {
             NewGame();
             Spawn<InteractiveObject>("Refined Knife");
-            Play.Do("press Pickup", "wait 0.5");
-            InteractiveObject_CRAB crab = Spawn<InteractiveObject_CRAB>("Crab");
-            crab.Damage(10f);
-            Play.Do("wait 1");
+            Play.Do("press Pickup", "wait 0.5", "axis Vertical -1", "wait 0.3", "axis Vertical 0");
+            InteractiveObject_CRAB crab = Spawn<InteractiveObject_CRAB>("Crab", "press UseItem");
+            Play.Do("wait 3");
             Assert.False(crab.IsAlive);
-            Look("Mouse X", 1f);
-            Look("Mouse X", -1f);
+            Look("Mouse Y", -0.75f);
             return crab;
         }
 
@@ -216,7 +214,7 @@ namespace Tests
             Assert.False(Scene.Get<bool>(trap, "_caughtFish"));
         }
 
-        [Fact(Skip = "Fails since the creatures, gathering, items and crafting rigs were joined in one level; open in its issue")]
+        [Fact]
         public void Holding_pickup_with_the_knife_skins_a_dead_crab_into_small_meat()
         {
             InteractiveObject_CRAB crab = DeadCrabBeforeKnife();
@@ -227,7 +225,7 @@ namespace Tests
             Assert.False(crab);
         }
 
-        [Fact(Skip = "Fails since the creatures, gathering, items and crafting rigs were joined in one level; open in its issue")]
+        [Fact]
         public void With_the_inventory_full_skinning_is_refused()
         {
             InteractiveObject_CRAB crab = DeadCrabBeforeKnife();

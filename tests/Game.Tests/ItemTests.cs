@@ -171,13 +171,14 @@ namespace Tests
             Assert.Equal("CAMP", bed.DisplayName);
         }
     
-        [Fact(Skip = "Fails since the creatures, gathering, items and crafting rigs were joined in one level; open in its issue")]
+        [Fact]
         public void The_spear_kills_and_carries_a_crab_and_a_use_collects_the_catch()
         {
             NewGame();
             var spear = Spawn<ConstructionObject_SPEAR>("Crude Spear");
-            var crab = Spawn<InteractiveObject_CRAB>("Crab", false);
-            Play.Do("press UseItem", "wait 1");
+            // The crab flees off the raft: it is stabbed as it appears.
+            Play.Do("press Slash", "click Crab", "click CreatePrefabButton", "press Slash", "press UseItem", "wait 1");
+            var crab = Object.FindObjectsOfType<InteractiveObject_CRAB>().Last();
             Assert.False(crab.IsAlive);
             Assert.Same(spear.AttachingAnchor, crab.transform.parent);
             Play.Do("press UseItem", "wait 1");

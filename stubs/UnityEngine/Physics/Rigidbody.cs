@@ -56,7 +56,8 @@ namespace UnityEngine
         public void MoveRotation(Quaternion rot) { transform.rotation = rot; }
 
         // A body that is not kinematic goes at its velocity each physics step, slowed by its drag; one that the game
-        // steers by hand (not under the engine's gravity) stops where it lands on a solid collider below (not its own).
+        // steers by hand (not under the engine's gravity) stops where it lands on a solid collider below (not its own), one
+        // under gravity where its fall crosses the top of one.
         internal static void Simulate(float dt)
         {
             foreach (Object o in Engine.LiveObjects(typeof(Rigidbody)))
@@ -65,11 +66,11 @@ namespace UnityEngine
                 if (b.isKinematic || b.velocity == Vector3.zero) continue;
                 b.velocity *= Mathf.Clamp01(1f - b.drag * dt);
                 Vector3 start = b.position, target = start + b.velocity * dt;
-                if (!b.useGravity)
+                if (!b.useGravity || b.velocity.y < 0f)
                     foreach (RaycastHit hit in Physics.CastAll(new Vector3(target.x, start.y + 0.5f, target.z), Vector3.down, 0f, 0.5f + Mathf.Max(0f, start.y - target.y),
                         Physics.DefaultRaycastLayers, QueryTriggerInteraction.Ignore))
                     {
-                        if (hit.collider.transform.IsChildOf(b.transform) || hit.point.y < target.y) continue;
+                        if (hit.collider.transform.IsChildOf(b.transform) || hit.point.y < target.y || b.useGravity && hit.point.y > start.y) continue;
                         target.y = hit.point.y;
                         b.velocity = Vector3.zero;
                     }

@@ -1,0 +1,78 @@
+using System.Linq;
+using Host;
+using Prinelix;
+using Prinelix.Crafting;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+    public class WaterTests
+    {
+        const string P = "Prefabs/StrandedObjects/";
+
+        // New Game, the intro skipped: the player on the life raft at sea.
+        static void NewGame()
+        {
+            Play.Start(world: true);
+            MainMenuController.Instance.NewGame();
+            Play.Do("wait 6", "press Escape", "wait 3");
+        }
+
+        // Spawned with the testing console in front of the player, and picked up with a tap of Pickup.
+        static T Spawn<T>(string prefab, bool pickUp = true) where T : Component
+        {
+            Play.Do("press Slash", "click " + prefab, "click CreatePrefabButton", "press Slash", "wait 0.5");
+            T item = Object.FindObjectsOfType<T>().Last();
+            if (pickUp) Play.Do("press Pickup", "wait 0.5");
+            return item;
+        }
+
+        static T Piece<T>(string prefab, Vector3 position, Connector snapTo = null) where T : Constructing
+        {
+            T piece = Object.Instantiate(Resources.Load<GameObject>(P + "Building/" + prefab), position, Quaternion.identity).GetComponent<T>();
+            piece.SnappedConnector = snapTo;
+            piece.Place();
+            return piece;
+        }
+
+        static T Item<T>(string path, Vector3 position) where T : Component
+        {
+            return Object.Instantiate(Resources.Load<GameObject>(path), position, Quaternion.identity).GetComponent<T>();
+        }
+
+        // The storm at full humidity is the day's weather and starts now; it builds for 30 game minutes before it rains.
+        static void Storm()
+        {
+            AtmosphereStorm storm = AtmosphereStorm.Instance;
+            storm.CurrentWeatherEvent = storm.WeatherEvents[0];
+            storm.StartWeatherEvent();
+        }
+
+        // Away from the zone (it is saved and unloaded), a storm rains meanwhile, and back (the zone loads its objects).
+        [Fact]
+        public void Rain_that_fell_while_the_zone_was_away_is_caught_up_by_the_rain_collector_and_the_bucket_on_load()
+        {
+            NewGame();
+            Transform player = PlayerMovement.Instance.transform;
+            Vector3 here = player.position;
+            var collector = Piece<Constructing_RAIN_COLLECTOR>("RAIN_COLLECTOR", here + new Vector3(0f, 0f, 3f));
+            var bottle = Item<InteractiveObject_FOOD>(GamePrefabs.WaterBottle, here);
+            bottle.Servings = 0;
+            collector.InteractWithObject(bottle);
+            Item<InteractiveObject_BUCKET>(WaterPrefabs.Bucket, here + new Vector3(2f, 1f, 0f));
+            Play.Do("wait 1");
+            Zone zone = StrandedWorld.Instance.CurrentZone;
+
+            player.position = here + new Vector3(700f, 0f, 0f);
+            Play.Do("wait 3");
+            Assert.False(zone.Loaded);
+            Storm();
+            player.position = here;
+            Play.Do("wait 3");
+            Assert.True(zone.Loaded);
+            Assert.Equal(2, Object.FindObjectOfType<Constructing_RAIN_COLLECTOR>().Container.Servings);
+            Assert.Equal(1, Object.FindObjectOfType<InteractiveObject_BUCKET>().Servings);
+        }
+    }
+}

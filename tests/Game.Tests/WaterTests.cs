@@ -49,6 +49,46 @@ namespace Tests
             storm.StartWeatherEvent();
         }
 
+        // A bucket left out in the rain gains a serving every 29 game minutes; held, it pours into the bottle in hand; dipped in the sea it is full of sea water.
+        [Fact]
+        public void Rain_fills_a_bucket_left_out_its_fresh_water_pours_into_a_bottle_and_the_sea_fills_it_with_salt_water()
+        {
+            NewGame();
+            var bottle = Spawn<InteractiveObject_FOOD>("Water Bottle");
+            Play.Do("press UseItem", "wait 1", "press FreeHands", "wait 0.5");
+            var bucket = Spawn<InteractiveObject_BUCKET>("Bucket", false);
+            Storm();
+            Play.Do("wait 100");
+            Assert.Equal(1, bucket.Servings);
+            Assert.Equal("Bucket Fresh Water", bucket.Selecting.DisplayName);
+
+            Play.Do("press Alpha3", "wait 0.5", "hold Pickup 0.5", "wait 0.2");
+            Assert.Equal(3, bottle.Servings);
+            Assert.Equal(0, bucket.Servings);
+
+            Play.Do("press FreeHands", "wait 0.5", "press Pickup", "wait 0.5", "axis Mouse Y -1", "wait 0.1", "axis Mouse Y 0", "axis Vertical 1", "wait 3", "axis Vertical 0");
+            Assert.True(bucket.IsSalty && bucket.Servings == 5);
+        }
+
+        [Fact]
+        public void Sea_water_is_not_poured_and_a_tilted_loose_bucket_spills_a_serving_a_frame_until_empty_and_fresh_again()
+        {
+            NewGame();
+            var bucket = Item<InteractiveObject_BUCKET>(WaterPrefabs.Bucket, new Vector3(60f, -1f, -58f));
+            var bottle = Item<InteractiveObject_FOOD>(GamePrefabs.WaterBottle, new Vector3(61f, 1f, -58f));
+            bottle.Servings = 1;
+            Engine.Step(2);
+            Assert.False(bucket.InteractWithObject(bottle));
+            Assert.Equal(1, bottle.Servings);
+
+            bucket.transform.position = new Vector3(60f, 1f, -58f);
+            bucket.transform.rotation = Quaternion.Euler(90f, 0f, 0f);
+            Engine.Step(2);
+            Assert.True(bucket.IsSalty && bucket.Servings == 3);
+            Engine.Step(3);
+            Assert.False(bucket.IsSalty || bucket.Servings != 0);
+        }
+
         // Away from the zone (it is saved and unloaded), a storm rains meanwhile, and back (the zone loads its objects).
         [Fact]
         public void Rain_that_fell_while_the_zone_was_away_is_caught_up_by_the_rain_collector_and_the_bucket_on_load()

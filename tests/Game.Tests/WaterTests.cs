@@ -89,6 +89,25 @@ namespace Tests
             Assert.False(bucket.IsSalty || bucket.Servings != 0);
         }
 
+        // A bucket of sea water on the spit of a burning fire: the collector on the spit fills its bottle by a serving a burnt hour when the clock jumps.
+        [Fact]
+        public void The_water_collector_on_a_spit_fills_its_bottle_from_the_cooking_bucket_and_catches_up_when_the_fire_burns_hours()
+        {
+            NewGame();
+            var fire = Piece<Construction_CAMPFIRE>("CAMPFIRE", new Vector3(60f, 0.4f, -58.5f));
+            var spit = Piece<Constructing_SPIT>("SPIT", fire.transform.position, fire.MyConnectors.First(c => c.Type == ConnectorType.CAMPFIRE_EXTENSION_LEVEL_1));
+            var collector = Piece<Constructing_WATER_COLLECTOR>("WATER_COLLECTOR", spit.transform.position, spit.MyConnectors.First(c => c.Type == ConnectorType.CAMPFIRE_EXTENSION_LEVEL_3));
+            var bucket = Item<InteractiveObject_BUCKET>(WaterPrefabs.Bucket, new Vector3(60f, -1f, -58f));
+            var bottle = Item<InteractiveObject_FOOD>(GamePrefabs.WaterBottle, new Vector3(61f, 1f, -58f));
+            bottle.Servings = 0;
+            Engine.Step(2);
+            Assert.True(spit.InteractWithObject(bucket) && collector.InteractWithObject(bottle));
+            fire.Light();
+            GameTime.Instance.MilitaryTime += 2f;
+            Assert.Equal(2, bottle.Servings);
+            Assert.Equal(3, bucket.Servings);
+        }
+
         // Away from the zone (it is saved and unloaded), a storm rains meanwhile, and back (the zone loads its objects).
         [Fact]
         public void Rain_that_fell_while_the_zone_was_away_is_caught_up_by_the_rain_collector_and_the_bucket_on_load()

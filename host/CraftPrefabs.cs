@@ -253,7 +253,7 @@ namespace Host
 
         static WaterUI Water(GameObject go)
         {
-            GameObject ui = Scene.Child(go, "WaterUI", false);
+            GameObject ui = Scene.Child(go, "WaterUI");
             return Scene.Add<WaterUI>(ui, "_fullDropPrefab", Widgets.Image(ui, "FullDrop"), "_emptyDropPrefab", Widgets.Image(ui, "EmptyDrop"),
                 "_fullDropContainer", Scene.Child(ui, "Full").transform, "_emptyDropContainer", Scene.Child(ui, "Empty").transform, "_dropCanvas", ui.AddComponent<Canvas>());
         }

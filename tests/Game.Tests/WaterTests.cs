@@ -3,6 +3,7 @@ using Host;
 using Prinelix;
 using Prinelix.Crafting;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Tests
@@ -130,7 +131,9 @@ namespace Tests
             player.position = here;
             Play.Do("wait 3");
             Assert.True(zone.Loaded);
-            Assert.Equal(2, Object.FindObjectOfType<Constructing_RAIN_COLLECTOR>().Container.Servings);
+            collector = Object.FindObjectOfType<Constructing_RAIN_COLLECTOR>();
+            Assert.Equal(2, collector.Container.Servings);
+            Assert.Equal(2, collector.GetComponentsInChildren<Image>().Count(i => i.enabled && i.transform.parent.name == "Full"));
             Assert.Equal(1, Object.FindObjectOfType<InteractiveObject_BUCKET>().Servings);
         }
     }

@@ -26,7 +26,7 @@ namespace Host
         }
 
         // The prefab's id in Prefabs/Prefabs, as the asset keeps it.
-        static void Register(string path, Func<GameObject> build)
+        public static void Register(string path, Func<GameObject> build)
         {
             Engine.RegisterPrefab(path, () => { GameObject go = build(); go.GetComponent<SaveablePrefab>().PrefabId = path.Substring(path.LastIndexOf('/') + 1); return go; });
         }

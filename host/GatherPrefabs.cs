@@ -15,10 +15,10 @@ namespace Host
 
         public static void Register()
         {
-            Engine.RegisterPrefab(Axe, () => Tool("Axe", InteractiveObjectType.TOOLS_AXE, 25f, "Fells trees and breaks rocks."));
-            Engine.RegisterPrefab(Knife, () => Tool("Refined Knife", InteractiveObjectType.TOOLS_REFINED_KNIFE, 10f, "Skins animals."));
-            Engine.RegisterPrefab(Leaves, () => Item<InteractiveObject>(Body("Fibrous Leaves"), InteractiveObjectType.CRAFTING_FIBROUS_PLANT, "_canPickup", true));
-            Engine.RegisterPrefab(FishTrap, () =>
+            GamePrefabs.Register(Axe, () => Tool("Axe", InteractiveObjectType.TOOLS_AXE, 25f, "Fells trees and breaks rocks."));
+            GamePrefabs.Register(Knife, () => Tool("Refined Knife", InteractiveObjectType.TOOLS_REFINED_KNIFE, 10f, "Skins animals."));
+            GamePrefabs.Register(Leaves, () => Item<InteractiveObject>(Body("Fibrous Leaves"), InteractiveObjectType.CRAFTING_FIBROUS_PLANT, "_canPickup", true));
+            GamePrefabs.Register(FishTrap, () =>
             {
                 GameObject go = Body("Fish Trap");
                 go.layer = Layers.CONSTRUCTIONS;
@@ -28,7 +28,7 @@ namespace Host
                 return Item<InteractiveObject_FISHTRAP>(go, InteractiveObjectType.BUILDING_TRAP_FISH, "_isInteractive", true, "_canPlace", true, "_ghostObject", ghost,
                     "_ghostColliders", Scene.Child(go, "GhostColliders", false), "_foodPlacementPos", Scene.Child(go, "Bait").transform);
             });
-            Engine.RegisterPrefab(Fish, () =>
+            GamePrefabs.Register(Fish, () =>
             {
                 GameObject go = Body("Fish");
                 go.AddComponent<Animator>();

@@ -11,17 +11,17 @@ namespace Host
 
         public static void Register()
         {
-            Engine.RegisterPrefab(Tools + "FLASHLIGHT", () => Item<InteractiveObject_FLASHLIGHT>(Lit(Body("Flashlight", new Vector3(0.05f, 0.05f, 0.2f))),
+            GamePrefabs.Register(Tools + "FLASHLIGHT", () => Item<InteractiveObject_FLASHLIGHT>(Lit(Body("Flashlight", new Vector3(0.05f, 0.05f, 0.2f))),
                 InteractiveObjectType.TOOLS_FLASHLIGHT, "_canPickup", true, "_canUse", true, "_durabilityPoints", 100f, "_classification", InteractiveObjectClassification.Tool, "_description", "A battery flashlight."));
-            Engine.RegisterPrefab(Tools + "LANTERN", () =>
+            GamePrefabs.Register(Tools + "LANTERN", () =>
             {
                 GameObject go = Body("Lantern", new Vector3(0.2f, 0.3f, 0.2f));
                 return Item<InteractiveObject_LANTERN>(go, InteractiveObjectType.TOOLS_LANTERN, "_canPickup", true, "_canUse", true, "_isInteractive", true,
                     "_light", Lit(go).GetComponentInChildren<Light>(), "_particles", Scene.Child(go, "Flame", false));
             });
-            Engine.RegisterPrefab(Tools + "TORCH", () => Item<Interactive_TORCH>(Body("Torch", new Vector3(0.05f, 0.05f, 0.5f)), InteractiveObjectType.TOOLS_TORCH,
+            GamePrefabs.Register(Tools + "TORCH", () => Item<Interactive_TORCH>(Body("Torch", new Vector3(0.05f, 0.05f, 0.5f)), InteractiveObjectType.TOOLS_TORCH,
                 "_canPickup", true, "_canUse", true));
-            Engine.RegisterPrefab(Tools + "FLARE", () =>
+            GamePrefabs.Register(Tools + "FLARE", () =>
             {
                 GameObject go = Body("Flare", new Vector3(0.04f, 0.04f, 0.25f));
                 GameObject sparks = Scene.Child(go, "Sparks", false);
@@ -29,32 +29,32 @@ namespace Host
                 return Item<InteractiveObject_FLARE>(go, InteractiveObjectType.TOOLS_FLARE, "_canPickup", true, "_canUse", true, "_singleUse", true,
                     "_flareLid", Scene.Child(go, "Lid"), "_particles", sparks);
             });
-            Engine.RegisterPrefab(Tools + "COMPASS", () =>
+            GamePrefabs.Register(Tools + "COMPASS", () =>
             {
                 GameObject go = Body("Compass", new Vector3(0.08f, 0.02f, 0.08f));
                 return Item<InteractiveObject_COMPASS>(go, InteractiveObjectType.TOOLS_COMPASS, "_canPickup", true, "_canUse", true,
                     "_lid", Scene.Child(go, "Lid").transform, "compassPointer", Scene.Child(go, "Needle").transform, "_waypoint", Scene.Child(go, "Waypoint", false).transform);
             });
-            Engine.RegisterPrefab(Tools + "LABEL_MAKER", () => Item<InteractiveObject_LABELMAKER>(Body("Label Maker", new Vector3(0.1f, 0.05f, 0.15f)),
+            GamePrefabs.Register(Tools + "LABEL_MAKER", () => Item<InteractiveObject_LABELMAKER>(Body("Label Maker", new Vector3(0.1f, 0.05f, 0.15f)),
                 InteractiveObjectType.TOOLS_LABEL_MAKER, "_canPickup", true, "_canUse", true, "_canUseOnObjects", true));
-            Engine.RegisterPrefab(Tools + "CRUDE_AXE", () => Item<InteractiveObject>(Body("Crude Axe", new Vector3(0.1f, 0.05f, 0.5f)), InteractiveObjectType.TOOLS_CRUDE_AXE,
+            GamePrefabs.Register(Tools + "CRUDE_AXE", () => Item<InteractiveObject>(Body("Crude Axe", new Vector3(0.1f, 0.05f, 0.5f)), InteractiveObjectType.TOOLS_CRUDE_AXE,
                 "_canPickup", true, "_canUse", true, "_canUseOnObjects", true, "_canDamage", true, "_damage", 10f, "_durabilityPoints", 3f, "_classification", InteractiveObjectClassification.Tool, "_canSplit", true,
                 "_splittingPrefabs", new[] { new InteractiveObject.SplittingPrefab { Quantity = 2, Prefab = Resources.Load<GameObject>(WorldPrefabs.PalmTop) } },
                 "_description", "A stone lashed to a stick."));
-            Engine.RegisterPrefab(Tools + "CRUDE_SPEAR", () =>
+            GamePrefabs.Register(Tools + "CRUDE_SPEAR", () =>
             {
                 GameObject go = Projectile(Body("Crude Spear", new Vector3(0.05f, 0.05f, 1f)), 0.5f);
                 return Item<ConstructionObject_SPEAR>(go, InteractiveObjectType.TOOLS_CRUDE_SPEAR, "_canPickup", true, "_canUse", true, "_canUseOnObjects", true,
                     "_canDamage", true, "_damage", 20f, "_durabilityPoints", 10f, "_canUseSecondary", true, "_spearSpeed", 20f,
                     "_attachingAnchor", Scene.Child(go, "Anchor").transform, "_ghostObject", Ghost(go));
             });
-            Engine.RegisterPrefab(Tools + "ARROW", () =>
+            GamePrefabs.Register(Tools + "ARROW", () =>
             {
                 GameObject go = Projectile(Body("Arrow", new Vector3(0.02f, 0.02f, 0.7f)), 0.35f);
                 return Item<Interacting_ARROW>(go, InteractiveObjectType.TOOLS_ARROW, "_canPickup", true, "_damage", 10f, "_ghostObject", Ghost(go),
                     "_proxy", Proxy(go, true));
             });
-            Engine.RegisterPrefab(Tools + "BOW", () =>
+            GamePrefabs.Register(Tools + "BOW", () =>
             {
                 GameObject go = Body("Bow", new Vector3(0.05f, 1.2f, 0.1f));
                 return Item<Interacting_BOW>(go, InteractiveObjectType.TOOLS_BOW, "_canPickup", true, "_canUseSecondary", true, "_arrowSpeed", 15f,

@@ -33,7 +33,7 @@ namespace Host
             Engine.RegisterPrefab(P + "Building/RAFT_PADDLE", Propulsion);
             Engine.RegisterPrefab(P + "Building/CAMPFIRE", Campfire);
             Engine.RegisterPrefab(P + "Building/SPIT", Spit);
-            Engine.RegisterPrefab(P + "Building/SMOKER", () => Extension<Constructing_SMOKER>("SMOKER", "Smoker", InteractiveObjectType.NONE, ConnectorType.CAMPFIRE_EXTENSION_LEVEL_2));
+            Engine.RegisterPrefab(P + "Building/SMOKER", Smoker);
             Engine.RegisterPrefab(P + "Building/WATER_COLLECTOR", () => Collector<Constructing_WATER_COLLECTOR>("WATER_COLLECTOR", "Water Collector", ConnectorType.CAMPFIRE_EXTENSION_LEVEL_3, "_attachedPosition"));
             Engine.RegisterPrefab(P + "Building/RAIN_COLLECTOR", () => Collector<Constructing_RAIN_COLLECTOR>("RAIN_COLLECTOR", "Rain Collector", ConnectorType.NONE, "_containerPosition"));
             Engine.RegisterPrefab(P + "Farming/FARMING_PLOT", Plot);
@@ -219,7 +219,27 @@ namespace Host
                 "_cookingAudio", Scene.Child(go, "Cooking").AddComponent<AudioSource>(), "_burningAudio", Scene.Child(go, "Burning").AddComponent<AudioSource>());
             Connect(go, ConnectorType.CAMPFIRE_EXTENSION_LEVEL_1, new Vector3(0f, 0.1f, 0f), 0f, Layers.CONNECTOR_PANEL);
             Connect(go, ConnectorType.CAMPFIRE_EXTENSION_LEVEL_2, new Vector3(0f, 0.2f, 0f), 0f, Layers.CONNECTOR_PANEL);
+            Scene.Add<BurningTrigger>(Trigger(go, 0.3f), "_fire", go.GetComponent<Construction_CAMPFIRE>());
             return GamePrefabs.Process(go);
+        }
+
+        static GameObject Smoker()
+        {
+            GameObject go = Extension<Constructing_SMOKER>("SMOKER", "Smoker", InteractiveObjectType.NONE, ConnectorType.CAMPFIRE_EXTENSION_LEVEL_2);
+            Scene.Add<SmokingTrigger>(Trigger(go, 0.9f), "_smoker", go.GetComponent<Constructing_SMOKER>());
+            return go;
+        }
+
+        // A trigger box of 1 x 0.6 x 1 at that height, on the layer that rays pass through.
+        static GameObject Trigger(GameObject go, float height)
+        {
+            GameObject trigger = Scene.Child(go, "Trigger");
+            trigger.layer = Layers.IGNORE_RAYCAST;
+            BoxCollider box = trigger.AddComponent<BoxCollider>();
+            box.isTrigger = true;
+            box.center = new Vector3(0f, height, 0f);
+            box.size = new Vector3(1f, 0.6f, 1f);
+            return trigger;
         }
 
         static GameObject Extension<T>(string id, string name, InteractiveObjectType type, ConnectorType own, params object[] fields) where T : Constructing

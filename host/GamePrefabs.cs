@@ -70,14 +70,14 @@ namespace Host
                 "_description", "Fires a flare into the sky.");
         }
 
-        // Food of so many calories and so much water in so many servings; raw meat cooks in an hour.
+        // Food of so many calories and so much water in so many servings; raw meat cooks in an hour and smokes in six.
         static GameObject Food(string name, InteractiveObjectType type, int calories, int hydration, int servings, params object[] more)
         {
             GameObject go = Body(name, new Vector3(0.1f, 0.1f, 0.2f));
             bool cook = more.Length > 0 && (string)more[0] == "_cook";
             Item<InteractiveObject_FOOD>(go, type, "_canPickup", true, "_canUse", true, "_canDrag", true, "_calories", calories, "_hydration", hydration,
                 "_servings", servings, "_classification", InteractiveObjectClassification.Food);
-            if (cook) go.AddComponent<Cooking>();
+            if (cook) Scene.Add<Smoking>(go, "_smokingHours", 6f).gameObject.AddComponent<Cooking>();
             else Scene.Wire(go.GetComponent<InteractiveObject_FOOD>(), more);
             return Process(go);
         }

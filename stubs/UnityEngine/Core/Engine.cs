@@ -84,7 +84,7 @@ namespace UnityEngine
             {
                 fixedAccumulator -= step;
                 Time.BeginFixedStep();
-                try { Pass(i => i.FixedUpdate); Rigidbody.Simulate(step); }
+                try { Pass(i => i.FixedUpdate); Rigidbody.Simulate(step); Triggers.Step(); }
                 finally { Time.EndFixedStep(); }
             }
         }

@@ -230,9 +230,10 @@ namespace Host
             return go;
         }
 
-        // A trigger box of 1 x 0.6 x 1 at that height, on the layer that rays pass through.
+        // A trigger box of 1 x 0.6 x 1 at that height, on the layer that rays pass through, which does not meet the default layer of the crafter's ghost.
         static GameObject Trigger(GameObject go, float height)
         {
+            Physics.IgnoreLayerCollision(Layers.IGNORE_RAYCAST, 0);
             GameObject trigger = Scene.Child(go, "Trigger");
             trigger.layer = Layers.IGNORE_RAYCAST;
             BoxCollider box = trigger.AddComponent<BoxCollider>();

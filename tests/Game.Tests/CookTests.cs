@@ -11,16 +11,22 @@ namespace Tests
     {
         const string P = "Prefabs/StrandedObjects/";
 
-        // New Game at 11 o'clock with a campfire placed just ahead of the life raft and that piece snapped to its connector.
-        static Construction_CAMPFIRE NewGameWithFire<T>(ConnectorType on, out T piece) where T : Constructing
+        // New Game at 11 o'clock on the life raft.
+        static void NewGame()
         {
             Play.Start(world: true);
+            // The recipes are static: they let go of the prefabs of the engine that earlier tests ran.
+            CraftingCombinations.LoadCraftingCombinations();
+            CraftingCombinations.LoadBuildingCombinations();
             MainMenuController.Instance.NewGame();
             Play.Do("wait 6", "press Escape", "wait 3");
-            var fire = Place<Construction_CAMPFIRE>("CAMPFIRE", new Vector3(60f, 0.4f, -58.5f), null);
-            Connector connector = fire.MyConnectors.First(c => c.Type == on);
-            piece = Place<T>(typeof(T) == typeof(Constructing_SPIT) ? "SPIT" : "SMOKER", connector.transform.position, connector);
-            return fire;
+        }
+
+        // A campfire placed just ahead of the life raft, as the crafter places it.
+        static Construction_CAMPFIRE NewGameWithFire()
+        {
+            NewGame();
+            return Place<Construction_CAMPFIRE>("CAMPFIRE", new Vector3(60f, 0.4f, -58.5f), null);
         }
 
         static T Place<T>(string prefab, Vector3 position, Connector snapTo) where T : Constructing
@@ -43,14 +49,18 @@ namespace Tests
             Play.Do("press Backslash", "type devtools.time " + hour, "press Backslash", "wait 0.1");
         }
 
+        // The spit crafted onto the fire as a player does it, with the meat in hand.
         [Fact]
-        public void Meat_in_the_burning_fire_and_meat_held_onto_its_spit_cook_and_stay_cooked_past_done()
+        public void Meat_in_the_burning_fire_and_meat_held_onto_its_spit_cook_stay_cooked_past_done_and_come_off_the_spit()
         {
-            Construction_CAMPFIRE fire = NewGameWithFire(ConnectorType.CAMPFIRE_EXTENSION_LEVEL_1, out Constructing_SPIT spit);
+            Construction_CAMPFIRE fire = NewGameWithFire();
             fire.Light();
             InteractiveObject_FOOD inFire = Meat(fire, 0.3f);
             Play.Do("press Slash", "click Raw Meat", "click CreatePrefabButton", "press Slash", "wait 0.5", "press Pickup", "wait 0.5",
-                "axis Mouse Y -1", "wait 0.1", "axis Mouse Y 0", "hold Pickup 1", "wait 0.2");
+                "press Slash", "click STICK", "click CreatePrefabButton", "click CreatePrefabButton", "click CreatePrefabButton", "press Slash",
+                "axis Mouse Y -1", "wait 0.14", "axis Mouse Y 0", "press Crafting", "wait 0.5", "click Spit", "click CRAFT", "wait 0.5", "hold UseItem 0.2", "wait 0.5",
+                "hold Pickup 1", "wait 0.2");
+            var spit = Object.FindObjectOfType<Constructing_SPIT>();
             InteractiveObject_FOOD onSpit = spit.Food;
             Assert.True(onSpit && onSpit != inFire && spit.IsCooking);
             Assert.Equal("Spit - Raw Meat", spit.Selecting.DisplayName);
@@ -59,13 +69,15 @@ namespace Tests
             Clock(13);
             Assert.Equal(0f, inFire.Cooking.GetCookingProgress());
             Assert.Equal(0f, onSpit.Cooking.GetCookingProgress());
+            Play.Do("hold Pickup 1", "wait 0.5");
+            Assert.True(onSpit.IsPickedUp && !spit.Food);
         }
 
         // The fire cooks no longer than its fuel lasts: half an hour of fuel leaves a two-hour jump's meat half cooked and the fire out.
         [Fact]
         public void A_time_jump_cooks_only_as_long_as_the_fuel_lasts()
         {
-            Construction_CAMPFIRE fire = NewGameWithFire(ConnectorType.CAMPFIRE_EXTENSION_LEVEL_1, out Constructing_SPIT spit);
+            Construction_CAMPFIRE fire = NewGameWithFire();
             Scene.Wire(fire, "_fuelHours", 0.5f);
             fire.Light();
             InteractiveObject_FOOD meat = Meat(fire, 0.3f);
@@ -79,7 +91,9 @@ namespace Tests
         [Fact]
         public void Meat_in_the_smoker_over_a_burning_fire_is_smoked_after_its_hours_and_no_longer_spoils()
         {
-            Construction_CAMPFIRE fire = NewGameWithFire(ConnectorType.CAMPFIRE_EXTENSION_LEVEL_2, out Constructing_SMOKER smoker);
+            Construction_CAMPFIRE fire = NewGameWithFire();
+            Connector connector = fire.MyConnectors.First(c => c.Type == ConnectorType.CAMPFIRE_EXTENSION_LEVEL_2);
+            Place<Constructing_SMOKER>("SMOKER", connector.transform.position, connector);
             InteractiveObject_FOOD meat = Meat(fire, 1.1f);
             Play.Do("wait 0.1");
             Clock(18);

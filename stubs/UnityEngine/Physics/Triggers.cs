@@ -9,12 +9,13 @@ namespace UnityEngine
 {
     internal static class Triggers
     {
+        static readonly string[] messages = { "OnTriggerEnter", "OnTriggerStay", "OnTriggerExit" };
         static HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
 
         static bool Listens(GameObject go)
         {
             foreach (MonoBehaviour b in go.GetComponents<MonoBehaviour>())
-                foreach (string name in new[] { "OnTriggerEnter", "OnTriggerStay", "OnTriggerExit" })
+                foreach (string name in messages)
                     if (Lifecycle.FindMethod(b.GetType(), name, true) != null) return true;
             return false;
         }

@@ -253,9 +253,11 @@ namespace Host
 
         static WaterUI Water(GameObject go)
         {
-            GameObject ui = Scene.Child(go, "WaterUI", false);
+            // Hidden by its canvas until Show.
+            GameObject ui = Scene.Child(go, "WaterUI");
+            ui.AddComponent<Canvas>().enabled = false;
             return Scene.Add<WaterUI>(ui, "_fullDropPrefab", Widgets.Image(ui, "FullDrop"), "_emptyDropPrefab", Widgets.Image(ui, "EmptyDrop"),
-                "_fullDropContainer", Scene.Child(ui, "Full").transform, "_emptyDropContainer", Scene.Child(ui, "Empty").transform, "_dropCanvas", ui.AddComponent<Canvas>());
+                "_fullDropContainer", Scene.Child(ui, "Full").transform, "_emptyDropContainer", Scene.Child(ui, "Empty").transform, "_dropCanvas", ui.GetComponent<Canvas>());
         }
 
         static GameObject Plot()
@@ -263,8 +265,15 @@ namespace Host
             GameObject go = Body("FARMING_PLOT", new Vector3(2f, 0.3f, 2f), Layers.CONSTRUCTIONS_SMALL);
             go.AddComponent<PlacementModifier_SnapToTerrain>();
             Item<Farming_PLOT>(go, "Farming Plot", InteractiveObjectType.NONE, MaterialType.NONE, "_isInteractive", true, "_ghostObject", Ghost(go), "_canPlace", true);
-            var positions = new PlantPosition { Positions = new[] { Scene.Child(go, "Plant").transform } };
-            Scene.Wire(go.GetComponent<Plot>(), "_plantPositions", new[] { positions }, "_waterUI", Water(go));
+            // Entry n holds the spots of a crop of n + 1 plants, on a 2 x 2 grid.
+            var spots = new Transform[4];
+            var positions = new PlantPosition[4];
+            for (int i = 0; i < 4; i++)
+            {
+                (spots[i] = Scene.Child(go, "Plant" + i).transform).localPosition = new Vector3(i % 2 - 0.5f, 0.15f, i / 2 - 0.5f);
+                positions[i] = new PlantPosition { Positions = spots[..(i + 1)] };
+            }
+            Scene.Wire(go.GetComponent<Plot>(), "_plantPositions", positions, "_waterUI", Water(go));
             return go;
         }
 

@@ -24,6 +24,7 @@ namespace Host
             CreatureRig.Build();
             GatherPrefabs.Rig();
             Crafting(player);
+            FarmPrefabs.Rig();
             Tools();
             Start();
         }

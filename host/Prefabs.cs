@@ -13,6 +13,7 @@ namespace Host
             GatherPrefabs.Register();
             CraftPrefabs.Register();
             ItemPrefabs.Register();
+            FarmPrefabs.Register();
         }
     }
 }

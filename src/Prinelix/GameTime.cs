@@ -252,7 +252,7 @@ namespace Prinelix
 			_normalizedTime = _tick / GAME_DAY_DURATION;
 
 			// Example: a normalized time of 0.5 gives 43200 seconds, so 12:00:00.
-			_seconds = Mathf.RoundToInt(_normalizedTime * SECONDS_IN_ONE_DAY);
+			_seconds = Mathf.Min(Mathf.RoundToInt(_normalizedTime * SECONDS_IN_ONE_DAY), SECONDS_IN_ONE_DAY - 1);
 
 			Hours = _seconds / SECONDS_IN_ONE_HOUR;
 			_minutes = (_seconds % SECONDS_IN_ONE_HOUR) / MINUTES_IN_ONE_HOUR;

@@ -90,5 +90,52 @@ namespace Tests
             Assert.Equal(3, Fruit());
             Assert.Equal(InteractiveObjectType.FOOD_KURA, Holder.Instance.CurrentObject.CType.IType);
         }
+
+        // Quwawa grows in 6 days: a stage a quarter of that, the last at 6 days, when its fruit hangs.
+        [Fact]
+        public void Plants_go_up_a_stage_each_quarter_of_the_growth_time_and_bear_fruit_once_it_is_past()
+        {
+            Plot plot = Planted("QUWAWA");
+            int[] expected = { 0, 0, 1, 2, 2, 3, 4 };
+            for (int day = 1; day <= 6; day++)
+            {
+                Days(1, plot);
+                Assert.Equal(Enumerable.Repeat(expected[day], 4), Stages(plot));
+                Assert.Equal(day < 6 ? 0 : 4, Fruit());
+            }
+        }
+
+        [Fact]
+        public void Rain_waters_the_crop_on_the_next_poll()
+        {
+            Plot plot = Planted("KURA");
+            Days(1);
+            Assert.Equal(2, Bars(plot));
+            AtmosphereStorm.Instance.CurrentWeatherEvent = AtmosphereStorm.Instance.WeatherEvents[0];
+            AtmosphereStorm.Instance.StartWeatherEvent();
+            Play.Do("wait 40");
+            Assert.Equal(2, Bars(plot));
+            Play.Do("wait 36");
+            Assert.Equal(5, Bars(plot));
+        }
+
+        // A day dry costs three bars; the second kills the crop, which no water brings back, and the hoe clears it.
+        [Fact]
+        public void Two_days_dry_kill_the_crop_and_the_hoe_clears_the_plot()
+        {
+            Plot plot = Planted("POTATO");
+            Days(2);
+            Assert.Equal(0, Bars(plot));
+            Plant[] plants = plot.GetComponentsInChildren<Plant>();
+            Assert.All(plants, p => Assert.True(Host.Scene.Get<GameObject>(p, "_deadStage").activeSelf));
+            Assert.Equal(new[] { -1, -1, -1, -1 }, Stages(plot));
+            Assert.False(plot.WaterCrop(false));
+
+            var hoe = Object.Instantiate(Resources.Load<GameObject>(P + "Tools/CRUDE_HOE")).GetComponent<Constructable_HOE>();
+            Assert.True(plot.GetComponent<Farming_PLOT>().InteractWithObject(hoe));
+            Assert.Equal("Farming Plot", plot.GetComponent<Selecting>().DisplayName);
+            Assert.Empty(plot.GetComponentsInChildren<Plant>());
+            Assert.All(plants, p => Assert.False(p.gameObject.activeInHierarchy));
+        }
     }
 }

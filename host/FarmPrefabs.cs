@@ -19,7 +19,7 @@ namespace Host
             foreach (var c in Crops)
                 Engine.RegisterPrefab(Food + c.id, () =>
                 {
-                    GameObject go = Item<InteractiveObject_FOOD>(Body(c.name, new Vector3(0.2f, 0.2f, 0.2f)), c.type, "_canPickup", true, "_canUse", true, "_canDrag", true,
+                    GameObject go = Item<InteractiveObject_FOOD>(Body(c.name, new Vector3(0.2f, 0.2f, 0.2f)), c.type, "_prefabId", c.id, "_canPickup", true, "_canUse", true, "_canDrag", true,
                         "_calories", c.calories, "_hydration", c.hydration, "_servings", 1, "_classification", InteractiveObjectClassification.Food, "_spoilable", true);
                     Scene.Add<Plantable>(go, "_plantType", c.plant);
                     return go;

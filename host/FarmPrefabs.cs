@@ -32,6 +32,7 @@ namespace Host
             var data = new Dictionary<PlantType, PlantData>();
             foreach (var c in Crops)
                 data[c.plant] = new PlantData { HarvestTime = c.days, PlantPrefab = Plant(c.id), HarvestedPrefab = Resources.Load<GameObject>(Food + c.id) };
+            // The pool is inactive: a pooled plant is out of sight until a plot takes it.
             Scene.Add<FarmingManager>(go, "_pooledPlantsParent", Scene.Child(go, "Pool", false).transform, "_plantData", data);
             go.SetActive(true);
         }

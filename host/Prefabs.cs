@@ -14,6 +14,7 @@ namespace Host
             CraftPrefabs.Register();
             ItemPrefabs.Register();
             WaterPrefabs.Register();
+            FarmPrefabs.Register();
         }
     }
 }

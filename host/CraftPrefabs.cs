@@ -13,7 +13,7 @@ namespace Host
 
         public static void Register()
         {
-            Material("Crafting/STICK", "Stick", InteractiveObjectType.CRAFTING_STICK);
+            Material("Crafting/STICK", "Stick", InteractiveObjectType.CRAFTING_STICK, 1f);
             Material("Crafting/STONE", "Stone", InteractiveObjectType.CRAFTING_ROCK);
             Material("Crafting/LASHING", "Lashing", InteractiveObjectType.TOOLS_ROPE);
             Material("Crafting/PALM_FROND", "Palm Frond", InteractiveObjectType.CRAFTING_PALM_LEAF);
@@ -39,10 +39,16 @@ namespace Host
             Engine.RegisterPrefab(P + "Farming/FARMING_PLOT", Plot);
         }
 
-        static void Material(string path, string name, InteractiveObjectType type)
+        // A material that burns (fuel hours above 0) feeds a campfire.
+        static void Material(string path, string name, InteractiveObjectType type, float fuelHours = 0f)
         {
-            Engine.RegisterPrefab(P + path, () => Item<InteractiveObject>(Body(path.Substring(path.IndexOf('/') + 1), new Vector3(0.1f, 0.1f, 0.5f), Layers.INTERACTIVE_OBJECTS),
-                name, type, MaterialType.NONE, "_canPickup", true, "_canDrag", true, "_classification", InteractiveObjectClassification.Craftable));
+            Engine.RegisterPrefab(P + path, () =>
+            {
+                GameObject go = Item<InteractiveObject>(Body(path.Substring(path.IndexOf('/') + 1), new Vector3(0.1f, 0.1f, 0.5f), Layers.INTERACTIVE_OBJECTS),
+                    name, type, MaterialType.NONE, "_canPickup", true, "_canDrag", true, "_classification", InteractiveObjectClassification.Craftable);
+                if (fuelHours > 0f) Scene.Add<Burning>(go, "_fuelHours", fuelHours);
+                return go;
+            });
         }
 
         static GameObject Tool<T>(string id, string name, InteractiveObjectType type) where T : ConstructionObject

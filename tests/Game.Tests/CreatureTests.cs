@@ -49,6 +49,8 @@ namespace Tests
             Assert.Equal(12, fish.Count);
             Assert.True(fish.Where((f, i) => f.transform.position != fishAt[i]).Count() > 6);
             Assert.All(fish, f => Assert.InRange(Vector3.Distance(f.transform.position, player.transform.position), 0f, 40f));
+            // The whale idles or circles at random times, so it is watched until it has gone 5 away.
+            for (int i = 0; i < 10 && Vector3.Distance(whale.transform.position, whaleAt) <= 5f; i++) Play.Do("wait 3");
             Assert.True(Vector3.Distance(whale.transform.position, whaleAt) > 5f);
             Assert.Contains(Object.FindObjectsOfType<FlockChild>(), b => b.CurrentState.Equals(FlockChildState.Flying));
 

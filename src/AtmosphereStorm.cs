@@ -30,8 +30,8 @@ public class AtmosphereStorm : Singleton<AtmosphereStorm>, ISaveable
     /// Day of the last storm roll or of a day a storm was still active; a second roll on that same
     /// day is skipped.
     /// </summary>
-    private int _lastRainyDay;
-    private int _lastDayChecked;
+    private int _lastRainyDay = -1;
+    private int _lastDayChecked = -1;
 
     private int _rain;
 

@@ -24,6 +24,8 @@ namespace Tests
             WeatherEvent started = null;
             storm.WeatherStarted += e => started = e;
             Host.Scene.Wire(storm, "_percentage", 100);
+            // The last day of January: the new day is the first of the month, day 0.
+            GameCalendar.Instance.SetFromAtmosphere(2030, 0, 30, 0);
             Play.Do("press Backslash", "type devtools.time 23.99", "wait 2");
             WeatherEvent weather = storm.CurrentWeatherEvent;
             Assert.InRange(weather.StartTime, 4f, 16f);

@@ -10,9 +10,7 @@ namespace Tests
         // New Game with a campfire placed on the sea just ahead of the life raft, and the hand drill in hand.
         static Construction_CAMPFIRE NewGameWithFireAndDrill()
         {
-            Play.Start(world: true);
-            MainMenuController.Instance.NewGame();
-            Play.Do("wait 6", "press Escape", "wait 3");
+            Play.NewGame();
             var fire = Object.Instantiate(Resources.Load<GameObject>("Prefabs/StrandedObjects/Building/CAMPFIRE"), new Vector3(60f, 0.4f, -58.5f), Quaternion.identity)
                 .GetComponent<Construction_CAMPFIRE>();
             fire.Place();

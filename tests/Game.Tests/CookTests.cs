@@ -11,21 +11,10 @@ namespace Tests
     {
         const string P = "Prefabs/StrandedObjects/";
 
-        // New Game at 11 o'clock on the life raft.
-        static void NewGame()
-        {
-            Play.Start(world: true);
-            // The recipes are static: they let go of the prefabs of the engine that earlier tests ran.
-            CraftingCombinations.LoadCraftingCombinations();
-            CraftingCombinations.LoadBuildingCombinations();
-            MainMenuController.Instance.NewGame();
-            Play.Do("wait 6", "press Escape", "wait 3");
-        }
-
         // A campfire placed just ahead of the life raft, as the crafter places it.
         static Construction_CAMPFIRE NewGameWithFire()
         {
-            NewGame();
+            Play.NewGame();
             return Place<Construction_CAMPFIRE>("CAMPFIRE", new Vector3(60f, 0.4f, -58.5f), null);
         }
 

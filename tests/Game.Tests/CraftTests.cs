@@ -10,16 +10,6 @@ namespace Tests
     {
         const string P = "Prefabs/StrandedObjects/";
 
-        static void NewGame()
-        {
-            Play.Start(world: true);
-            // The recipes are static: they let go of the prefabs of the engine that earlier tests ran.
-            CraftingCombinations.LoadCraftingCombinations();
-            CraftingCombinations.LoadBuildingCombinations();
-            MainMenuController.Instance.NewGame();
-            Play.Do("wait 6", "press Escape", "wait 1");
-        }
-
         static void Spawn(params string[] prefabs)
         {
             Play.Do("press Slash");
@@ -53,7 +43,7 @@ namespace Tests
         [Fact]
         public void Materials_at_hand_cover_the_recipes_by_type_and_count_and_crafting_takes_them()
         {
-            NewGame();
+            Play.NewGame("wait 1");
             Spawn("STICK", "STONE", "LASHING");
             Play.Do("press Crafting", "wait 0.5");
             Assert.Contains("Crude Hammer", Available());
@@ -68,7 +58,7 @@ namespace Tests
         [Fact]
         public void A_wall_snaps_to_the_foundation_which_then_refuses_to_be_destroyed()
         {
-            NewGame();
+            Play.NewGame("wait 1");
             Play.Do("wait 2");
             Spawn("CRUDE_HAMMER");
             Play.Do("wait 0.5", "press Pickup", "wait 0.5", "axis Mouse Y -1", "wait 0.1", "axis Mouse Y 0", "axis Vertical 1", "wait 8", "axis Vertical 0");
@@ -88,7 +78,7 @@ namespace Tests
         [Fact]
         public void Holding_pickup_on_the_life_raft_boards_it_the_axis_paddles_it_and_holding_again_leaves()
         {
-            NewGame();
+            Play.NewGame("wait 1");
             var raft = Object.FindObjectOfType<InteractiveObject_LIFERAFT>();
             Vector3 start = raft.transform.position;
             Play.Do("axis Mouse Y -1", "wait 0.3", "axis Mouse Y 0", "hold Pickup 1");
@@ -104,7 +94,7 @@ namespace Tests
         [Fact]
         public void The_paddle_on_a_built_raft_boards_and_rows_it()
         {
-            NewGame();
+            Play.NewGame("wait 1");
             var raft = Piece<Construction_RAFT>("Building/RAFT", new Vector3(40f, 0.4f, -40f));
             Connector stern = ConnectorOf(raft, ConnectorType.VEHICLE_MOTOR);
             var paddle = Piece<Constructing_VEHICLE>("Building/RAFT_PADDLE", stern.transform.position, stern);
@@ -140,7 +130,7 @@ namespace Tests
         [Fact]
         public void Every_recipe_names_a_listed_prefab_that_wakes_as_a_craftable()
         {
-            NewGame();
+            Play.NewGame("wait 1");
             var errors = new System.Collections.Generic.List<string>();
             Application.LogCallback log = (text, trace, type) => { if (type != LogType.Log && type != LogType.Warning) errors.Add(text); };
             Application.logMessageReceived += log;
@@ -158,7 +148,7 @@ namespace Tests
         [Fact]
         public void Pieces_that_others_rest_on_refuse_to_be_destroyed_until_those_are_gone()
         {
-            NewGame();
+            Play.NewGame("wait 1");
             var foundation = Piece<Construction_FOUNDATION>("Building/FOUNDATION", new Vector3(0f, -50f, 0f));
             Connector edge = ConnectorOf(foundation, ConnectorType.WALL);
             var arch = Piece<Construction_ARCH>("Building/ARCH", edge.transform.position, edge);

@@ -11,9 +11,7 @@ namespace Tests
     {
         static PlayerMovement NewGame()
         {
-            Play.Start(world: true);
-            MainMenuController.Instance.NewGame();
-            Play.Do("wait 6", "press Escape", "wait 1");
+            Play.NewGame("wait 1");
             return PlayerMovement.Instance;
         }
 

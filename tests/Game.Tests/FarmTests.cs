@@ -14,17 +14,10 @@ namespace Tests
     {
         const string P = "Prefabs/StrandedObjects/";
 
-        static void NewGame()
-        {
-            Play.Start(world: true);
-            MainMenuController.Instance.NewGame();
-            Play.Do("wait 6", "press Escape", "wait 3");
-        }
-
         // A plot ahead of the player, planted at noon of the first day.
         static Plot Planted(string fruit)
         {
-            NewGame();
+            Play.NewGame();
             var plot = Object.Instantiate(Resources.Load<GameObject>(P + "Farming/FARMING_PLOT"), new Vector3(60f, 2f, -56f), Quaternion.identity).GetComponent<Plot>();
             Play.Do("wait 0.1");
             plot.Plant(Resources.Load<GameObject>(P + "Food/" + fruit).GetComponent<Plantable>());
@@ -61,7 +54,7 @@ namespace Tests
         [Fact]
         public void A_fruit_held_on_a_plot_plants_its_crop_which_a_bottle_waters_until_it_bears_fruit_to_pick()
         {
-            NewGame();
+            Play.NewGame();
             Play.Do("press Slash", "click Kura Fruit", "click CreatePrefabButton", "press Slash", "wait 0.5", "press Pickup", "wait 0.5",
                 "press Slash", "click FARMING_PLOT", "click CreatePrefabButton", "press Slash", "axis Vertical -1", "wait 0.4", "axis Vertical 0", "wait 0.5");
             Plot plot = Object.FindObjectOfType<Plot>();

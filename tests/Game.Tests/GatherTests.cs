@@ -12,13 +12,6 @@ namespace Tests
 {
     public class GatherTests
     {
-        static void NewGame()
-        {
-            Play.Start(world: true);
-            MainMenuController.Instance.NewGame();
-            Play.Do("wait 6", "press Escape", "wait 6");
-        }
-
         // Spawned with the testing console one step in front of the player.
         static T Spawn<T>(string label, string then = "wait 0.5") where T : Component
         {
@@ -40,7 +33,7 @@ namespace Tests
         // offered as the look enters a skinnable object). The crab flees off the raft: a step back, and a blow as it appears.
         static InteractiveObject_CRAB DeadCrabBeforeKnife()
         {
-            NewGame();
+            Play.NewGame("wait 6");
             Spawn<InteractiveObject>("Refined Knife");
             Play.Do("press Pickup", "wait 0.5", "axis Vertical -1", "wait 0.3", "axis Vertical 0");
             InteractiveObject_CRAB crab = Spawn<InteractiveObject_CRAB>("Crab", "press UseItem");
@@ -53,7 +46,7 @@ namespace Tests
         [Fact]
         public void The_axe_fells_a_palm_into_joined_logs_and_splits_off_a_loose_log()
         {
-            NewGame();
+            Play.NewGame("wait 6");
             InteractiveObject axe = Spawn<InteractiveObject>("Axe");
             Play.Do("press Pickup", "wait 0.5");
             InteractiveObject_PALM palm = Spawn<InteractiveObject_PALM>("Palm Tree");
@@ -76,7 +69,7 @@ namespace Tests
         [Fact]
         public void A_grown_yucca_yields_its_leaves_and_a_broken_rock_its_stone()
         {
-            NewGame();
+            Play.NewGame("wait 6");
             Spawn<InteractiveObject>("Axe");
             Play.Do("press Pickup", "wait 0.5");
             InteractiveObject_HARVESTPLANT yucca = Spawn<InteractiveObject_HARVESTPLANT>("Yucca");
@@ -97,7 +90,7 @@ namespace Tests
         [Fact]
         public void Holding_pickup_opens_a_crate_whose_loot_the_player_takes_into_the_inventory()
         {
-            NewGame();
+            Play.NewGame("wait 6");
             InteractiveObject_CONTAINER crate = Spawn<InteractiveObject_CONTAINER>("Crate");
             Vector3 slot = crate.transform.position + new Vector3(0f, 0f, -0.8f);
             Func<InteractiveObject[]> atSlot = () => Object.FindObjectsOfType<InteractiveObject>().Where(o => (o.transform.position - slot).magnitude < 0.01f).ToArray();
@@ -122,7 +115,7 @@ namespace Tests
         [Fact]
         public void Loot_and_shipwreck_containers_come_from_the_seed_of_their_position()
         {
-            NewGame();
+            Play.NewGame("wait 6");
             Vector3[] places = Enumerable.Range(0, 6).Select(i => Quaternion.Euler(0f, 45f * i, 0f) * new Vector3(0f, -8f, 100f + 90f * i)).ToArray();
             Func<string[]> loot = () => places.Select(p =>
             {
@@ -151,7 +144,7 @@ namespace Tests
         // Raw meat baits a trap in front of the player, which is then put under water.
         static InteractiveObject_FISHTRAP BaitedTrap(float depth)
         {
-            NewGame();
+            Play.NewGame("wait 6");
             Spawn<InteractiveObject>("Raw Meat");
             Play.Do("press Pickup", "wait 0.5");
             InteractiveObject_FISHTRAP trap = Spawn<InteractiveObject_FISHTRAP>("Fish Trap");

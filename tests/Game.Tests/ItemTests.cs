@@ -13,23 +13,6 @@ namespace Tests
         static Holder Hands => FISingleton<Holder>.Instance;
         static Inventory Bag => Object.FindObjectOfType<Inventory>();
 
-        // New Game, the intro skipped: the player on the life raft with the lighter and the flare gun in the inventory.
-        static void NewGame()
-        {
-            Play.Start(world: true);
-            MainMenuController.Instance.NewGame();
-            Play.Do("wait 6", "press Escape", "wait 3");
-        }
-
-        // Spawned with the testing console in front of the player, then picked up with a tap of Pickup.
-        static T Spawn<T>(string prefab, bool pickUp = true) where T : Component
-        {
-            Play.Do("press Slash", "click " + prefab, "click CreatePrefabButton", "press Slash", "wait 0.5");
-            T item = Object.FindObjectsOfType<T>().Last();
-            if (pickUp) Play.Do("press Pickup", "wait 0.5");
-            return item;
-        }
-
         // An action's key held down through the commands; check runs before it is let go.
         static void With(string held, System.Action check, params string[] commands)
         {
@@ -46,8 +29,8 @@ namespace Tests
         [Fact]
         public void Looking_at_an_item_selects_it_a_held_Pickup_runs_its_action_and_a_tap_picks_it_up()
         {
-            NewGame();
-            var lantern = Spawn<InteractiveObject_LANTERN>("Lantern", false);
+            Play.NewGame();
+            var lantern = Play.Spawn<InteractiveObject_LANTERN>("Lantern", false);
             Assert.True(Scene.Get<bool>(lantern.Selecting, "_isSelected"));
             Assert.Equal("Lantern", lantern.Selecting.DisplayName);
             bool lit = Scene.Get<Light>(lantern, "_light").enabled;
@@ -61,8 +44,8 @@ namespace Tests
         [Fact]
         public void A_picked_up_item_goes_to_the_hands_FreeHands_stores_it_and_DropItem_lets_it_fall_free()
         {
-            NewGame();
-            var compass = Spawn<InteractiveObject_COMPASS>("Compass");
+            Play.NewGame();
+            var compass = Play.Spawn<InteractiveObject_COMPASS>("Compass");
             Assert.Same(compass, Hands.CurrentObject);
             Assert.True(compass.rigidbody.isKinematic);
             Play.Do("press FreeHands", "wait 0.1");
@@ -76,7 +59,7 @@ namespace Tests
         [Fact]
         public void The_inventory_stacks_by_type_shows_counts_and_tooltips_selects_by_number_key_and_refuses_when_full()
         {
-            NewGame();
+            Play.NewGame();
             var storage = (IStorage<IPickupable>)Bag;
             for (int i = 0; i < 25; i++) storage.Push(Object.Instantiate(Resources.Load<GameObject>("Prefabs/StrandedObjects/Tools/ARROW")).GetComponent<Interacting_ARROW>());
             for (int i = 0; i < 101; i++) storage.Push(Object.Instantiate(Resources.Load<GameObject>("Prefabs/StrandedObjects/Tools/FLARE")).GetComponent<InteractiveObject_FLARE>());
@@ -90,9 +73,9 @@ namespace Tests
             Assert.IsType<InteractiveObject_FLAREGUN>(Hands.CurrentObject);
 
             string[] others = { "Flashlight", "Lantern", "Torch", "Compass", "Crude Axe", "Crude Spear", "Bow", "Banana", "Water Bottle", "Raw Meat" };
-            foreach (string name in others) Spawn<InteractiveObject>(name);
+            foreach (string name in others) Play.Spawn<InteractiveObject>(name);
             Assert.Equal(15, Bag.SlotData.Count(s => s.Objects.Count > 0));
-            var last = Spawn<InteractiveObject>("Label Maker");
+            var last = Play.Spawn<InteractiveObject>("Label Maker");
             Assert.False(last.IsPickedUp);
             Play.Do("press FreeHands", "wait 0.1");
             Assert.IsType<InteractiveObject_FLAREGUN>(Hands.CurrentObject);
@@ -101,9 +84,9 @@ namespace Tests
         [Fact]
         public void Each_hit_of_the_axe_damages_the_target_and_costs_a_durability_point_and_the_last_breaks_it_into_pieces()
         {
-            NewGame();
-            var axe = Spawn<InteractiveObject>("Crude Axe");
-            var crate = Spawn<InteractiveObject_CONTAINER>("Crate", false);
+            Play.NewGame();
+            var axe = Play.Spawn<InteractiveObject>("Crude Axe");
+            var crate = Play.Spawn<InteractiveObject_CONTAINER>("Crate", false);
             int pieces = Object.FindObjectsOfType<InteractiveObject_PALM_LOG>().Length;
             Play.Do("press UseItem", "wait 1");
             Assert.Equal(90f, crate.HealthPoints);
@@ -116,7 +99,7 @@ namespace Tests
         [Fact]
         public void In_the_water_an_item_is_refused_only_when_it_is_constrained_under_water()
         {
-            NewGame();
+            Play.NewGame();
             Play.Do("press Alpha1", "axis Vertical 1", "wait 3", "axis Vertical 0", "wait 1");
             var lighter = (InteractiveObject_LIGHTER)Hands.CurrentObject;
             Scene.Wire(lighter, "_usingConstraints", UsingConstraint.Underwater);
@@ -129,25 +112,25 @@ namespace Tests
         [Fact]
         public void The_hand_tools_light_burn_fire_and_point_as_their_classes_say()
         {
-            NewGame();
-            var flashlight = Spawn<InteractiveObject_FLASHLIGHT>("Flashlight");
+            Play.NewGame();
+            var flashlight = Play.Spawn<InteractiveObject_FLASHLIGHT>("Flashlight");
             // Held, the use repeats (no clip paces it here), and each use drains its own second a second.
             With("UseItem", () => Assert.True(flashlight.GetComponentInChildren<Light>().enabled), "wait 0.5");
             Assert.InRange(flashlight.DurabilityPoints, 50f, 99.5f);
             Assert.False(flashlight.GetComponentInChildren<Light>().enabled);
 
             Play.Do("press FreeHands");
-            Spawn<Interactive_TORCH>("Torch");
+            Play.Spawn<Interactive_TORCH>("Torch");
             Play.Do("press UseItem", "wait 1");
             Assert.True(Light(PlayerTorch.Instance).enabled);
             Play.Do("press FreeHands", "wait 0.1");
             Assert.False(Light(PlayerTorch.Instance).enabled);
 
-            var flare = Spawn<InteractiveObject_FLARE>("Flare");
+            var flare = Play.Spawn<InteractiveObject_FLARE>("Flare");
             Play.Do("press UseItem", "wait 1", "press FreeHands");
             Assert.True(Scene.Get<GameObject>(flare, "_particles").activeSelf && !Scene.Get<GameObject>(flare, "_flareLid").activeSelf);
 
-            var compass = Spawn<InteractiveObject_COMPASS>("Compass");
+            var compass = Play.Spawn<InteractiveObject_COMPASS>("Compass");
             Vector3 here = PlayerMovement.Instance.transform.position;
             Play.Do("press UseItem", "wait 1", "press FreeHands", "press Alpha6", "wait 0.5");
             Assert.Equal(here, Scene.Get<Transform>(compass, "_waypoint").position);
@@ -160,9 +143,9 @@ namespace Tests
         [Fact]
         public void The_label_maker_renames_the_target_from_the_typed_text_and_Escape_closes_it_unchanged()
         {
-            NewGame();
-            Spawn<InteractiveObject_LABELMAKER>("Label Maker");
-            var bed = Spawn<ConstructionObject_BED>("Bed", false);
+            Play.NewGame();
+            Play.Spawn<InteractiveObject_LABELMAKER>("Label Maker");
+            var bed = Play.Spawn<ConstructionObject_BED>("Bed", false);
             Play.Do("press UseItem", "wait 1", "type CAMP");
             Assert.Equal("CAMP", bed.DisplayName);
             Assert.Equal("CAMP", bed.Selecting.DisplayName);
@@ -174,8 +157,8 @@ namespace Tests
         [Fact]
         public void The_spear_kills_and_carries_a_crab_and_a_use_collects_the_catch()
         {
-            NewGame();
-            var spear = Spawn<ConstructionObject_SPEAR>("Crude Spear");
+            Play.NewGame();
+            var spear = Play.Spawn<ConstructionObject_SPEAR>("Crude Spear");
             // The crab flees off the raft: it is stabbed as it appears.
             Play.Do("press Slash", "click Crab", "click CreatePrefabButton", "press Slash", "press UseItem", "wait 1");
             var crab = Object.FindObjectsOfType<InteractiveObject_CRAB>().Last();
@@ -189,18 +172,18 @@ namespace Tests
         [Fact]
         public void A_thrown_spear_and_an_arrow_loosed_from_the_bow_fly_and_stick_in_what_they_hit()
         {
-            NewGame();
-            var spear = Spawn<ConstructionObject_SPEAR>("Crude Spear");
-            var crate = Spawn<InteractiveObject_CONTAINER>("Crate", false);
+            Play.NewGame();
+            var spear = Play.Spawn<ConstructionObject_SPEAR>("Crude Spear");
+            var crate = Play.Spawn<InteractiveObject_CONTAINER>("Crate", false);
             With("DragObject", () => { }, "wait 0.3", "press UseItem", "wait 1");
             Assert.Null(Hands.CurrentObject);
             Assert.Same(crate.transform, spear.transform.parent);
 
             Play.Do("axis Mouse X 1", "wait 0.5", "axis Mouse X 0", "wait 1");
-            var bow = Spawn<Interacting_BOW>("Bow");
-            Spawn<Interacting_ARROW>("Arrow");
-            var arrow = Spawn<Interacting_ARROW>("Arrow");
-            crate = Spawn<InteractiveObject_CONTAINER>("Crate", false);
+            var bow = Play.Spawn<Interacting_BOW>("Bow");
+            Play.Spawn<Interacting_ARROW>("Arrow");
+            var arrow = Play.Spawn<Interacting_ARROW>("Arrow");
+            crate = Play.Spawn<InteractiveObject_CONTAINER>("Crate", false);
             With("DragObject", () => Assert.True(bow.Reloaded), "wait 0.3", "press UseItem", "wait 1");
             Assert.Single(Bag.SlotData, s => s.Objects.Count == 1 && s.Objects[0] is Interacting_ARROW);
             Assert.Contains(Object.FindObjectsOfType<Interacting_ARROW>(), a => a.transform.parent == crate.transform);
@@ -209,8 +192,8 @@ namespace Tests
         [Fact]
         public void DragObject_drags_an_item_with_the_view_and_UseItem_throws_it_free()
         {
-            NewGame();
-            var banana = Spawn<InteractiveObject_FOOD>("Banana", false);
+            Play.NewGame();
+            var banana = Play.Spawn<InteractiveObject_FOOD>("Banana", false);
             Vector3 start = banana.transform.position;
             With("DragObject", () => Assert.False(banana.IsDragging), "wait 0.2", "axis Mouse X 1", "wait 0.3", "axis Mouse X 0", "wait 1",
                 "press UseItem", "wait 0.1");

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Host;
 using UnityEngine;
 using UnityEngine.UI;
@@ -32,6 +33,26 @@ namespace Tests
             Program.Start();
             // The prefab registry is static: it must let go of the assets of the engine that earlier tests ran.
             Prinelix.Serialization.Prefabs.LoadPrefabs();
+            // So are the recipes, which hold their prefabs.
+            Prinelix.Crafting.CraftingCombinations.LoadCraftingCombinations();
+            Prinelix.Crafting.CraftingCombinations.LoadBuildingCombinations();
+        }
+
+        // New Game from the main menu, the intro skipped with Escape, then settle: the player on the life raft at sea.
+        public static void NewGame(string settle = "wait 3")
+        {
+            Start(world: true);
+            MainMenuController.Instance.NewGame();
+            Do("wait 6", "press Escape", settle);
+        }
+
+        // Spawned with the testing console in front of the player, then picked up with a tap of Pickup.
+        public static T Spawn<T>(string prefab, bool pickUp = true) where T : Component
+        {
+            Do("press Slash", "click " + prefab, "click CreatePrefabButton", "press Slash", "wait 0.5");
+            T item = UnityEngine.Object.FindObjectsOfType<T>().Last();
+            if (pickUp) Do("press Pickup", "wait 0.5");
+            return item;
         }
 
         static void World()

@@ -17,13 +17,6 @@ namespace Tests
     {
         static Holder Hands { get { return FISingleton<Holder>.Instance; } }
 
-        static void NewGame()
-        {
-            Play.Start(world: true);
-            MainMenuController.Instance.NewGame();
-            Play.Do("wait 6", "press Escape", "wait 3");
-        }
-
         static void Spawn(string prefab)
         {
             Play.Do("press Slash", "click " + prefab, "click CreatePrefabButton", "press Slash", "wait 0.5");
@@ -44,7 +37,7 @@ namespace Tests
         [Fact]
         public void Continue_relinks_a_palm_to_its_coconuts_by_reference_and_generates_afresh_a_zone_whose_map_version_changed()
         {
-            NewGame();
+            Play.NewGame();
             Zone start = StrandedWorld.Instance.Zones[12];
             GameObject palm = Prefabs.CreatePrefabFromId("PALM_TREE");
             palm.transform.SetParent(start.SaveContainer);
@@ -80,7 +73,7 @@ namespace Tests
         [Fact]
         public void A_game_saved_from_the_pause_menu_continues_with_its_clock_player_items_and_a_dropped_item()
         {
-            NewGame();
+            Play.NewGame();
             Spawn("Water Bottle");
             Play.Do("press Pickup", "wait 1", "press DropItem", "wait 1");
             Spawn("Banana");

@@ -12,23 +12,6 @@ namespace Tests
     {
         const string P = "Prefabs/StrandedObjects/";
 
-        // New Game, the intro skipped: the player on the life raft at sea.
-        static void NewGame()
-        {
-            Play.Start(world: true);
-            MainMenuController.Instance.NewGame();
-            Play.Do("wait 6", "press Escape", "wait 3");
-        }
-
-        // Spawned with the testing console in front of the player, and picked up with a tap of Pickup.
-        static T Spawn<T>(string prefab, bool pickUp = true) where T : Component
-        {
-            Play.Do("press Slash", "click " + prefab, "click CreatePrefabButton", "press Slash", "wait 0.5");
-            T item = Object.FindObjectsOfType<T>().Last();
-            if (pickUp) Play.Do("press Pickup", "wait 0.5");
-            return item;
-        }
-
         static T Piece<T>(string prefab, Vector3 position, Connector snapTo = null) where T : Constructing
         {
             T piece = Object.Instantiate(Resources.Load<GameObject>(P + "Building/" + prefab), position, Quaternion.identity).GetComponent<T>();
@@ -54,10 +37,10 @@ namespace Tests
         [Fact]
         public void Rain_fills_a_bucket_left_out_its_fresh_water_pours_into_a_bottle_and_the_sea_fills_it_with_salt_water()
         {
-            NewGame();
-            var bottle = Spawn<InteractiveObject_FOOD>("Water Bottle");
+            Play.NewGame();
+            var bottle = Play.Spawn<InteractiveObject_FOOD>("Water Bottle");
             Play.Do("press UseItem", "wait 1", "press FreeHands", "wait 0.5");
-            var bucket = Spawn<InteractiveObject_BUCKET>("Bucket", false);
+            var bucket = Play.Spawn<InteractiveObject_BUCKET>("Bucket", false);
             Storm();
             Play.Do("wait 100");
             Assert.Equal(1, bucket.Servings);
@@ -74,7 +57,7 @@ namespace Tests
         [Fact]
         public void Sea_water_is_not_poured_and_a_tilted_loose_bucket_spills_a_serving_a_frame_until_empty_and_fresh_again()
         {
-            NewGame();
+            Play.NewGame();
             var bucket = Item<InteractiveObject_BUCKET>(WaterPrefabs.Bucket, new Vector3(60f, -1f, -58f));
             var bottle = Item<InteractiveObject_FOOD>(GamePrefabs.WaterBottle, new Vector3(61f, 1f, -58f));
             bottle.Servings = 1;
@@ -94,7 +77,7 @@ namespace Tests
         [Fact]
         public void The_water_collector_on_a_spit_fills_its_bottle_from_the_cooking_bucket_and_catches_up_when_the_fire_burns_hours()
         {
-            NewGame();
+            Play.NewGame();
             var fire = Piece<Construction_CAMPFIRE>("CAMPFIRE", new Vector3(60f, 0.4f, -58.5f));
             var spit = Piece<Constructing_SPIT>("SPIT", fire.transform.position, fire.MyConnectors.First(c => c.Type == ConnectorType.CAMPFIRE_EXTENSION_LEVEL_1));
             var collector = Piece<Constructing_WATER_COLLECTOR>("WATER_COLLECTOR", spit.transform.position, spit.MyConnectors.First(c => c.Type == ConnectorType.CAMPFIRE_EXTENSION_LEVEL_3));
@@ -113,7 +96,7 @@ namespace Tests
         [Fact]
         public void Rain_that_fell_while_the_zone_was_away_is_caught_up_by_the_rain_collector_and_the_bucket_on_load()
         {
-            NewGame();
+            Play.NewGame();
             Transform player = PlayerMovement.Instance.transform;
             Vector3 here = player.position;
             var collector = Piece<Constructing_RAIN_COLLECTOR>("RAIN_COLLECTOR", here + new Vector3(0f, 0f, 3f));

@@ -199,7 +199,8 @@ namespace Host
         }
     }
 
-    // The stand-in for the inspector: an active object's transform and the plain values of its components' fields.
+    // The stand-in for the inspector: an active object's transform and the plain values of its components' fields,
+    // and the names of the assets they reference.
     public static class Inspector
     {
         public static string Describe(GameObject go)
@@ -217,6 +218,8 @@ namespace Host
                     {
                         if (type.Assembly == typeof(Component).Assembly && !f.Name.StartsWith("m_")) continue;
                         object v = f.GetValue(c);
+                        // A referenced asset (a sprite, a clip) shows by its name.
+                        if (v is UnityEngine.Object asset && !(v is GameObject || v is Component)) v = asset && asset.name.Length > 0 ? asset.name : null;
                         if (v == null || !(v is string || v is bool || v is Enum || v.GetType().IsPrimitive || v is Vector2 || v is Vector3 || v is Quaternion || v is Color)) continue;
                         sb.Append(" " + f.Name.TrimStart('_') + "=" + Convert.ToString(v, CultureInfo.InvariantCulture));
                     }

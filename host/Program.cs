@@ -42,6 +42,8 @@ namespace Host
         public static void Start()
         {
             Levels.Register();
+            // An installed game ships its data folders; the custom maps' folder starts empty.
+            Directory.CreateDirectory(Path.Combine(Application.dataPath, "Data", "Editor", "Maps"));
             Engine.LoadLevel(0);
             Engine.Step(1, Commands.FrameTime);
         }

@@ -57,12 +57,11 @@ namespace Tests
         public void My_game_creates_the_world_from_a_typed_seed_loads_it_next_time_and_New_Game_loads_the_intro()
         {
             Play.Start();
-            // The game fixes its folders on first use, so an earlier test may have set them: only the world is missing.
-            Directory.CreateDirectory(Prinelix.Terrain.Maps.MAPS_FOLDER_PATH);
             string world = Prinelix.Terrain.World.WORLD_FOLDER_PATH;
-            if (Directory.Exists(world)) Directory.Delete(world, true);
+            // On an empty data folder only the world is missing: the custom maps' folder is there, as installed.
             Play.Do("click MyGameButton", "wait 1");
             Assert.Equal("ERROR", Shown("Title"));
+            Assert.StartsWith("There were errors loading the world", Shown("Message"));
             Play.Do("click OK", "wait 1");
             Assert.Equal("CREATE NEW WORLD", Shown("Title"));
             Play.Do("type 12345", "click OK", "wait 1");

@@ -220,8 +220,9 @@ namespace Host
                     {
                         if (type.Assembly == typeof(Component).Assembly && !f.Name.StartsWith("m_")) continue;
                         object v = f.GetValue(c);
-                        // A referenced asset (a sprite, a clip) shows by its name.
-                        if (v is UnityEngine.Object asset && !(v is GameObject || v is Component)) v = asset && asset.name.Length > 0 ? asset.name : null;
+                        // A referenced asset (a sprite, a clip) shows by its name, a mixer by its parameters.
+                        if (v is UnityEngine.Audio.AudioMixer mixer) v = string.Join(",", mixer.m_Parameters.Select(p => p.Key + ":" + p.Value.ToString(CultureInfo.InvariantCulture)));
+                        else if (v is UnityEngine.Object asset && !(v is GameObject || v is Component)) v = asset && asset.name.Length > 0 ? asset.name : null;
                         if (v == null || !(v is string || v is bool || v is Enum || v.GetType().IsPrimitive || v is Vector2 || v is Vector3 || v is Quaternion || v is Color)) continue;
                         sb.Append(" " + f.Name.TrimStart('_') + "=" + Convert.ToString(v, CultureInfo.InvariantCulture));
                     }

@@ -94,6 +94,7 @@ namespace Prinelix
             yield return new WaitForSeconds(0.1f);
             if (speech.Clip) 
             {
+                _audio.PlayOneShot(speech.Clip);
             }
             yield return new WaitForSeconds(7.0f);
             _viewPresenter.Hide();

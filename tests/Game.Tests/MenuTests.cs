@@ -122,11 +122,11 @@ namespace Tests
             audio.enabled = true;   // as the level's player has it
             Play.Do("wait 1", "press PauseMenu", "click OptionsPauseButton", "click AUDIO", "click MasterVolumeSlider", "press LeftArrow", "click APPLY");
             var mixer = Scene.Get<UnityEngine.Audio.AudioMixer>(audio, "_audioMixer");
-            Assert.Equal(-8f, Scene.Get<System.Collections.Generic.Dictionary<string, float>>(mixer, "_values")["MasterVolume"], 3);
+            Assert.Equal(-8f, mixer.m_Parameters["MasterVolume"], 3);
 
             AudioClip clip = Resources.Load<AudioClip>("Audio/Test");
             Prinelix.Events.EventManager.RaiseEvent(new Prinelix.Events.PlayAudioEvent(clip));
-            Assert.Same(clip, Scene.Get<AudioClip>(Scene.Get<AudioSource>(audio, "_filteredAudio"), "_lastOneShot"));
+            Assert.Same(clip, Scene.Get<AudioSource>(audio, "_filteredAudio").m_PlayedClip);
         }
     }
 }

@@ -59,6 +59,8 @@ namespace Tests
             Play.Do("wait 3");
             Assert.Equal(health / 700f, PlayerStatistics.Instance.HealthPercent, 2);
             Assert.Equal(broken, Effects().Contains(StatusEffect.BROKEN_BONES));
+            // Broken bones are spoken of: the line's clip plays on the speech's source.
+            Assert.Equal(broken ? Prinelix.PlayerSpeechTags.BROKEN_BONES : null, Prinelix.PlayerSpeech.Instance.Audio.m_PlayedClip?.name);
         }
     
         [Fact]

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's audio components and AudioMixer (engine is absent): values kept, playback tracked by clip length in game time, no sound.
+// Stand-in for UnityEngine's audio components and AudioMixer (engine is absent): values kept (the last clip played, the mixer's parameters), playback tracked by clip length in game time, no sound.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -14,7 +14,10 @@ namespace UnityEngine
     public class AudioSource : Behaviour
     {
         public AudioClip clip;
-        public float volume = 1f;
+        // What the inspector shows (m_*): the volume and the last clip played, a one-shot too.
+        public float m_Volume = 1f;
+        [System.NonSerialized] public AudioClip m_PlayedClip;
+        public float volume { get { return m_Volume; } set { m_Volume = value; } }
         public float pitch = 1f;
         public bool loop;
         public int priority = 128;
@@ -37,14 +40,13 @@ namespace UnityEngine
         {
             _playing = true;
             _startTime = Time.time;
+            if (clip != null) m_PlayedClip = clip;
         }
 
         public void Stop() { _playing = false; }
 
-        [System.NonSerialized] private AudioClip _lastOneShot;
-
         // One-shots overlay the source without changing its state; the last one is kept (what was heard).
-        public void PlayOneShot(AudioClip clip, float volumeScale = 1f) { _lastOneShot = clip; }
+        public void PlayOneShot(AudioClip clip, float volumeScale = 1f) { m_PlayedClip = clip; }
 
         public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume = 1f) { }
     }
@@ -65,11 +67,12 @@ namespace UnityEngine.Audio
 {
     public class AudioMixer : Object
     {
-        private readonly Dictionary<string, float> _values = new Dictionary<string, float>();
+        // The exposed parameters as last set (the inspector shows them).
+        public readonly Dictionary<string, float> m_Parameters = new Dictionary<string, float>();
 
         public bool SetFloat(string name, float value)
         {
-            _values[name] = value;
+            m_Parameters[name] = value;
             return true;
         }
     }

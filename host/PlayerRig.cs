@@ -47,6 +47,7 @@ namespace Host
             look.AddComponent<MouseLook>();
             Scene.Add<Cameras>(look, "_mainCamera", look.AddComponent<Camera>());
             look.AddComponent<AudioListener>();
+            Scene.Add<Prinelix.PostEffects.EagleVision>(look, "_material", new Material(Shader.Find("Prinelix/EagleVision")));
             group.AddComponent<Animation>();
             Scene.Add<CameraAnimations>(group, "_controller", go.GetComponent<CharacterController>(), "Mouselook", look.GetComponent<MouseLook>());
             GameObject torch = Scene.Child(rig, "Torch");

@@ -1,6 +1,8 @@
 // The objects that the world generates and scatters (palms, rocks, plants, crabs, containers, wrecks, scenery).
+using System.Collections.Generic;
 using Prinelix;
 using Prinelix.Crafting;
+using Prinelix.Rendering;
 using UnityEngine;
 
 namespace Host
@@ -30,7 +32,13 @@ namespace Host
             Engine.RegisterPrefab(Rock, () =>
             {
                 InteractiveObject_HARVESTRESOURCE rock = Item<InteractiveObject_HARVESTRESOURCE>("ROCK", "Rock", InteractiveObjectType.NONE, 100f);
-                return Scene.Wire(rock, "_resources", new[] { Resources.Load<GameObject>(GatherPrefabs.Stone) }, "_resourceSpawns", new[] { Scene.Child(rock.gameObject, "Spawn").transform }).gameObject;
+                // Its model is drawn within 150 of the camera, and by its zone's terrain imposter when the zone is seen from afar.
+                GameObject mesh = Scene.Child(rock.gameObject, "Model");
+                var model = new RenderableObject { MeshFilter = mesh.AddComponent<MeshFilter>(), MeshRenderer = mesh.AddComponent<MeshRenderer>() };
+                LodController lod = Scene.Add<LodController>(rock.gameObject, "_lods", new[] { new LOD { Renderers = new Renderer[] { model.MeshRenderer }, CullingDistance = 150 } },
+                    "_billboardLOD", new BillboardLOD { ObjectsToBillboard = new List<RenderableObject> { model } }, "_terrainBillboard", true);
+                return Scene.Wire(rock, "_resources", new[] { Resources.Load<GameObject>(GatherPrefabs.Stone) }, "_resourceSpawns", new[] { Scene.Child(rock.gameObject, "Spawn").transform },
+                    "_lodController", lod).gameObject;
             });
             Engine.RegisterPrefab(Plant, () =>
             {

@@ -1,6 +1,8 @@
 // The world of level 2: StrandedWorld with its 25 zones, each a Terrain with its TerrainData, the rules of
-// the generated objects, and the world systems (scattered scenery, felled palms, loot).
+// the generated objects, the world systems (scattered scenery, felled palms, loot), the ocean's sounds and
+// sights, and the terrain imposters.
 using System.Collections.Generic;
+using Prinelix.Rendering;
 using UnityEngine;
 using static Zone;
 
@@ -40,7 +42,56 @@ namespace Host
             Scene.Add<LootContainerManager>(systems, "_slotType", new[] { new LootContainerManager.Slot { Name = "Hardcase", container = LootContainerManager.Containers.Hardcase,
                 items = new[] { new LootContainerManager.SlotItem { Name = "Coconut", prefab = Resources.Load<GameObject>(WorldPrefabs.Coconut), rarity = 60f } } } });
             systems.SetActive(true);
+            Ocean();
+            Imposters();
             return world;
+        }
+
+        // Around the camera: the calm and deep ocean loops, the plankton in the water, and a far island's billboard.
+        static void Ocean()
+        {
+            GameObject go = Scene.Create("EnvironmentAudio");
+            Scene.Add<EnvironmentAudio>(go, "_oceanCalm", Loop(go, "OceanCalm"), "_oceanDeep", Loop(go, "OceanDeep"));
+            go.SetActive(true);
+
+            go = Scene.Create("Plankton");
+            Scene.Add<PlanktonSystem>(go, "particleCount", 32, "particleSize", 0.05f, "_transformToFollow", Cameras.Main.transform,
+                "_planktonShader", Shader.Find("Prinelix/Plankton"), "_planktonTextures", new[] { new Texture2D(16, 16) });
+            go.SetActive(true);
+
+            go = Scene.Create("IslandBillboard");
+            go.transform.position = new Vector3(0f, 20f, 1500f);
+            go.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard"));
+            go.AddComponent<IslandBillboards>();
+            go.SetActive(true);
+        }
+
+        // A looping clip, playing from the start as the scene's sources do, and its filter for under water.
+        static AudioSource Loop(GameObject parent, string name)
+        {
+            GameObject go = Scene.Child(parent, name);
+            AudioSource source = go.AddComponent<AudioSource>();
+            source.clip = Resources.Load<AudioClip>("Audio/" + name);
+            source.loop = true;
+            source.Play();
+            go.AddComponent<AudioLowPassFilter>().enabled = false;
+            return source;
+        }
+
+        // The pools of the terrain imposters that stand in for a zone's objects seen from afar, and of their meshes.
+        static void Imposters()
+        {
+            GameObject go = Scene.Create("TerrainImposterManager");
+            GameObject proxy = Engine.CreatePrefab("RenderableProxy");
+            proxy.AddComponent<MeshFilter>();
+            proxy.AddComponent<MeshRenderer>();
+            proxy.AddComponent<RenderableProxy>();
+            Scene.Add<TerrainImposterManager>(go, "_inactiveContainer", Scene.Child(go, "Inactive").transform,
+                "_renderableProxyPoolContainer", Scene.Child(go, "ProxyPool").transform,
+                "_imposterPrefab", Engine.CreatePrefab("TerrainImposter").AddComponent<TerrainImposter>(),
+                "_renderableProxyPrefab", GamePrefabs.Process(proxy).GetComponent<RenderableProxy>());
+            go.AddComponent<LodImposterManager>();
+            go.SetActive(true);
         }
 
         // A zone's corner lies at its transform; the centre tile (2, 2) is around the origin.

@@ -39,6 +39,9 @@ namespace Tests
         {
             PlayerMovement player = NewGame();
             Vector3 start = player.transform.position;
+            // The ocean's deep loop is faint above the water and swells under it, muffled.
+            AudioSource deep = Scene.Get<AudioSource>(Object.FindObjectOfType<EnvironmentAudio>(), "_oceanDeep");
+            Assert.True(deep.volume < 0.1f && !deep.GetComponent<AudioLowPassFilter>().enabled);
             Play.Do("axis Vertical 1", "wait 3", "axis Vertical 0", "wait 1");
             Assert.True(player.transform.position.z > start.z + 4f);
             Assert.True(player.inWater && player.isFloating);
@@ -47,6 +50,7 @@ namespace Tests
             Play.Do("axis Vertical 1", "wait 3", "axis Vertical 0");
             Assert.True(Mathf.Abs(player.transform.position.x - start.x) > 1f && player.transform.position.y < -1f);
             Assert.True(PlayerStatistics.Instance.breath < 95f);
+            Assert.True(deep.volume > 0.1f && deep.GetComponent<AudioLowPassFilter>().enabled);
         }
 
         [Theory]

@@ -111,5 +111,46 @@ namespace Tests
             Application.logMessageReceived -= log;
             Assert.Empty(errors);
         }
+
+        [Fact]
+        public void H_switches_the_eagle_vision_of_the_player_camera_on_and_off()
+        {
+            StartGame();
+            var eagle = Cameras.Main.GetComponent<Prinelix.PostEffects.EagleVision>();
+            Play.Do("press H");
+            Assert.True(Host.Scene.Get<bool>(eagle, "_eagle"));
+            Play.Do("press H");
+            Assert.False(Host.Scene.Get<bool>(eagle, "_eagle"));
+        }
+
+        [Fact]
+        public void Far_from_the_zone_centre_its_rocks_are_drawn_by_terrain_imposters_that_go_back_to_the_pool_near_it()
+        {
+            var errors = new List<string>();
+            Application.LogCallback log = (text, stack, type) => { if (type == LogType.Exception) errors.Add(text + stack); };
+            Application.logMessageReceived += log;
+            StartGame();
+            Play.Do("wait 1");
+            Zone start = StrandedWorld.Instance.Zones[12];
+            Transform player = PlayerMovement.Instance.transform;
+            int rocks = start.Billboardables.Count;
+            Assert.True(rocks > 0);
+
+            player.position = new Vector3(200f, 0.2f, -60f);
+            Play.Do("wait 1");
+            var imposters = start.ProxyContainer.GetComponentsInChildren<Prinelix.Rendering.TerrainImposter>();
+            Assert.Equal(rocks, imposters.Length);
+            Assert.All(imposters, i => Assert.Equal(i.transform.position, Assert.Single(i.RenderableProxies).transform.position));
+            // The plankton stay around the camera and the far island's billboard faces the player.
+            Assert.True((Object.FindObjectOfType<PlanktonSystem>().transform.position - Cameras.Main.transform.position).magnitude < 1f);
+            Transform billboard = Object.FindObjectOfType<IslandBillboards>().transform;
+            Assert.True(Vector3.Angle(billboard.forward, player.position - billboard.position) < 1f);
+
+            player.position = new Vector3(60f, 0.2f, -60f);
+            Play.Do("wait 1");
+            Assert.Empty(start.ProxyContainer.GetComponentsInChildren<Prinelix.Rendering.TerrainImposter>());
+            Application.logMessageReceived -= log;
+            Assert.Empty(errors);
+        }
     }
 }

@@ -56,13 +56,15 @@ namespace Host
             GameObject menu = Widgets.Panel(hud, "CraftingMenu", active: false);
             GameObject tabs = Widgets.Panel(menu, "Tabs");
             GameObject building = Widgets.Panel(menu, "BuildingCombinations");
+            // Each tab shows one group; the building group is locked without the hammer, the farming group without the hoe.
+            GameObject buildingGroup = Widgets.Panel(building, "BuildingGroup"), raftGroup = Widgets.Panel(building, "RaftGroup"), farmingGroup = Widgets.Panel(building, "FarmingGroup");
             var view = Scene.Add<CrafterView>(hud, "_craftingMenuPanel", menu,
                 "CraftingCombinationScrollbar", Widgets.Scrollbar(menu, "CraftingScrollbar"), "BuildingCombinationScrollbar", Widgets.Scrollbar(building, "BuildingScrollbar"),
                 "CombinationSlotPrefab", Slot(Engine.CreatePrefab("CombinationSlot"), Category.NONE), "CombinationSlotContainer", Widgets.Panel(menu, "CraftingCombinations"),
-                "CraftingGroupGameObject", Widgets.Panel(menu, "CraftingGroup"), "BuildingGroupGameObject", Widgets.Panel(building, "BuildingGroup"),
-                "RaftGroupGameObject", Widgets.Panel(building, "RaftGroup"), "FarmingGroupGameObject", Widgets.Panel(building, "FarmingGroup"),
+                "CraftingGroupGameObject", Widgets.Panel(menu, "CraftingGroup"), "BuildingGroupGameObject", buildingGroup,
+                "RaftGroupGameObject", raftGroup, "FarmingGroupGameObject", farmingGroup,
                 "MedicalGroupGameObject", Widgets.Panel(menu, "MedicalGroup"),
-                "BuildingCombinationsGroup", building.AddComponent<CanvasGroup>(), "FarmingCombinationsGroup", Widgets.Panel(building, "Farming").AddComponent<CanvasGroup>(),
+                "BuildingCombinationsGroup", buildingGroup.AddComponent<CanvasGroup>(), "FarmingCombinationsGroup", farmingGroup.AddComponent<CanvasGroup>(),
                 "CraftingTabButton", Widgets.ButtonPresenter<ButtonViewPresenter>(tabs, "CraftingTab", "CRAFTING"),
                 "BuildingTabButton", Widgets.ButtonPresenter<ButtonViewPresenter>(tabs, "BuildingTab", "BUILDING"),
                 "RaftTabButton", Widgets.ButtonPresenter<ButtonViewPresenter>(tabs, "RaftTab", "RAFT"),
@@ -76,7 +78,8 @@ namespace Host
                 "RaftFloors", "RAFT_FLOORS", "RaftPropulsion", "RAFT_PROPULSION", "FarmingPlot", "FARMING_PLOT" };
             for (int i = 0; i < categories.Length; i += 2)
             {
-                GameObject slot = Slot(Scene.Child(building, categories[i]), (Category)System.Enum.Parse(typeof(Category), categories[i + 1]));
+                GameObject group = categories[i].StartsWith("Raft") ? raftGroup : categories[i].StartsWith("Farming") ? farmingGroup : buildingGroup;
+                GameObject slot = Slot(Scene.Child(group, categories[i]), (Category)System.Enum.Parse(typeof(Category), categories[i + 1]));
                 Scene.Wire(view, categories[i] + "CategoryButton", slot.GetComponent<CombinationUISlot>());
             }
             hud.AddComponent<CrafterPresenter>();

@@ -54,6 +54,30 @@ namespace Tests
             Assert.DoesNotContain(Object.FindObjectsOfType<InteractiveObject>(), o => o.CType.IType == InteractiveObjectType.CRAFTING_STICK);
         }
 
+        // Each tab shows its own group of category slots: the building group needs the hammer, the farming group the hoe, the raft group nothing.
+        [Fact]
+        public void The_building_slots_need_the_hammer_the_farming_plot_the_hoe_and_the_raft_slots_nothing()
+        {
+            Play.NewGame();
+            var dialogue = Object.FindObjectOfType<Prinelix.Crafting.UI.CrafterDialogueView>();
+            GameObject panel = Scene.Get<GameObject>(dialogue, "_craftingDialoguePanel");
+            System.Func<string, string, string> open = (tab, slot) =>
+            {
+                Play.Do("click " + tab, "click " + slot);
+                string title = panel.activeSelf ? dialogue.CombinationTitle.Text : null;
+                Play.Do("click CANCEL");
+                return title;
+            };
+            Play.Do("press Crafting");
+            Assert.Null(open("BuildingTab", "FoundationButton"));
+            Assert.Equal("Raft", open("RaftTab", "RaftBasesButton"));
+            Assert.Null(open("FarmingTab", "FarmingPlotButton"));
+            Play.Do("click CLOSE");
+            Play.Spawn<Constructable_HOE>("CRUDE_HOE");
+            Play.Do("press Crafting");
+            Assert.Equal("Farming Plot", open("FarmingTab", "FarmingPlotButton"));
+        }
+
         // With the hammer, dive to the sea floor, lay a foundation, snap a wall to its edge, and fail to take the foundation down.
         [Fact]
         public void A_wall_snaps_to_the_foundation_which_then_refuses_to_be_destroyed()

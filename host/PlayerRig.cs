@@ -82,7 +82,8 @@ namespace Host
             GameObject go = Scene.Create("PlayerInput");
             GameObject stored = Scene.Child(go, "InventoryContainer", false);
             Inventory inventory = Scene.Add<Inventory>(go, "_inventoryContainer", stored.transform);
-            Scene.Add<Raycaster>(go, "_raycastingMask", (LayerMask)(~(1 << Layers.PLAYER | 1 << Layers.IGNORE_RAYCAST)));
+            // The look ray passes through the player and the connectors, which lie over the neighbouring pieces.
+            Scene.Add<Raycaster>(go, "_raycastingMask", (LayerMask)(~(1 << Layers.PLAYER | 1 << Layers.IGNORE_RAYCAST | 1 << Layers.CONNECTOR_FOUNDATION | 1 << Layers.CONNECTOR_PANEL)));
             go.AddComponent<Selecter>();
             Interacter interacter = go.AddComponent<Interacter>();
             Scene.Wire(interacter, "_action", Action("use", interacter.DoInteraction));

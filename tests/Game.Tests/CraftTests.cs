@@ -78,6 +78,20 @@ namespace Tests
             Assert.Equal("Farming Plot", open("FarmingTab", "FarmingPlotButton"));
         }
 
+        // A foundation snapped to the side of another lies under that one's connector: the hammer hits the foundation looked at.
+        [Fact]
+        public void The_hammer_hits_the_foundation_looked_at_not_the_one_whose_connector_lies_on_it()
+        {
+            Play.NewGame();
+            Play.Spawn<ConstructionObject_HAMMER>("CRUDE_HAMMER");
+            var first = Piece<Construction_FOUNDATION>("Building/FOUNDATION", new Vector3(60f, 1f, -63f));
+            Connector side = ConnectorOf(first, ConnectorType.FOUNDATION);
+            var second = Piece<Construction_FOUNDATION>("Building/FOUNDATION", side.transform.position, side);
+            Play.Do("wait 1", "axis Mouse Y -1", "wait 0.3", "axis Mouse Y 0", "press UseItem", "wait 1.5");
+            Assert.Equal(75f, second.HealthPoints);
+            Assert.Equal(100f, first.HealthPoints);
+        }
+
         // With the hammer, dive to the sea floor, lay a foundation, snap a wall to its edge, and fail to take the foundation down.
         [Fact]
         public void A_wall_snaps_to_the_foundation_which_then_refuses_to_be_destroyed()

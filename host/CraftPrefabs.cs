@@ -123,6 +123,8 @@ namespace Host
         static Connector Connect(GameObject piece, ConnectorType type, Vector3 position, float yaw, int layer)
         {
             GameObject go = Scene.Child(piece, type + "Connector");
+            // For the snapping queries only: the player walks through it.
+            Physics.IgnoreLayerCollision(Layers.PLAYER, layer);
             go.layer = layer;
             go.transform.localPosition = position;
             go.transform.localRotation = Quaternion.Euler(0f, yaw, 0f);
@@ -130,11 +132,13 @@ namespace Host
             return Scene.Add<Connector>(go, "_type", type, "_constructing", piece.GetComponent<Constructing>(), "_isValid", true);
         }
 
-        // A platform on a 3 x 3 grid with its top at the origin: neighbours snap at its sides, walls at its edges.
+        // A platform on a 3 x 3 grid with its top at the origin: neighbours snap at its sides, walls at its edges; a foundation
+        // carries a floor one unit above it.
         static GameObject Foundation<T>(string id, string name, InteractiveObjectType type, ConnectorType own = ConnectorType.FOUNDATION) where T : Construction_FOUNDATION
         {
             GameObject go = Piece<T>(id, name, type, new Vector3(2.2f, 0.5f, 2.2f), new Vector3(0f, -0.25f, 0f), own, Foundations, true, "STRUCTURE");
             go.AddComponent<PlacementModifier_SnapToTerrain>();
+            if (own == ConnectorType.FOUNDATION) Connect(go, ConnectorType.FLOOR, new Vector3(0f, Constructing.ONE_UNIT, 0f), 0f, Layers.CONNECTOR_FOUNDATION);
             for (int i = 0; i < 4; i++)
             {
                 Quaternion turn = Quaternion.Euler(0f, 90f * i, 0f);

@@ -92,6 +92,23 @@ namespace Tests
             Assert.Equal(100f, first.HealthPoints);
         }
 
+        // A foundation with two walls ahead of the player carries a floor: crafted with the hammer, it snaps one unit above the foundation.
+        [Fact]
+        public void A_floor_snaps_above_a_foundation_with_two_walls_and_is_placed()
+        {
+            Play.NewGame();
+            Play.Spawn<ConstructionObject_HAMMER>("CRUDE_HAMMER");
+            var foundation = Piece<Construction_FOUNDATION>("Building/FOUNDATION", new Vector3(60f, -1f, -56f));
+            foreach (Connector edge in foundation.MyConnectors.Where(c => c.Type == ConnectorType.WALL).Take(2).ToList())
+                Piece<Construction_PANEL>("Building/WALL", edge.transform.position, edge);
+            Spawn("Palm Log", "Palm Log", "LASHING");
+            Play.Do("press Crafting", "click BuildingTab", "click FloorButton", "click CRAFT", "wait 0.5", "hold UseItem 0.2", "wait 0.5");
+            var floor = Object.FindObjectOfType<Construction_FLOOR>();
+            Assert.True(floor && floor.gameObject.activeSelf);
+            Assert.Equal(foundation.transform.position + new Vector3(0f, 3f, 0f), floor.transform.position);
+            Assert.Same(foundation.Structure, floor.Structure);
+        }
+
         // With the hammer, dive to the sea floor, lay a foundation, snap a wall to its edge, and fail to take the foundation down.
         [Fact]
         public void A_wall_snaps_to_the_foundation_which_then_refuses_to_be_destroyed()

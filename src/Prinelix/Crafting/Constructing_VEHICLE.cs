@@ -5,7 +5,7 @@ using UnityEngine;
 namespace Prinelix.Crafting
 {
 	[RequireComponent(typeof(VehicleMovement))]
-	public class Constructing_VEHICLE : Constructing, IVehicle
+	public class Constructing_VEHICLE : Constructing, IVehicle, IInteractable
 	{
 		[SerializeField]
 		[PREFAB_PROCESSOR_GetComponent]

@@ -311,7 +311,10 @@ namespace Host
         static GameObject Propulsion()
         {
             GameObject go = Body("RAFT_PADDLE", new Vector3(0.3f, 1f, 0.3f), Layers.CONSTRUCTIONS_RAFTS, new Vector3(0f, 0.5f, 0f));
-            Scene.Add<VehicleMovement>(go, "_operatingPosition", Scene.Child(go, "OperatingPosition").transform,
+            // The paddle faces the way the player looked when placing it from the raft: the player stands behind it, on the tile.
+            Transform seat = Scene.Child(go, "OperatingPosition").transform;
+            seat.localPosition = new Vector3(0f, 0.9f, -1f);
+            Scene.Add<VehicleMovement>(go, "_operatingPosition", seat,
                 "_handle", Scene.Child(go, "Handle").transform, "_rudder", Scene.Child(go, "Rudder").transform, "_engineForce", 400f,
                 "_powerCurve", new AnimationCurve { keys = new[] { new Keyframe(0f, 1f), new Keyframe(1f, 1f) } });
             Item<Constructing_VEHICLE>(go, "Raft Paddle", InteractiveObjectType.BUILDING_FOUNDATION_RAFT_MOTOR, MaterialType.WOOD, "_ghostObject", Ghost(go),

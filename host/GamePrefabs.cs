@@ -35,7 +35,10 @@ namespace Host
         {
             GameObject go = Body("Life Raft", new Vector3(2f, 0.4f, 2f));
             go.GetComponent<Rigidbody>().drag = 1f;
-            Scene.Add<VehicleMovement>(go, "_operatingPosition", Scene.Child(go, "OperatingPosition").transform,
+            // The player stands on the raft's top (0.2) at the player's centre height (0.9).
+            Transform seat = Scene.Child(go, "OperatingPosition").transform;
+            seat.localPosition = new Vector3(0f, 1.1f, 0f);
+            Scene.Add<VehicleMovement>(go, "_operatingPosition", seat,
                 "_handle", Scene.Child(go, "Handle").transform, "_rudder", Scene.Child(go, "Rudder").transform, "_powerCurve", new AnimationCurve { keys = new[] { new Keyframe(0f, 0f), new Keyframe(1f, 1f) } });
             return Item<InteractiveObject_LIFERAFT>(go, InteractiveObjectType.BUILDING_RAFT, "_isInteractive", true, "_invincible", true);
         }

@@ -27,9 +27,9 @@ namespace Tests
             return NotificationSystem.Instance.Notifications.Any(n => n.Text == text);
         }
 
-        static T Piece<T>(string prefab, Vector3 position, Connector snapTo = null) where T : Constructing
+        static T Piece<T>(string prefab, Vector3 position, Connector snapTo = null, float yaw = 0f) where T : Constructing
         {
-            T piece = Object.Instantiate(Resources.Load<GameObject>(P + prefab), position, snapTo ? snapTo.transform.rotation : Quaternion.identity).GetComponent<T>();
+            T piece = Object.Instantiate(Resources.Load<GameObject>(P + prefab), position, snapTo ? snapTo.transform.rotation : Quaternion.Euler(0f, yaw, 0f)).GetComponent<T>();
             piece.SnappedConnector = snapTo;
             piece.Place();
             return piece;
@@ -140,27 +140,29 @@ namespace Tests
             Assert.Same(raft, PlayerMovement.Instance.Vehicle);
             Play.Do("axis Vertical 1", "wait 3", "axis Vertical 0", "wait 1");
             Assert.True(raft.transform.position.z > start.z + 1f);
-            Assert.Equal(raft.transform.position, PlayerMovement.Instance.transform.position);
-            Play.Do("hold Pickup 1");
+            Assert.Equal(raft.Vehicle.OperatingPosition.position, PlayerMovement.Instance.transform.position);
+            Play.Do("hold Pickup 1", "wait 2");
             Assert.Null(PlayerMovement.Instance.Vehicle);
+            Assert.InRange(PlayerMovement.Instance.transform.position.y - raft.transform.position.y, 1f, 1.2f);
         }
 
-        // A raft tile on the water with the paddle on its stern: using the paddle boards it, and the axis rows the whole raft.
+        // A raft tile ahead of the life raft, turned round so that the paddle is on its far side: the player walks onto the tile, holds
+        // Pickup on the paddle to board, rows the whole raft, and holds it again to leave, standing on the tile.
         [Fact]
-        public void The_paddle_on_a_built_raft_boards_and_rows_it()
+        public void Holding_pickup_on_the_paddle_of_a_built_raft_boards_it_the_axis_rows_it_and_holding_again_leaves()
         {
             Play.NewGame("wait 1");
-            var raft = Piece<Construction_RAFT>("Building/RAFT", new Vector3(40f, 0.4f, -40f));
+            var raft = Piece<Construction_RAFT>("Building/RAFT", new Vector3(60f, 0.7f, -57.9f), yaw: 180f);
             Connector stern = ConnectorOf(raft, ConnectorType.VEHICLE_MOTOR);
             var paddle = Piece<Constructing_VEHICLE>("Building/RAFT_PADDLE", stern.transform.position, stern);
             Transform structure = raft.Structure.transform;
-            Vector3 start = structure.position;
-            Assert.True(paddle.Interact());
+            Play.Do("wait 2", "axis Vertical 1", "wait 0.8", "axis Vertical 0", "axis Mouse Y -1", "wait 0.1", "axis Mouse Y 0", "hold Pickup 1");
             Assert.Same(paddle, PlayerMovement.Instance.Vehicle);
-            Play.Do("axis Vertical 1", "wait 2", "axis Vertical 0");
-            Assert.True(Vector3.Distance(structure.position, start) > 0.5f && paddle.transform.parent == structure);
-            paddle.Interact();
+            Vector3 start = structure.position;
+            Play.Do("axis Vertical 1", "wait 2", "axis Vertical 0", "hold Pickup 1", "wait 1");
             Assert.Null(PlayerMovement.Instance.Vehicle);
+            Assert.True(Vector3.Distance(structure.position, start) > 0.5f && paddle.transform.parent == structure);
+            Assert.InRange(PlayerMovement.Instance.transform.position.y - raft.transform.position.y, 0.8f, 1f);
         }
 
         [Fact]

@@ -27,9 +27,9 @@ namespace Tests
             return NotificationSystem.Instance.Notifications.Any(n => n.Text == text);
         }
 
-        static T Piece<T>(string prefab, Vector3 position, Connector snapTo = null) where T : Constructing
+        static T Piece<T>(string prefab, Vector3 position, Connector snapTo = null, float yaw = 0f) where T : Constructing
         {
-            T piece = Object.Instantiate(Resources.Load<GameObject>(P + prefab), position, snapTo ? snapTo.transform.rotation : Quaternion.identity).GetComponent<T>();
+            T piece = Object.Instantiate(Resources.Load<GameObject>(P + prefab), position, snapTo ? snapTo.transform.rotation : Quaternion.Euler(0f, yaw, 0f)).GetComponent<T>();
             piece.SnappedConnector = snapTo;
             piece.Place();
             return piece;
@@ -52,6 +52,61 @@ namespace Tests
             Play.Do("click Crude Hammer", "click CRAFT", "wait 0.5", "hold UseItem 0.2", "wait 0.5");
             Assert.NotNull(Object.FindObjectOfType<ConstructionObject_HAMMER>());
             Assert.DoesNotContain(Object.FindObjectsOfType<InteractiveObject>(), o => o.CType.IType == InteractiveObjectType.CRAFTING_STICK);
+        }
+
+        // Each tab shows its own group of category slots: the building group needs the hammer, the farming group the hoe, the raft group nothing.
+        [Fact]
+        public void The_building_slots_need_the_hammer_the_farming_plot_the_hoe_and_the_raft_slots_nothing()
+        {
+            Play.NewGame();
+            var dialogue = Object.FindObjectOfType<Prinelix.Crafting.UI.CrafterDialogueView>();
+            GameObject panel = Scene.Get<GameObject>(dialogue, "_craftingDialoguePanel");
+            System.Func<string, string, string> open = (tab, slot) =>
+            {
+                Play.Do("click " + tab, "click " + slot);
+                string title = panel.activeSelf ? dialogue.CombinationTitle.Text : null;
+                Play.Do("click CANCEL");
+                return title;
+            };
+            Play.Do("press Crafting");
+            Assert.Null(open("BuildingTab", "FoundationButton"));
+            Assert.Equal("Raft", open("RaftTab", "RaftBasesButton"));
+            Assert.Null(open("FarmingTab", "FarmingPlotButton"));
+            Play.Do("click CLOSE");
+            Play.Spawn<Constructable_HOE>("CRUDE_HOE");
+            Play.Do("press Crafting");
+            Assert.Equal("Farming Plot", open("FarmingTab", "FarmingPlotButton"));
+        }
+
+        // A foundation snapped to the side of another lies under that one's connector: the hammer hits the foundation looked at.
+        [Fact]
+        public void The_hammer_hits_the_foundation_looked_at_not_the_one_whose_connector_lies_on_it()
+        {
+            Play.NewGame();
+            Play.Spawn<ConstructionObject_HAMMER>("CRUDE_HAMMER");
+            var first = Piece<Construction_FOUNDATION>("Building/FOUNDATION", new Vector3(60f, 1f, -63f));
+            Connector side = ConnectorOf(first, ConnectorType.FOUNDATION);
+            var second = Piece<Construction_FOUNDATION>("Building/FOUNDATION", side.transform.position, side);
+            Play.Do("wait 1", "axis Mouse Y -1", "wait 0.3", "axis Mouse Y 0", "press UseItem", "wait 1.5");
+            Assert.Equal(75f, second.HealthPoints);
+            Assert.Equal(100f, first.HealthPoints);
+        }
+
+        // A foundation with two walls ahead of the player carries a floor: crafted with the hammer, it snaps one unit above the foundation.
+        [Fact]
+        public void A_floor_snaps_above_a_foundation_with_two_walls_and_is_placed()
+        {
+            Play.NewGame();
+            Play.Spawn<ConstructionObject_HAMMER>("CRUDE_HAMMER");
+            var foundation = Piece<Construction_FOUNDATION>("Building/FOUNDATION", new Vector3(60f, -1f, -56f));
+            foreach (Connector edge in foundation.MyConnectors.Where(c => c.Type == ConnectorType.WALL).Take(2).ToList())
+                Piece<Construction_PANEL>("Building/WALL", edge.transform.position, edge);
+            Spawn("Palm Log", "Palm Log", "LASHING");
+            Play.Do("press Crafting", "click BuildingTab", "click FloorButton", "click CRAFT", "wait 0.5", "hold UseItem 0.2", "wait 0.5");
+            var floor = Object.FindObjectOfType<Construction_FLOOR>();
+            Assert.True(floor && floor.gameObject.activeSelf);
+            Assert.Equal(foundation.transform.position + new Vector3(0f, 3f, 0f), floor.transform.position);
+            Assert.Same(foundation.Structure, floor.Structure);
         }
 
         // With the hammer, dive to the sea floor, lay a foundation, snap a wall to its edge, and fail to take the foundation down.
@@ -85,27 +140,29 @@ namespace Tests
             Assert.Same(raft, PlayerMovement.Instance.Vehicle);
             Play.Do("axis Vertical 1", "wait 3", "axis Vertical 0", "wait 1");
             Assert.True(raft.transform.position.z > start.z + 1f);
-            Assert.Equal(raft.transform.position, PlayerMovement.Instance.transform.position);
-            Play.Do("hold Pickup 1");
+            Assert.Equal(raft.Vehicle.OperatingPosition.position, PlayerMovement.Instance.transform.position);
+            Play.Do("hold Pickup 1", "wait 2");
             Assert.Null(PlayerMovement.Instance.Vehicle);
+            Assert.InRange(PlayerMovement.Instance.transform.position.y - raft.transform.position.y, 1f, 1.2f);
         }
 
-        // A raft tile on the water with the paddle on its stern: using the paddle boards it, and the axis rows the whole raft.
+        // A raft tile ahead of the life raft, turned round so that the paddle is on its far side: the player walks onto the tile, holds
+        // Pickup on the paddle to board, rows the whole raft, and holds it again to leave, standing on the tile.
         [Fact]
-        public void The_paddle_on_a_built_raft_boards_and_rows_it()
+        public void Holding_pickup_on_the_paddle_of_a_built_raft_boards_it_the_axis_rows_it_and_holding_again_leaves()
         {
             Play.NewGame("wait 1");
-            var raft = Piece<Construction_RAFT>("Building/RAFT", new Vector3(40f, 0.4f, -40f));
+            var raft = Piece<Construction_RAFT>("Building/RAFT", new Vector3(60f, 0.7f, -57.9f), yaw: 180f);
             Connector stern = ConnectorOf(raft, ConnectorType.VEHICLE_MOTOR);
             var paddle = Piece<Constructing_VEHICLE>("Building/RAFT_PADDLE", stern.transform.position, stern);
             Transform structure = raft.Structure.transform;
-            Vector3 start = structure.position;
-            Assert.True(paddle.Interact());
+            Play.Do("wait 2", "axis Vertical 1", "wait 0.8", "axis Vertical 0", "axis Mouse Y -1", "wait 0.1", "axis Mouse Y 0", "hold Pickup 1");
             Assert.Same(paddle, PlayerMovement.Instance.Vehicle);
-            Play.Do("axis Vertical 1", "wait 2", "axis Vertical 0");
-            Assert.True(Vector3.Distance(structure.position, start) > 0.5f && paddle.transform.parent == structure);
-            paddle.Interact();
+            Vector3 start = structure.position;
+            Play.Do("axis Vertical 1", "wait 2", "axis Vertical 0", "hold Pickup 1", "wait 1");
             Assert.Null(PlayerMovement.Instance.Vehicle);
+            Assert.True(Vector3.Distance(structure.position, start) > 0.5f && paddle.transform.parent == structure);
+            Assert.InRange(PlayerMovement.Instance.transform.position.y - raft.transform.position.y, 0.8f, 1f);
         }
 
         [Fact]

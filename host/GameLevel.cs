@@ -56,12 +56,14 @@ namespace Host
             GameObject menu = Widgets.Panel(hud, "CraftingMenu", active: false);
             GameObject tabs = Widgets.Panel(menu, "Tabs");
             GameObject building = Widgets.Panel(menu, "BuildingCombinations");
-            // Each tab shows one group; the building group is locked without the hammer, the farming group without the hoe.
+            // Each tab shows one group (the crafting recipes are the crafting group's); the building group is locked without
+            // the hammer, the farming group without the hoe.
             GameObject buildingGroup = Widgets.Panel(building, "BuildingGroup"), raftGroup = Widgets.Panel(building, "RaftGroup"), farmingGroup = Widgets.Panel(building, "FarmingGroup");
+            GameObject craftingGroup = Widgets.Panel(menu, "CraftingGroup");
             var view = Scene.Add<CrafterView>(hud, "_craftingMenuPanel", menu,
-                "CraftingCombinationScrollbar", Widgets.Scrollbar(menu, "CraftingScrollbar"), "BuildingCombinationScrollbar", Widgets.Scrollbar(building, "BuildingScrollbar"),
-                "CombinationSlotPrefab", Slot(Engine.CreatePrefab("CombinationSlot"), Category.NONE), "CombinationSlotContainer", Widgets.Panel(menu, "CraftingCombinations"),
-                "CraftingGroupGameObject", Widgets.Panel(menu, "CraftingGroup"), "BuildingGroupGameObject", buildingGroup,
+                "CraftingCombinationScrollbar", Widgets.Scrollbar(craftingGroup, "CraftingScrollbar"), "BuildingCombinationScrollbar", Widgets.Scrollbar(building, "BuildingScrollbar"),
+                "CombinationSlotPrefab", Slot(Engine.CreatePrefab("CombinationSlot"), Category.NONE), "CombinationSlotContainer", Widgets.Panel(craftingGroup, "CraftingCombinations"),
+                "CraftingGroupGameObject", craftingGroup, "BuildingGroupGameObject", buildingGroup,
                 "RaftGroupGameObject", raftGroup, "FarmingGroupGameObject", farmingGroup,
                 "MedicalGroupGameObject", Widgets.Panel(menu, "MedicalGroup"),
                 "BuildingCombinationsGroup", buildingGroup.AddComponent<CanvasGroup>(), "FarmingCombinationsGroup", farmingGroup.AddComponent<CanvasGroup>(),

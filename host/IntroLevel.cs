@@ -17,7 +17,8 @@ namespace Host
             PlaneSet();
         }
 
-        // The jet at its seat high over the sea, the crash site under the water and the raft 8 units away.
+        // The jet at its seat high over the sea, the crash site under the water and the raft 8 units away; the
+        // jet's director stands in the set, so that LoadNewGame's destroy of the set takes it along.
         static void PlaneSet()
         {
             GameObject set = Scene.Create("PrivateJetScene", active: true);
@@ -26,7 +27,7 @@ namespace Host
             GameObject floor = Scene.Child(jet, "CabinFloor");
             floor.transform.position = new Vector3(0f, 98.9f, 0f);
             floor.AddComponent<BoxCollider>().size = new Vector3(3f, 0.2f, 12f);
-            GameObject go = Scene.Create("PrivateJet");
+            GameObject go = Scene.Create("PrivateJet", set.transform);
             go.AddComponent<AudioSource>();
             GameObject engine = Scene.Child(set, "JetEngine");
             engine.AddComponent<AudioLowPassFilter>();

@@ -143,7 +143,8 @@ namespace Host
             go.SetActive(true);
         }
 
-        // The wrist watch: its camera and screen, the two faces (time, date, days and temperature; the four vitals bars).
+        // The wrist watch: its camera and screen, the two faces (time, date, days, temperature and the weather icon, a blank
+        // placeholder by name; the four vitals bars).
         static void Watch(GameObject hand)
         {
             GameObject go = Scene.Child(hand, "Watch");
@@ -156,7 +157,8 @@ namespace Host
                 "_watchScreenRenderer", Decal(go, "Screen").GetComponent<Renderer>(), "_watchRenderer", Decal(go, "Body").GetComponent<Renderer>(),
                 "_light", go.AddComponent<Light>(),
                 "_healthBar", Bar(face2, "HealthBar"), "_hungerBar", Bar(face2, "HungerBar"), "_waterBar", Bar(face2, "WaterBar"), "_sleepBar", Bar(face2, "SleepBar"),
-                "_weatherIndicatorImage", Widgets.Image(face1, "Weather"),
+                "_weatherIndicatorImage", Widgets.Image(face1, "Weather"), "_daySprite", Resources.Load<Sprite>("Icons/Watch_Day"),
+                "_nightSprite", Resources.Load<Sprite>("Icons/Watch_Night"), "_weatherSprite", Resources.Load<Sprite>("Icons/Watch_Weather"),
                 "_clockText", Widgets.Text(face1, "WatchClock"), "_dateText", Widgets.Text(face1, "WatchDate"),
                 "_temperatureText", Widgets.Text(face1, "WatchTemperature"), "_daysText", Widgets.Text(face1, "WatchDays"));
         }

@@ -173,7 +173,7 @@ namespace Tests
         }
     
         [Fact]
-        public void Holding_the_watch_shows_the_time_date_days_and_temperature_and_UseItem_turns_its_face()
+        public void Holding_the_watch_shows_the_time_date_days_temperature_and_weather_icon_and_UseItem_turns_its_face()
         {
             NewGame();
             Play.Do("hold Watch 0.5");
@@ -182,6 +182,13 @@ namespace Tests
             Assert.Equal("0 DAYS SURVIVED", Scene.Get<UnityEngine.UI.Text>(watch, "_daysText").text);
             Assert.EndsWith("F", Scene.Get<UnityEngine.UI.Text>(watch, "_temperatureText").text);
             Assert.Equal(1f, Scene.Get<UnityEngine.UI.Slider>(watch, "_healthBar").value);
+            UnityEngine.UI.Image icon = Scene.Get<UnityEngine.UI.Image>(watch, "_weatherIndicatorImage");
+            Assert.Equal("Watch_Day", icon.sprite.name);
+            Play.Do("press Backslash", "type devtools.time 23", "press Backslash", "hold Watch 0.5");
+            Assert.Equal("Watch_Night", icon.sprite.name);
+            AtmosphereStorm.Instance.CurrentWeatherEvent = AtmosphereStorm.Instance.WeatherEvents[0];
+            Play.Do("hold Watch 0.5");
+            Assert.Equal("Watch_Weather", icon.sprite.name);
 
             // Two keys at once: the watch held while UseItem is pressed.
             Input.SetKey(KeyCode.T, true);

@@ -55,7 +55,7 @@ namespace Host
         {
             GameObject go = Body("Lighter", new Vector3(0.04f, 0.08f, 0.02f));
             go.AddComponent<Light>().enabled = false;
-            Item<InteractiveObject_LIGHTER>(go, InteractiveObjectType.TOOLS_LIGHTER, "_canPickup", true, "_canUse", true, "_canUseOnObjects", true,
+            Item<InteractiveObject_LIGHTER>(go, InteractiveObjectType.TOOLS_LIGHTER, "_canPickup", true, "_canUse", true, "_canUseOnObjects", true, "_singleUse", true,
                 "_lid", Scene.Child(go, "Lid").transform, "_particles", Scene.Child(go, "Flame", false).transform,
                 "_light", go.GetComponent<Light>(), "_description", "A lighter to start fires.");
             return go;

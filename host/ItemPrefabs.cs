@@ -12,7 +12,7 @@ namespace Host
         public static void Register()
         {
             GamePrefabs.Register(Tools + "FLASHLIGHT", () => Item<InteractiveObject_FLASHLIGHT>(Lit(Body("Flashlight", new Vector3(0.05f, 0.05f, 0.2f))),
-                InteractiveObjectType.TOOLS_FLASHLIGHT, "_canPickup", true, "_canUse", true, "_durabilityPoints", 100f, "_classification", InteractiveObjectClassification.Tool, "_description", "A battery flashlight."));
+                InteractiveObjectType.TOOLS_FLASHLIGHT, "_canPickup", true, "_canUse", true, "_singleUse", true, "_durabilityPoints", 100f, "_classification", InteractiveObjectClassification.Tool, "_description", "A battery flashlight."));
             GamePrefabs.Register(Tools + "LANTERN", () =>
             {
                 GameObject go = Body("Lantern", new Vector3(0.2f, 0.3f, 0.2f));

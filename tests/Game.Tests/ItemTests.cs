@@ -114,9 +114,9 @@ namespace Tests
         {
             Play.NewGame();
             var flashlight = Play.Spawn<InteractiveObject_FLASHLIGHT>("Flashlight");
-            // Held, the use repeats (no clip paces it here), and each use drains its own second a second.
-            With("UseItem", () => Assert.True(flashlight.GetComponentInChildren<Light>().enabled), "wait 0.5");
-            Assert.InRange(flashlight.DurabilityPoints, 50f, 99.5f);
+            // A single use: it shines while UseItem is held and drains one point a second.
+            With("UseItem", () => Assert.True(flashlight.GetComponentInChildren<Light>().enabled), "wait 2");
+            Assert.InRange(flashlight.DurabilityPoints, 97.9f, 98.1f);
             Assert.False(flashlight.GetComponentInChildren<Light>().enabled);
 
             Play.Do("press FreeHands");
@@ -138,6 +138,11 @@ namespace Tests
             Play.Do("press Alpha2", "wait 0.5", "press UseItem", "wait 1");
             Assert.Equal(1f, ((InteractiveObject)Hands.CurrentObject).DurabilityPoints);
             Assert.Contains(Object.FindObjectsOfType<Rigidbody>(), b => b.name == "Flare(Clone)" && b.velocity.magnitude == 50f);
+
+            // The lighter heats what it is held to, one a second.
+            var stick = Play.Spawn<Burning>("STICK", false);
+            Play.Do("press Alpha1", "wait 0.5", "hold UseItem 0.25");
+            Assert.InRange(Scene.Get<float>(stick, "_heat"), 0.2f, 0.3f);
         }
 
         [Fact]

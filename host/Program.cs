@@ -68,6 +68,8 @@ namespace Host
                 case "hold":
                     KeyCode held = Key(args[0]);
                     Input.SetKey(held, true);
+                    // Without SECONDS the key stays down through the next commands (a bow drawn while UseItem looses).
+                    if (args.Length < 2) { Engine.Step(1, FrameTime); break; }
                     Engine.Run(Seconds(args[1]), FrameTime);
                     Input.SetKey(held, false);
                     Engine.Step(1, FrameTime);

@@ -32,7 +32,7 @@ namespace Host
             go.AddComponent<Animator>();
             Scene.Add<Fish>(go, "_species", species, "_minimumHeight", top, "_maximumHeight", bottom,
                 "_minimumSwimmingSpeed", 1f, "_maximumSwimmingSpeed", 2.5f);
-            Item<InteractiveObject_FISH>(go, id, name, type, 10f, "_quantity", 1, "_meatType", SkinningMeatType.Small);
+            Shootable(Item<InteractiveObject_FISH>(go, id, name, type, 10f, "_quantity", 1, "_meatType", SkinningMeatType.Small));
             return GamePrefabs.Process(go);
         }
 
@@ -40,7 +40,7 @@ namespace Host
         static GameObject BuildShark()
         {
             GameObject go = Body("SHARK_TIGER", new Vector3(1f, 1f, 3f), true);
-            Item<InteractiveObject_PISCUS>(go, "SHARK_TIGER", "Tiger Shark", InteractiveObjectType.ANIMALS_SHARK, 400f);
+            Shootable(Item<InteractiveObject_PISCUS>(go, "SHARK_TIGER", "Tiger Shark", InteractiveObjectType.ANIMALS_SHARK, 400f));
             Transform mouth = Scene.Child(go, "Mouth").transform, hold = Scene.Child(go, "MouthHold").transform;
             mouth.localPosition = new Vector3(0f, 0f, 1.5f);
             hold.localPosition = new Vector3(0f, -0.5f, 1.5f);
@@ -80,7 +80,7 @@ namespace Host
             Scene.Add<FlockChild>(go, "_species", species, "_minSpeed", 4f, "_maxSpeed", 7f, "_minIdleTime", 10f, "_maxIdleTime", 30f,
                 "_minFlyTime", 10f, "_maxFlyTime", 40f, "_scaredOfPlayer", true, "_scaringRadius", 8f, "_idleAnimation", "Idle",
                 "_soarAnimation", "Soar", "_flapAnimation", "Flap", "_landAnimation", "Land", "_takeOffAnimation", "TakeOff", "_dieAnimation", "Die");
-            Item<Interactive_BIRD>(go, id, name, type, 5f, "_quantity", 1, "_meatType", SkinningMeatType.Small);
+            Shootable(Item<Interactive_BIRD>(go, id, name, type, 5f, "_quantity", 1, "_meatType", SkinningMeatType.Small));
             return GamePrefabs.Process(go);
         }
 
@@ -94,8 +94,17 @@ namespace Host
             head.transform.localPosition = new Vector3(0f, 0.1f, 0.6f);
             Scene.Add<Snake>(go, "_head", head.transform, "_clip_Attack", Resources.Load<AudioClip>("Audio/Snake_Bite"),
                 "_clip_Rattle", new[] { Resources.Load<AudioClip>("Audio/Snake_Rattle") });
-            Item<InteractiveObject>(go, "SNAKE", "Snake", InteractiveObjectType.NONE, 30f);
+            Shootable(Item<InteractiveObject>(go, "SNAKE", "Snake", InteractiveObjectType.NONE, 30f));
             return go;
+        }
+
+        // A creature that projectiles damage: its Shootable's OnShot is wired to its Damage, as in the inspector.
+        public static T Shootable<T>(T creature) where T : BaseObject
+        {
+            var onShot = new Shootable.FloatUnityEvent();
+            onShot.AddPersistentListener(creature.Damage);
+            Scene.Add<Shootable>(creature.gameObject, "_onShot", onShot);
+            return creature;
         }
 
         static GameObject Body(string id, Vector3 size, bool kinematic)

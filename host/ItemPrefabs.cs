@@ -43,14 +43,14 @@ namespace Host
                 "_description", "A stone lashed to a stick."));
             GamePrefabs.Register(Tools + "CRUDE_SPEAR", () =>
             {
-                GameObject go = Projectile(Body("Crude Spear", new Vector3(0.05f, 0.05f, 1f)), 0.5f);
+                GameObject go = Projectile(Body("Crude Spear", new Vector3(0.05f, 0.05f, 1f)), 0.5f, 20f);
                 return Item<ConstructionObject_SPEAR>(go, InteractiveObjectType.TOOLS_CRUDE_SPEAR, "_canPickup", true, "_canUse", true, "_canUseOnObjects", true,
-                    "_canDamage", true, "_damage", 20f, "_durabilityPoints", 10f, "_canUseSecondary", true, "_spearSpeed", 20f,
+                    "_canDamage", true, "_damage", 20f, "_durabilityPoints", 10f, "_canUseSecondary", true, "_spearSpeed", 20f, "_canSpearFish", true,
                     "_attachingAnchor", Scene.Child(go, "Anchor").transform, "_ghostObject", Ghost(go));
             });
             GamePrefabs.Register(Tools + "ARROW", () =>
             {
-                GameObject go = Projectile(Body("Arrow", new Vector3(0.02f, 0.02f, 0.7f)), 0.35f);
+                GameObject go = Projectile(Body("Arrow", new Vector3(0.02f, 0.02f, 0.7f)), 0.35f, 10f);
                 return Item<Interacting_ARROW>(go, InteractiveObjectType.TOOLS_ARROW, "_canPickup", true, "_damage", 10f, "_ghostObject", Ghost(go),
                     "_proxy", Proxy(go, true));
             });
@@ -82,11 +82,12 @@ namespace Host
             return Scene.Add<BaseObjectProxy>(proxy, "MeshFilter", proxy.AddComponent<MeshFilter>(), "MeshRenderer", proxy.AddComponent<MeshRenderer>());
         }
 
-        // A projectile flies by its rigidbody (moved by Flight, the engine's part) and looks ahead of its tip for what it hits.
-        static GameObject Projectile(GameObject go, float head)
+        // A projectile flies by its rigidbody (moved by Flight, the engine's part) and looks ahead of its tip for what it hits;
+        // a creature's Shootable takes its damage, that of the item's own blow.
+        static GameObject Projectile(GameObject go, float head, float damage)
         {
             go.AddComponent<AudioSource>();
-            Scene.Add<ProjectileMovement>(go, "_collisionDetection", new RaycastProjectileCollisionDetection(), "_projectileHead", head,
+            Scene.Add<ProjectileMovement>(go, "_collisionDetection", new RaycastProjectileCollisionDetection(), "_projectileHead", head, "_projectileDamage", damage,
                 "_collisionLayermask", (LayerMask)~(1 << Layers.PLAYER | 1 << Layers.IGNORE_RAYCAST), "_autoAimLayermask", (LayerMask)0,
                 "_audio", go.GetComponent<AudioSource>(), "_trailRenderer", Scene.Child(go, "Trail").AddComponent<TrailRenderer>(), "_gib", Engine.CreatePrefab("Gib"));
             go.AddComponent<Flight>();

@@ -40,7 +40,7 @@ namespace Host
             });
             Engine.RegisterPrefab(Crab, () =>
             {
-                InteractiveObject_CRAB crab = Item<InteractiveObject_CRAB>("CRAB", "Crab", InteractiveObjectType.ANIMALS_CRAB, 10f, "_quantity", 1);
+                InteractiveObject_CRAB crab = CreaturePrefabs.Shootable(Item<InteractiveObject_CRAB>("CRAB", "Crab", InteractiveObjectType.ANIMALS_CRAB, 10f, "_quantity", 1));
                 crab.gameObject.AddComponent<AudioSource>();
                 crab.GetComponent<Rigidbody>().isKinematic = false;
                 LandCrab ai = Scene.Add<LandCrab>(crab.gameObject, "anim", crab.gameObject.AddComponent<Animation>());

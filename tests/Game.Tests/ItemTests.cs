@@ -175,6 +175,27 @@ namespace Tests
         }
 
         [Fact]
+        public void The_spear_kills_a_fish_and_an_arrow_that_sticks_in_a_crab_kills_it()
+        {
+            Play.NewGame();
+            var spear = Play.Spawn<ConstructionObject_SPEAR>("Crude Spear");
+            // The fish swims off: it is stabbed as it appears.
+            Play.Do("press Slash", "click ARCHER_FISH", "click CreatePrefabButton", "press Slash", "press UseItem", "wait 1");
+            var fish = spear.AttachingAnchor.GetComponentInChildren<InteractiveObject_FISH>();
+            Assert.False(fish.IsAlive);
+            Play.Do("press FreeHands");
+
+            Play.Spawn<Interacting_BOW>("Bow");
+            Play.Spawn<Interacting_ARROW>("Arrow");
+            Play.Spawn<Interacting_ARROW>("Arrow");
+            // The crab flees off the raft: the bow is drawn before it appears and looses as it does.
+            Play.Do("hold DragObject", "wait 0.5", "press Slash", "click Crab", "click CreatePrefabButton", "press Slash", "press UseItem", "wait 1", "hold DragObject 0");
+            var crab = Object.FindObjectsOfType<InteractiveObject_CRAB>().Last();
+            Assert.False(crab.IsAlive);
+            Assert.Contains(Object.FindObjectsOfType<Interacting_ARROW>(), a => a.transform.parent == crab.transform);
+        }
+
+        [Fact]
         public void A_thrown_spear_and_an_arrow_loosed_from_the_bow_fly_and_stick_in_what_they_hit()
         {
             Play.NewGame();

@@ -11,7 +11,8 @@ public class Player_Ledge : MonoBehaviour
 
     private PlayerMovement _playerMove;
 
-    private void Start()
+    // In Awake: a raft spawned under the player meets it in the physics step before its Start.
+    private void Awake()
     {
         _playerMove = Singleton<PlayerMovement>.Instance;
     }

@@ -203,6 +203,7 @@ namespace Host
             if (!floor)
             {
                 go.AddComponent<PlacementModifier_SnapToWater>();
+                GamePrefabs.RaftLedge(go, 0f, 2.2f);
                 Scene.Add<ConnectorCheck_Underwater>(go, "AllowedUnderwater", true);
                 Scene.Add<RaftBuoyancy>(go, "_collider", go.GetComponent<BoxCollider>(), "_density", 500f);
                 for (int i = 0; i < 4; i++)

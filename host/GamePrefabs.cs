@@ -34,6 +34,7 @@ namespace Host
         static GameObject BuildLifeRaft()
         {
             GameObject go = Body("Life Raft", new Vector3(2f, 0.4f, 2f));
+            RaftLedge(go, 0.2f, 2f);
             go.GetComponent<Rigidbody>().drag = 1f;
             Scene.Add<VehicleMovement>(go, "_operatingPosition", Scene.Child(go, "OperatingPosition").transform,
                 "_handle", Scene.Child(go, "Handle").transform, "_rudder", Scene.Child(go, "Rudder").transform, "_powerCurve", new AnimationCurve { keys = new[] { new Keyframe(0f, 0f), new Keyframe(1f, 1f) } });
@@ -122,6 +123,20 @@ namespace Host
                         f.SetValue(c, m.MakeGenericMethod(e).Invoke(c.gameObject, args));
                     }
             return go;
+        }
+
+        // A raft's ledge, which a floating swimmer at its edge climbs with Jump: a trigger as wide as the raft, from its deck
+        // (top) 1.5 down into the water at any tide, on the layer that rays pass through. Its land position is in its middle,
+        // under the reach of a player who stands on the deck; ClimbLedge moves it to the edge.
+        public static void RaftLedge(GameObject raft, float top, float width)
+        {
+            GameObject go = Scene.Child(raft, "Ledge");
+            go.layer = Layers.IGNORE_RAYCAST;
+            go.transform.localPosition = new Vector3(0f, top - 0.75f, 0f);
+            BoxCollider box = go.AddComponent<BoxCollider>();
+            box.isTrigger = true;
+            box.size = new Vector3(width, 1.5f, width);
+            Scene.Add<Player_Ledge>(go, "LandPos", Scene.Child(go, "LandPos").transform, "IsRaft", true);
         }
     }
 }

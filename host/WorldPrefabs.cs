@@ -18,6 +18,14 @@ namespace Host
             Engine.RegisterPrefab(Palm, () =>
             {
                 InteractiveObject_PALM palm = Item<InteractiveObject_PALM>("PALM_TREE", "Palm Tree", InteractiveObjectType.NONE, 100f);
+                // The trunk is climbed as a ladder up to the crown, where the fruit hang.
+                GameObject trunk = Scene.Child(palm.gameObject, "Climb");
+                trunk.layer = Layers.IGNORE_RAYCAST;
+                BoxCollider climb = trunk.AddComponent<BoxCollider>();
+                climb.isTrigger = true;
+                climb.center = new Vector3(0f, 3.5f, 0f);
+                climb.size = new Vector3(1f, 7f, 1f);
+                Scene.Add<Ladders>(trunk, "isTree", true);
                 GameObject spawner = Engine.CreatePrefab("FruitSpawner");
                 for (int i = 0; i < 3; i++) Scene.Child(spawner, "Point" + i).transform.localPosition = new Vector3(i - 1, 0f, 0.3f);
                 return Scene.Wire(palm, "_treeNumber", 3, "_treeTrunk", Scene.Child(palm.gameObject, "Trunk").transform,

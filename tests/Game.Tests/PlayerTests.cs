@@ -49,6 +49,22 @@ namespace Tests
             Assert.True(PlayerStatistics.Instance.breath < 95f);
         }
 
+        [Fact]
+        public void A_swimmer_holding_Jump_at_the_raft_edge_climbs_aboard_and_a_palm_is_climbed_up_its_trunk()
+        {
+            PlayerMovement player = NewGame();
+            // Back off the raft facing it, then swim to its edge.
+            Play.Do("axis Vertical -1", "wait 2", "axis Vertical 0", "wait 1", "axis Vertical 1", "wait 0.8", "axis Vertical 0");
+            Assert.True(player.inWater);
+            Play.Do("hold Jump 0.5", "wait 2");
+            Assert.False(player.inWater);
+            Assert.Equal(1.3f, player.transform.position.y, 1);
+
+            Play.Do("press Slash", "click Palm Tree", "click CreatePrefabButton", "press Slash", "wait 0.5", "axis Vertical 1", "wait 3");
+            Assert.True(player.isClimbingLadder);
+            Assert.True(player.transform.position.y > 3f);
+        }
+
         [Theory]
         [InlineData(6f, 600f, false)]
         [InlineData(8f, 500f, true)]

@@ -18,8 +18,8 @@ namespace Host
             Engine.RegisterPrefab(Palm, () =>
             {
                 InteractiveObject_PALM palm = Item<InteractiveObject_PALM>("PALM_TREE", "Palm Tree", InteractiveObjectType.NONE, 100f);
-                // The trunk is climbed as a ladder up to the crown, where the fruit hang.
-                GameObject trunk = Scene.Child(palm.gameObject, "Climb");
+                // The trunk is climbed as a tree ladder up to the crown, where the fruit hang; it goes with the felled tree.
+                GameObject trunk = Scene.Child(palm.gameObject, "Trunk");
                 trunk.layer = Layers.IGNORE_RAYCAST;
                 BoxCollider climb = trunk.AddComponent<BoxCollider>();
                 climb.isTrigger = true;
@@ -28,7 +28,7 @@ namespace Host
                 Scene.Add<Ladders>(trunk, "isTree", true);
                 GameObject spawner = Engine.CreatePrefab("FruitSpawner");
                 for (int i = 0; i < 3; i++) Scene.Child(spawner, "Point" + i).transform.localPosition = new Vector3(i - 1, 0f, 0.3f);
-                return Scene.Wire(palm, "_treeNumber", 3, "_treeTrunk", Scene.Child(palm.gameObject, "Trunk").transform,
+                return Scene.Wire(palm, "_treeNumber", 3, "_treeTrunk", trunk.transform,
                     "_fruit", Load<InteractiveObject_FOOD>(Coconut), "_fruitSpawnerPrefab", spawner,
                     "_stump", Scene.Child(palm.gameObject, "Stump"), "_landingSpot", Scene.Add<LandingSpot>(Scene.Child(palm.gameObject, "LandingSpot"), "_species", FlockSpecies.Seagull).gameObject).gameObject;
             });

@@ -114,9 +114,9 @@ namespace Tests
         {
             Play.NewGame();
             var flashlight = Play.Spawn<InteractiveObject_FLASHLIGHT>("Flashlight");
-            // Held, the use repeats (no clip paces it here), and each use drains its own second a second.
-            With("UseItem", () => Assert.True(flashlight.GetComponentInChildren<Light>().enabled), "wait 0.5");
-            Assert.InRange(flashlight.DurabilityPoints, 50f, 99.5f);
+            // A single use: it shines while UseItem is held and drains one point a second.
+            With("UseItem", () => Assert.True(flashlight.GetComponentInChildren<Light>().enabled), "wait 2");
+            Assert.InRange(flashlight.DurabilityPoints, 97.9f, 98.1f);
             Assert.False(flashlight.GetComponentInChildren<Light>().enabled);
 
             Play.Do("press FreeHands");
@@ -138,6 +138,11 @@ namespace Tests
             Play.Do("press Alpha2", "wait 0.5", "press UseItem", "wait 1");
             Assert.Equal(1f, ((InteractiveObject)Hands.CurrentObject).DurabilityPoints);
             Assert.Contains(Object.FindObjectsOfType<Rigidbody>(), b => b.name == "Flare(Clone)" && b.velocity.magnitude == 50f);
+
+            // The lighter heats what it is held to, one a second.
+            var stick = Play.Spawn<Burning>("STICK", false);
+            Play.Do("press Alpha1", "wait 0.5", "hold UseItem 0.25");
+            Assert.InRange(Scene.Get<float>(stick, "_heat"), 0.2f, 0.3f);
         }
 
         [Fact]
@@ -167,6 +172,27 @@ namespace Tests
             Play.Do("press UseItem", "wait 1");
             Assert.True(Bag.Has(crab));
             Assert.Same(spear, Hands.CurrentObject);
+        }
+
+        [Fact]
+        public void The_spear_kills_a_fish_and_an_arrow_that_sticks_in_a_crab_kills_it()
+        {
+            Play.NewGame();
+            var spear = Play.Spawn<ConstructionObject_SPEAR>("Crude Spear");
+            // The fish swims off: it is stabbed as it appears.
+            Play.Do("press Slash", "click ARCHER_FISH", "click CreatePrefabButton", "press Slash", "press UseItem", "wait 1");
+            var fish = spear.AttachingAnchor.GetComponentInChildren<InteractiveObject_FISH>();
+            Assert.False(fish.IsAlive);
+            Play.Do("press FreeHands");
+
+            Play.Spawn<Interacting_BOW>("Bow");
+            Play.Spawn<Interacting_ARROW>("Arrow");
+            Play.Spawn<Interacting_ARROW>("Arrow");
+            // The crab flees off the raft: the bow is drawn before it appears and looses as it does.
+            Play.Do("hold DragObject", "wait 0.5", "press Slash", "click Crab", "click CreatePrefabButton", "press Slash", "press UseItem", "wait 1", "hold DragObject 0");
+            var crab = Object.FindObjectsOfType<InteractiveObject_CRAB>().Last();
+            Assert.False(crab.IsAlive);
+            Assert.Contains(Object.FindObjectsOfType<Interacting_ARROW>(), a => a.transform.parent == crab.transform);
         }
 
         [Fact]

@@ -53,6 +53,22 @@ namespace Tests
             Assert.True(deep.volume > 0.1f && deep.GetComponent<AudioLowPassFilter>().enabled);
         }
 
+        [Fact]
+        public void A_swimmer_holding_Jump_at_the_raft_edge_climbs_aboard_and_a_palm_is_climbed_up_its_trunk()
+        {
+            PlayerMovement player = NewGame();
+            // Back off the raft facing it, then swim to its edge.
+            Play.Do("axis Vertical -1", "wait 2", "axis Vertical 0", "wait 1", "axis Vertical 1", "wait 0.8", "axis Vertical 0");
+            Assert.True(player.inWater);
+            Play.Do("hold Jump 0.5", "wait 2");
+            Assert.False(player.inWater);
+            Assert.Equal(1.3f, player.transform.position.y, 1);
+
+            Play.Do("press Slash", "click Palm Tree", "click CreatePrefabButton", "press Slash", "wait 0.5", "axis Vertical 1", "wait 3");
+            Assert.True(player.isClimbingLadder);
+            Assert.True(player.transform.position.y > 3f);
+        }
+
         [Theory]
         [InlineData(6f, 600f, false)]
         [InlineData(8f, 500f, true)]
@@ -179,7 +195,7 @@ namespace Tests
         }
     
         [Fact]
-        public void Holding_the_watch_shows_the_time_date_days_and_temperature_and_UseItem_turns_its_face()
+        public void Holding_the_watch_shows_the_time_date_days_temperature_and_weather_icon_and_UseItem_turns_its_face()
         {
             NewGame();
             Play.Do("hold Watch 0.5");
@@ -188,6 +204,13 @@ namespace Tests
             Assert.Equal("0 DAYS SURVIVED", Scene.Get<UnityEngine.UI.Text>(watch, "_daysText").text);
             Assert.EndsWith("F", Scene.Get<UnityEngine.UI.Text>(watch, "_temperatureText").text);
             Assert.Equal(1f, Scene.Get<UnityEngine.UI.Slider>(watch, "_healthBar").value);
+            UnityEngine.UI.Image icon = Scene.Get<UnityEngine.UI.Image>(watch, "_weatherIndicatorImage");
+            Assert.Equal("Watch_Day", icon.sprite.name);
+            Play.Do("press Backslash", "type devtools.time 23", "press Backslash", "hold Watch 0.5");
+            Assert.Equal("Watch_Night", icon.sprite.name);
+            AtmosphereStorm.Instance.CurrentWeatherEvent = AtmosphereStorm.Instance.WeatherEvents[0];
+            Play.Do("hold Watch 0.5");
+            Assert.Equal("Watch_Weather", icon.sprite.name);
 
             // Two keys at once: the watch held while UseItem is pressed.
             Input.SetKey(KeyCode.T, true);

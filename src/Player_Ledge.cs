@@ -11,8 +11,7 @@ public class Player_Ledge : MonoBehaviour
 
     private PlayerMovement _playerMove;
 
-    // In Awake: a raft spawned under the player meets it in the physics step before its Start.
-    private void Awake()
+    private void Start()
     {
         _playerMove = Singleton<PlayerMovement>.Instance;
     }

@@ -63,15 +63,19 @@ namespace UnityEngine
             if (Time.frameCount % 30 == 0) Compact();
         }
 
+        // The scripts made by a Start start in the same pass, before the physics step meets them.
         static void RunStarts()
         {
-            MonoBehaviour[] queue = startQueue.ToArray();
-            startQueue.Clear();
-            foreach (MonoBehaviour b in queue)
+            while (startQueue.Count > 0)
             {
-                if (b.started || b.destroyed || !b.enabled || !b.gameObject.IsLive) continue;
-                b.started = true;
-                if (Lifecycle.Call(b, b.info.Start) is System.Collections.IEnumerator e) b.StartCoroutine(e);
+                MonoBehaviour[] queue = startQueue.ToArray();
+                startQueue.Clear();
+                foreach (MonoBehaviour b in queue)
+                {
+                    if (b.started || b.destroyed || !b.enabled || !b.gameObject.IsLive) continue;
+                    b.started = true;
+                    if (Lifecycle.Call(b, b.info.Start) is System.Collections.IEnumerator e) b.StartCoroutine(e);
+                }
             }
         }
 

@@ -54,7 +54,8 @@ namespace Tests
             Assert.DoesNotContain(Object.FindObjectsOfType<InteractiveObject>(), o => o.CType.IType == InteractiveObjectType.CRAFTING_STICK);
         }
 
-        // Each tab shows its own group of category slots: the building group needs the hammer, the farming group the hoe, the raft group nothing.
+        // Each tab shows its own group of slots (the crafting recipes only on their tab): the building group needs the hammer, the
+        // farming group the hoe, the raft group nothing.
         [Fact]
         public void The_building_slots_need_the_hammer_the_farming_plot_the_hoe_and_the_raft_slots_nothing()
         {
@@ -71,6 +72,7 @@ namespace Tests
             Play.Do("press Crafting");
             Assert.Null(open("BuildingTab", "FoundationButton"));
             Assert.Equal("Raft", open("RaftTab", "RaftBasesButton"));
+            Assert.False(Object.FindObjectOfType<Prinelix.Crafting.UI.CrafterView>().CombinationSlotContainer.activeInHierarchy);
             Assert.Null(open("FarmingTab", "FarmingPlotButton"));
             Play.Do("click CLOSE");
             Play.Spawn<Constructable_HOE>("CRUDE_HOE");

@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Prinelix;
@@ -34,18 +33,16 @@ namespace Tests
         [Fact]
         public void An_intro_played_to_the_end_by_swimming_to_the_raft_marks_the_tutorial_done()
         {
-            var errors = new List<string>();
-            Application.LogCallback log = (text, stack, type) => { if (type == LogType.Exception) errors.Add(text + stack); };
-            Application.logMessageReceived += log;
-            Play.Start(world: true);
-            MainMenuController.Instance.NewGame();
-            Play.Do("wait 42");
-            Assert.Contains(NotificationSystem.Instance.Notifications, n => n.Text.Contains("on the surface"));
-            Play.Do("axis Vertical 1", "wait 12", "axis Vertical 0");
-            Application.logMessageReceived -= log;
+            Assert.Empty(Play.Exceptions(() =>
+            {
+                Play.Start(world: true);
+                MainMenuController.Instance.NewGame();
+                Play.Do("wait 42");
+                Assert.Contains(NotificationSystem.Instance.Notifications, n => n.Text.Contains("on the surface"));
+                Play.Do("axis Vertical 1", "wait 12", "axis Vertical 0");
+            }));
             Assert.True(TutorialCompleted());
             Assert.Equal(GameState.IN_GAME_STATE_WAITING, global::Game.State);
-            Assert.Empty(errors);
         }
 
         static bool TutorialCompleted()

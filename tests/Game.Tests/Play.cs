@@ -83,6 +83,17 @@ namespace Tests
             foreach (string command in commands) Commands.Run(command);
         }
 
+        // The exceptions logged while run runs (the frame loop catches and logs them, as the engine does).
+        public static System.Collections.Generic.List<string> Exceptions(Action run)
+        {
+            var errors = new System.Collections.Generic.List<string>();
+            Application.LogCallback log = (text, stack, type) => { if (type == LogType.Exception) errors.Add(text + stack); };
+            Application.logMessageReceived += log;
+            try { run(); }
+            finally { Application.logMessageReceived -= log; }
+            return errors;
+        }
+
         public static string ConsoleText()
         {
             return ScreenPrinter.Plain(Scene.Get<Text>(DeveloperConsoleUI.Instance, "_outputText").text);

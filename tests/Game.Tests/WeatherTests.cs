@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using Prinelix;
 using UnityEngine;
 using Xunit;
@@ -92,24 +91,22 @@ namespace Tests
         [Fact]
         public void Sky_ocean_and_image_effects_follow_the_clock_without_exceptions()
         {
-            var errors = new List<string>();
-            Application.LogCallback log = (text, stack, type) => { if (type == LogType.Exception) errors.Add(text + stack); };
-            Application.logMessageReceived += log;
-            StartGame();
-            Play.Do("press Backslash", "type devtools.time 6", "wait 1");
-            Assert.Equal(0.5f, Ceto.Ocean.Instance.level, 0.05f);
-            Play.Do("type devtools.time 12", "wait 1");
-            Transform sun = Atmosphere.Instance.SunIlluminary.Transform;
-            Assert.True(sun.position.y > 900f && sun.eulerAngles.x > 60f);
-            Assert.Equal(-0.5f, Ceto.Ocean.Instance.level, 0.05f);
-            float noonFoam = Ceto.Ocean.Instance.foamIntensity;
+            Assert.Empty(Play.Exceptions(() =>
+            {
+                StartGame();
+                Play.Do("press Backslash", "type devtools.time 6", "wait 1");
+                Assert.Equal(0.5f, Ceto.Ocean.Instance.level, 0.05f);
+                Play.Do("type devtools.time 12", "wait 1");
+                Transform sun = Atmosphere.Instance.SunIlluminary.Transform;
+                Assert.True(sun.position.y > 900f && sun.eulerAngles.x > 60f);
+                Assert.Equal(-0.5f, Ceto.Ocean.Instance.level, 0.05f);
+                float noonFoam = Ceto.Ocean.Instance.foamIntensity;
 
-            Play.Do("type devtools.time 0", "wait 1");
-            Assert.True(sun.position.y < -900f && !Atmosphere.Instance.DayTime);
-            Assert.True(Atmosphere.Instance.MoonIlluminary.Effects[0].enabled);
-            Assert.True(Ceto.Ocean.Instance.foamIntensity < noonFoam);
-            Application.logMessageReceived -= log;
-            Assert.Empty(errors);
+                Play.Do("type devtools.time 0", "wait 1");
+                Assert.True(sun.position.y < -900f && !Atmosphere.Instance.DayTime);
+                Assert.True(Atmosphere.Instance.MoonIlluminary.Effects[0].enabled);
+                Assert.True(Ceto.Ocean.Instance.foamIntensity < noonFoam);
+            }));
         }
 
         [Fact]
@@ -126,31 +123,29 @@ namespace Tests
         [Fact]
         public void Far_from_the_zone_centre_its_rocks_are_drawn_by_terrain_imposters_that_go_back_to_the_pool_near_it()
         {
-            var errors = new List<string>();
-            Application.LogCallback log = (text, stack, type) => { if (type == LogType.Exception) errors.Add(text + stack); };
-            Application.logMessageReceived += log;
-            StartGame();
-            Play.Do("wait 1");
-            Zone start = StrandedWorld.Instance.Zones[12];
-            Transform player = PlayerMovement.Instance.transform;
-            int rocks = start.Billboardables.Count;
-            Assert.True(rocks > 0);
+            Assert.Empty(Play.Exceptions(() =>
+            {
+                StartGame();
+                Play.Do("wait 1");
+                Zone start = StrandedWorld.Instance.Zones[12];
+                Transform player = PlayerMovement.Instance.transform;
+                int rocks = start.Billboardables.Count;
+                Assert.True(rocks > 0);
 
-            player.position = new Vector3(200f, 0.2f, -60f);
-            Play.Do("wait 1");
-            var imposters = start.ProxyContainer.GetComponentsInChildren<Prinelix.Rendering.TerrainImposter>();
-            Assert.Equal(rocks, imposters.Length);
-            Assert.All(imposters, i => Assert.Equal(i.transform.position, Assert.Single(i.RenderableProxies).transform.position));
-            // The plankton stay around the camera and the far island's billboard faces the player.
-            Assert.True((Object.FindObjectOfType<PlanktonSystem>().transform.position - Cameras.Main.transform.position).magnitude < 1f);
-            Transform billboard = Object.FindObjectOfType<IslandBillboards>().transform;
-            Assert.True(Vector3.Angle(billboard.forward, player.position - billboard.position) < 1f);
+                player.position = new Vector3(200f, 0.2f, -60f);
+                Play.Do("wait 1");
+                var imposters = start.ProxyContainer.GetComponentsInChildren<Prinelix.Rendering.TerrainImposter>();
+                Assert.Equal(rocks, imposters.Length);
+                Assert.All(imposters, i => Assert.Equal(i.transform.position, Assert.Single(i.RenderableProxies).transform.position));
+                // The plankton stay around the camera and the far island's billboard faces the player.
+                Assert.True((Object.FindObjectOfType<PlanktonSystem>().transform.position - Cameras.Main.transform.position).magnitude < 1f);
+                Transform billboard = Object.FindObjectOfType<IslandBillboards>().transform;
+                Assert.True(Vector3.Angle(billboard.forward, player.position - billboard.position) < 1f);
 
-            player.position = new Vector3(60f, 0.2f, -60f);
-            Play.Do("wait 1");
-            Assert.Empty(start.ProxyContainer.GetComponentsInChildren<Prinelix.Rendering.TerrainImposter>());
-            Application.logMessageReceived -= log;
-            Assert.Empty(errors);
+                player.position = new Vector3(60f, 0.2f, -60f);
+                Play.Do("wait 1");
+                Assert.Empty(start.ProxyContainer.GetComponentsInChildren<Prinelix.Rendering.TerrainImposter>());
+            }));
         }
     }
 }

@@ -63,7 +63,7 @@ namespace Host
         {
             GameObject go = Engine.CreatePrefab(id);
             go.layer = layer;
-            go.AddComponent<Rigidbody>().isKinematic = layer != Layers.INTERACTIVE_OBJECTS;
+            go.AddComponent<Rigidbody>().isKinematic = true;
             BoxCollider box = go.AddComponent<BoxCollider>();
             box.size = size;
             box.center = center;

@@ -35,7 +35,10 @@ namespace Host
         {
             GameObject go = Body("Life Raft", new Vector3(2f, 0.4f, 2f));
             RaftLedge(go, 0.2f, 2f);
-            go.GetComponent<Rigidbody>().drag = 1f;
+            // Its engine moves it on the water, which holds it up.
+            Rigidbody body = go.GetComponent<Rigidbody>();
+            body.isKinematic = body.useGravity = false;
+            body.drag = 1f;
             // The player stands on the raft's top (0.2) at the player's centre height (0.9).
             Transform seat = Scene.Child(go, "OperatingPosition").transform;
             seat.localPosition = new Vector3(0f, 1.1f, 0f);
@@ -86,12 +89,13 @@ namespace Host
             return Process(go);
         }
 
-        // A prefab's body: a rigidbody with a box collider and a renderer, on the interactive objects' layer.
+        // A prefab's body: a rigidbody, kept still until the game moves it, with a box collider and a renderer, on the
+        // interactive objects' layer.
         public static GameObject Body(string name, Vector3 size)
         {
             GameObject go = Engine.CreatePrefab(name);
             go.layer = Layers.INTERACTIVE_OBJECTS;
-            go.AddComponent<Rigidbody>();
+            go.AddComponent<Rigidbody>().isKinematic = true;
             go.AddComponent<BoxCollider>().size = size;
             go.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard"));
             go.AddComponent<Selecting>();

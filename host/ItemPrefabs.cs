@@ -82,7 +82,7 @@ namespace Host
             return Scene.Add<BaseObjectProxy>(proxy, "MeshFilter", proxy.AddComponent<MeshFilter>(), "MeshRenderer", proxy.AddComponent<MeshRenderer>());
         }
 
-        // A projectile flies by its rigidbody (moved by Flight, the engine's part) and looks ahead of its tip for what it hits;
+        // A projectile flies by its rigidbody (moved by the engine's physics step) and looks ahead of its tip for what it hits;
         // a creature's Shootable takes its damage, that of the item's own blow.
         static GameObject Projectile(GameObject go, float head, float damage)
         {
@@ -90,19 +90,7 @@ namespace Host
             Scene.Add<ProjectileMovement>(go, "_collisionDetection", new RaycastProjectileCollisionDetection(), "_projectileHead", head, "_projectileDamage", damage,
                 "_collisionLayermask", (LayerMask)~(1 << Layers.PLAYER | 1 << Layers.IGNORE_RAYCAST), "_autoAimLayermask", (LayerMask)0,
                 "_audio", go.GetComponent<AudioSource>(), "_trailRenderer", Scene.Child(go, "Trail").AddComponent<TrailRenderer>(), "_gib", Engine.CreatePrefab("Gib"));
-            go.AddComponent<Flight>();
             return go;
-        }
-    }
-
-    // The engine's gravity on a body in flight: a fired projectile falls (the physics step moves it along its velocity).
-    public class Flight : MonoBehaviour
-    {
-        void FixedUpdate()
-        {
-            Rigidbody body = GetComponent<Rigidbody>();
-            if (!body || body.isKinematic || !GetComponent<ProjectileMovement>().enabled) return;
-            if (body.useGravity) body.velocity += Physics.gravity * Time.fixedDeltaTime;
         }
     }
 }

@@ -34,8 +34,8 @@ namespace Host
                     "_fruit", Load<InteractiveObject_FOOD>(Coconut), "_fruitSpawnerPrefab", spawner,
                     "_stump", Scene.Child(palm.gameObject, "Stump"), "_landingSpot", Scene.Add<LandingSpot>(Scene.Child(palm.gameObject, "LandingSpot"), "_species", FlockSpecies.Seagull).gameObject).gameObject;
             });
-            Engine.RegisterPrefab(PalmLog, () => Item<InteractiveObject_PALM_LOG>("PALM_LOG", "Palm Log", InteractiveObjectType.CRAFTING_STICK_LOG, 50f).gameObject);
-            Engine.RegisterPrefab(PalmTop, () => Item<InteractiveObject_PALM_LOG>("PALM_TOP", "Palm Top", InteractiveObjectType.CRAFTING_STICK_LOG, 50f).gameObject);
+            Engine.RegisterPrefab(PalmLog, () => Log("PALM_LOG", "Palm Log"));
+            Engine.RegisterPrefab(PalmTop, () => Log("PALM_TOP", "Palm Top"));
             Engine.RegisterPrefab(Coconut, () => Item<InteractiveObject_FOOD>("COCONUT", "Coconut", InteractiveObjectType.FOOD_COCONUT, 10f, "_canPickup", true).gameObject);
             Engine.RegisterPrefab(Rock, () =>
             {
@@ -83,6 +83,14 @@ namespace Host
             });
             Engine.RegisterPrefab(Grass, () => Scenery("GRASS"));
             Engine.RegisterPrefab(Seaweed, () => Scenery("SEAWEED"));
+        }
+
+        // A piece of a felled palm: its body falls and is pushed by the game.
+        static GameObject Log(string id, string name)
+        {
+            InteractiveObject_PALM_LOG log = Item<InteractiveObject_PALM_LOG>(id, name, InteractiveObjectType.CRAFTING_STICK_LOG, 50f);
+            log.GetComponent<Rigidbody>().isKinematic = false;
+            return log.gameObject;
         }
 
         static T Load<T>(string path) where T : Component

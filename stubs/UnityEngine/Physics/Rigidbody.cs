@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's Rigidbody and joints (engine is absent): values are kept and forces change the velocity at once; each physics step moves a body by its velocity, slowed by its drag, onto the colliders below (no gravity); a spring joint's body follows its moves.
+// Stand-in for UnityEngine's Rigidbody and joints (engine is absent): values are kept and forces change the velocity at once; each physics step adds gravity to a body that uses it and moves a body by its velocity, slowed by its drag, onto the colliders below; a spring joint's body follows its moves and is held up by it.
 using System;
 
 namespace UnityEngine
@@ -55,22 +55,26 @@ namespace UnityEngine
         }
         public void MoveRotation(Quaternion rot) { transform.rotation = rot; }
 
-        // A body that is not kinematic goes at its velocity each physics step, slowed by its drag; one that the game
-        // steers by hand (not under the engine's gravity) stops where it lands on a solid collider below (not its own), one
-        // under gravity where its fall crosses the top of one.
+        // A body that is not kinematic gains gravity each physics step, unless a spring joint holds it, and goes at its
+        // velocity, slowed by its drag; one that the game steers by hand (not under the engine's gravity) stops where it
+        // lands on a solid collider below (not its own), one under gravity where its fall crosses the top of one or rests on it.
         internal static void Simulate(float dt)
         {
+            var held = new System.Collections.Generic.HashSet<Rigidbody>();
+            foreach (Object j in Engine.LiveObjects(typeof(SpringJoint))) held.Add(((SpringJoint)j).connectedBody);
             foreach (Object o in Engine.LiveObjects(typeof(Rigidbody)))
             {
                 var b = (Rigidbody)o;
-                if (b.isKinematic || b.velocity == Vector3.zero) continue;
+                if (b.isKinematic) continue;
+                if (b.useGravity && !held.Contains(b)) b.velocity += Physics.gravity * dt;
+                if (b.velocity == Vector3.zero) continue;
                 b.velocity *= Mathf.Clamp01(1f - b.drag * dt);
                 Vector3 start = b.position, target = start + b.velocity * dt;
                 if (!b.useGravity || b.velocity.y < 0f)
                     foreach (RaycastHit hit in Physics.CastAll(new Vector3(target.x, start.y + 0.5f, target.z), Vector3.down, 0f, 0.5f + Mathf.Max(0f, start.y - target.y),
                         Physics.DefaultRaycastLayers, QueryTriggerInteraction.Ignore))
                     {
-                        if (hit.collider.transform.IsChildOf(b.transform) || hit.point.y < target.y || b.useGravity && hit.point.y > start.y) continue;
+                        if (hit.collider.transform.IsChildOf(b.transform) || hit.point.y < target.y || b.useGravity && hit.point.y > start.y + 0.01f) continue;
                         target.y = hit.point.y;
                         b.velocity = Vector3.zero;
                     }

@@ -44,7 +44,7 @@ namespace Tests
         }
 
         [Fact]
-        public void The_axe_fells_a_palm_into_joined_logs_and_splits_off_a_loose_log()
+        public void The_axe_fells_a_palm_whose_pieces_come_down_within_reach_and_splits_off_a_loose_log()
         {
             Play.NewGame("wait 6");
             InteractiveObject axe = Spawn<InteractiveObject>("Axe");
@@ -55,13 +55,19 @@ namespace Tests
             InteractiveObject_PALM_LOG[] logs = Object.FindObjectsOfType<InteractiveObject_PALM_LOG>();
             Assert.Equal(4, logs.Length);
             Assert.All(logs, log => Assert.False(log.CanPickUp));
+            // The trunk's logs come to rest on the raft before the player, the top and the coconuts on the sea floor.
+            Assert.All(logs.Concat<InteractiveObject>(Object.FindObjectsOfType<InteractiveObject_FOOD>()),
+                piece => Assert.True(piece.transform.position.y < 1.5f && piece.rigidbody.velocity == Vector3.zero));
 
-            // Two blows on the lowest log (50 health) break its link to the one above.
-            Look("Mouse Y", 1f);
+            // The highest log of the trunk is joined to the top and to the log below: two blows (50 health) break one link.
+            Look("Mouse Y", -0.25f);
             Play.Do("press UseItem", "wait 1", "press UseItem", "wait 1");
-            InteractiveObject_PALM_LOG loose = Assert.Single(Object.FindObjectsOfType<InteractiveObject_PALM_LOG>(), log => log.CanPickUp);
+            Assert.Equal(new[] { logs[3] }, logs.Where(log => log.CanPickUp));
+            Play.Do("press UseItem", "wait 1", "press UseItem", "wait 1");
+            Assert.Equal(new[] { logs[2], logs[3] }, logs.Where(log => log.CanPickUp));
+            InteractiveObject_PALM_LOG loose = logs[2];
             Assert.Equal("Log", loose.DisplayName);
-            Assert.Equal(94f, Scene.Get<float>(axe, "_durabilityPoints"));
+            Assert.Equal(92f, Scene.Get<float>(axe, "_durabilityPoints"));
             Play.Do("press FreeHands", "wait 0.5", "press Pickup", "wait 0.5");
             Assert.Same(loose, Holder.Instance.CurrentObject);
         }

@@ -13,6 +13,13 @@ namespace Tests
         static Holder Hands => FISingleton<Holder>.Instance;
         static Inventory Bag => Object.FindObjectOfType<Inventory>();
 
+        // A new game, the player a step back from the raft's middle, so that a spear or an arrow from the console falls on the raft.
+        static void NewGameAStepBack()
+        {
+            Play.NewGame();
+            Play.Do("axis Vertical -1", "wait 0.3", "axis Vertical 0", "wait 0.5");
+        }
+
         // An action's key held down through the commands; check runs before it is let go.
         static void With(string held, System.Action check, params string[] commands)
         {
@@ -162,7 +169,7 @@ namespace Tests
         [Fact]
         public void The_spear_kills_and_carries_a_crab_and_a_use_collects_the_catch()
         {
-            Play.NewGame();
+            NewGameAStepBack();
             var spear = Play.Spawn<ConstructionObject_SPEAR>("Crude Spear");
             // The crab flees off the raft: it is stabbed as it appears.
             Play.Do("press Slash", "click Crab", "click CreatePrefabButton", "press Slash", "press UseItem", "wait 1");
@@ -177,7 +184,7 @@ namespace Tests
         [Fact]
         public void The_spear_kills_a_fish_and_an_arrow_that_sticks_in_a_crab_kills_it()
         {
-            Play.NewGame();
+            NewGameAStepBack();
             var spear = Play.Spawn<ConstructionObject_SPEAR>("Crude Spear");
             // The fish swims off: it is stabbed as it appears.
             Play.Do("press Slash", "click ARCHER_FISH", "click CreatePrefabButton", "press Slash", "press UseItem", "wait 1");
@@ -198,14 +205,15 @@ namespace Tests
         [Fact]
         public void A_thrown_spear_and_an_arrow_loosed_from_the_bow_fly_and_stick_in_what_they_hit()
         {
-            Play.NewGame();
+            NewGameAStepBack();
             var spear = Play.Spawn<ConstructionObject_SPEAR>("Crude Spear");
             var crate = Play.Spawn<InteractiveObject_CONTAINER>("Crate", false);
             With("DragObject", () => { }, "wait 0.3", "press UseItem", "wait 1");
             Assert.Null(Hands.CurrentObject);
             Assert.Same(crate.transform, spear.transform.parent);
 
-            Play.Do("axis Mouse X 1", "wait 0.5", "axis Mouse X 0", "wait 1");
+            // A step to the side, away from the first crate.
+            Play.Do("axis Horizontal 1", "wait 0.3", "axis Horizontal 0", "wait 1");
             var bow = Play.Spawn<Interacting_BOW>("Bow");
             Play.Spawn<Interacting_ARROW>("Arrow");
             var arrow = Play.Spawn<Interacting_ARROW>("Arrow");
@@ -225,7 +233,10 @@ namespace Tests
                 "press UseItem", "wait 0.1");
             Assert.True(Vector3.Distance(start, banana.transform.position) > 0.5f);
             Assert.Equal(0f, banana.rigidbody.drag);
-            Assert.Equal(6f, banana.rigidbody.velocity.magnitude, 1);
+            // Thrown at 6 along the view, it falls under gravity.
+            Vector3 velocity = banana.rigidbody.velocity;
+            Assert.Equal(6f, new Vector3(velocity.x, 0f, velocity.z).magnitude, 1);
+            Assert.True(velocity.y < 0f);
         }
     }
 }

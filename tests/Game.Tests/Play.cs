@@ -46,12 +46,15 @@ namespace Tests
             Do("wait 6", "press Escape", settle);
         }
 
-        // Spawned with the testing console in front of the player, then picked up with a tap of Pickup.
+        // Spawned with the testing console in front of the player, then picked up with a tap of Pickup; one that falls (a
+        // spear, an arrow) is picked up from the raft, the player looking down at it and up again.
         public static T Spawn<T>(string prefab, bool pickUp = true) where T : Component
         {
             Do("press Slash", "click " + prefab, "click CreatePrefabButton", "press Slash", "wait 0.5");
             T item = UnityEngine.Object.FindObjectsOfType<T>().Last();
-            if (pickUp) Do("press Pickup", "wait 0.5");
+            if (pickUp && item.transform.position.y < Cameras.Main.transform.position.y - 1f)
+                Do("axis Mouse Y -1", "wait 0.2", "axis Mouse Y 0", "wait 0.5", "press Pickup", "wait 0.5", "axis Mouse Y 1", "wait 0.2", "axis Mouse Y 0", "wait 0.5");
+            else if (pickUp) Do("press Pickup", "wait 0.5");
             return item;
         }
 

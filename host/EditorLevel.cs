@@ -1,5 +1,7 @@
 // Level 3, the map editor.
 using LE_LevelEditor;
+using LE_LevelEditor.Core;
+using Prinelix.Serialization;
 using Prinelix.UI;
 using UnityEngine;
 using UnityEngine.UI;
@@ -25,11 +27,14 @@ namespace Host
             go.SetActive(true);
         }
 
-        // The level editor asset's stand-in: the container of placed objects and the one zone tile, a 513x513 terrain.
+        // The level editor asset's stand-in: the container of placed objects, the object references (the world's prefabs
+        // of Prefabs/Prefabs, which carry an LE_Object) and the one zone tile, a 513x513 terrain.
         static void LevelEditor()
         {
             GameObject go = Scene.Create("LevelEditor");
-            Scene.Add<LE_LevelEditorMain>(go, "_objectDumpContainer", Scene.Child(go, "ObjectDumpContainer").transform);
+            LE_LevelEditorMain main = Scene.Add<LE_LevelEditorMain>(go, "_objectDumpContainer", Scene.Child(go, "ObjectDumpContainer").transform);
+            foreach (PrefabReference reference in Prefabs.PrefabReferences)
+                if (reference.GameObject.GetComponent<LE_Object>()) main.MapObjectReferences.Add(reference.GameObject.GetComponent<LE_Object>());
             GameObject tile = Scene.Child(go, "ZoneTile");
             Terrain terrain = tile.AddComponent<Terrain>();
             terrain.terrainData = new TerrainData { heightmapResolution = 513 };

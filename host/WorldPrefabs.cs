@@ -1,5 +1,6 @@
 // The objects that the world generates and scatters (palms, rocks, plants, crabs, containers, wrecks, scenery).
 using System.Collections.Generic;
+using LE_LevelEditor.Core;
 using Prinelix;
 using Prinelix.Crafting;
 using Prinelix.Rendering;
@@ -74,6 +75,7 @@ namespace Host
             Engine.RegisterPrefab(Wreck, () =>
             {
                 GameObject go = Engine.CreatePrefab("Shipwreck");
+                Scene.Add<LE_Object>(go, "PrefabId", "SHIPWRECK");
                 GameObject point = Scene.Child(go, "ContainerSpawn");
                 point.transform.localPosition = new Vector3(2f, 1f, 0f);
                 Scene.Add<LootContainerSpawner>(go, "_prefabId", "SHIPWRECK", "_shipwreckMarker", Scene.Child(go, "Marker").AddComponent<Shipwreck_Marker>().transform,
@@ -90,11 +92,12 @@ namespace Host
             return Resources.Load<GameObject>(path).GetComponent<T>();
         }
 
-        // A physical object of the game: body, box, blank mesh and the class with its saved id, name and health.
+        // A physical object of the game: its LE_Object for the map editor, body, box, blank mesh and the class with its saved id, name and health.
         static T Item<T>(string id, string name, InteractiveObjectType type, float health, params object[] fields) where T : InteractiveObject
         {
             GameObject go = Engine.CreatePrefab(name);
             go.layer = Layers.INTERACTIVE_OBJECTS;
+            Scene.Add<LE_Object>(go, "PrefabId", id);
             Rigidbody body = go.AddComponent<Rigidbody>();
             body.isKinematic = true;
             Collider box = go.AddComponent<BoxCollider>();

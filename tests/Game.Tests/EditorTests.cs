@@ -1,5 +1,7 @@
 using System.IO;
 using System.Linq;
+using LE_LevelEditor;
+using LE_LevelEditor.Core;
 using Prinelix.Serialization.Json;
 using Prinelix.Terrain;
 using Prinelix.UI;
@@ -80,6 +82,21 @@ namespace Tests
             Play.Do("click DeleteButton", "click YES");
             Assert.False(Directory.Exists(Folder(map)));
             Assert.Equal("SELECT AN AVAILABLE MAP", FindObjectText("MapTitleText"));
+        }
+
+        [Fact]
+        public void A_maps_rock_and_palm_load_into_the_editor_and_are_saved_over_with_it()
+        {
+            Start();
+            Map map = NewMap("ROCKS", 0f);
+            map.ObjectData = new JObject("{\"[0]Rock\":{\"prefab\":\"ROCK\"},\"[1]Palm\":{\"prefab\":\"PALM_TREE\"}}");
+            Maps.SaveMap(map, Maps.MAPS_FOLDER_PATH);
+            Play.Do("click MapEditorButton", "click EditMapsTabButton", "click ROCKS", "click EditButton", "wait 3");
+            Assert.Equal(new[] { "ROCK", "PALM_TREE" }, LE_LevelEditorMain.Instance.ObjectDumpContainer.GetComponentsInChildren<LE_Object>().Select(o => o.PrefabId));
+
+            Play.Do("press PauseMenu", "click SaveEditorButton", "click SaveButton", "click YES");
+            Map saved = Maps.LoadMap(Folder(map), "MAP_" + map.EditorData.Id);
+            Assert.Equal(new[] { "ROCK", "PALM_TREE" }, saved.ObjectData.Children.Select(o => o.GetField("prefab").GetValue<string>()));
         }
 
         [Fact]

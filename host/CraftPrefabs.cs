@@ -163,10 +163,11 @@ namespace Host
             return GamePrefabs.Process(go);
         }
 
-        // A 3 x 3 panel standing on an edge, with a wall connector on its top; it needs a connector below it.
+        // A 3 x 3 panel standing on an edge, with a wall connector on its top; it needs a connector below it. Its box ends under
+        // the half-unit slab of a floor on top, whose edge connectors then do not meet it.
         static GameObject Wall<T>(string id, string name, InteractiveObjectType type, params object[] fields) where T : Construction_PANEL
         {
-            GameObject go = Piece<T>(id, name, type, new Vector3(3f, 3f, 0.3f), new Vector3(0f, 1.5f, 0f), ConnectorType.WALL, Panels, false, "STRUCTURE", fields);
+            GameObject go = Piece<T>(id, name, type, new Vector3(3f, 2.5f, 0.3f), new Vector3(0f, 1.25f, 0f), ConnectorType.WALL, Panels, false, "STRUCTURE", fields);
             go.AddComponent<ConnectorCheck_FoundationBelow>();
             Connect(go, ConnectorType.WALL, new Vector3(0f, 3f, 0f), 0f, Layers.CONNECTOR_PANEL);
             Transform left = Scene.Child(go, "LeftCap").transform, right = Scene.Child(go, "RightCap").transform;

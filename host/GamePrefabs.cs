@@ -71,6 +71,7 @@ namespace Host
         static GameObject BuildFlareGun()
         {
             GameObject flare = Body("Flare", new Vector3(0.05f, 0.05f, 0.2f));
+            flare.GetComponent<Rigidbody>().isKinematic = false;   // the shot flies and falls
             GameObject go = Body("Flare Gun", new Vector3(0.05f, 0.15f, 0.2f));
             return Item<InteractiveObject_FLAREGUN>(go, InteractiveObjectType.TOOLS_GUN, "_canPickup", true, "_canUse", true,
                 "_barrel", Scene.Child(go, "Barrel").transform, "_flareProjectile", flare, "_durabilityPoints", 2f,

@@ -84,6 +84,7 @@ namespace Tests
             Connector connector = fire.MyConnectors.First(c => c.Type == ConnectorType.CAMPFIRE_EXTENSION_LEVEL_2);
             Place<Constructing_SMOKER>("SMOKER", connector.transform.position, connector);
             InteractiveObject_FOOD meat = Meat(fire, 1.1f);
+            meat.EnablePhysics();   // let go inside the smoker's box, it comes to rest on its top
             Play.Do("wait 0.1");
             Clock(18);
             Assert.False(meat.Smoking.Smoked);

@@ -111,6 +111,26 @@ namespace Tests
             Assert.Same(foundation.Structure, floor.Structure);
         }
 
+        // The walls under a floor do not hold it up: with nothing on it the hammer takes it down, with a wall on it it refuses.
+        [Fact]
+        public void A_floor_on_walls_is_damaged_by_the_hammer_until_a_wall_stands_on_it()
+        {
+            Play.NewGame();
+            Play.Spawn<ConstructionObject_HAMMER>("CRUDE_HAMMER");
+            var foundation = Piece<Construction_FOUNDATION>("Building/FOUNDATION", new Vector3(60f, -1f, -57f));
+            foreach (Connector edge in foundation.MyConnectors.Where(c => c.Type == ConnectorType.WALL).Take(2).ToList())
+                Piece<Construction_PANEL>("Building/WALL", edge.transform.position, edge);
+            Connector above = ConnectorOf(foundation, ConnectorType.FLOOR);
+            var floor = Piece<Construction_FLOOR>("Building/FLOOR", above.transform.position, above);
+            Play.Do("wait 1", "axis Mouse Y -0.25", "wait 0.02", "axis Mouse Y 0", "press UseItem", "wait 1.5");
+            Assert.Equal(75f, floor.HealthPoints);
+
+            Connector edge2 = floor.MyConnectors.First(c => c.Type == ConnectorType.WALL);
+            Piece<Construction_PANEL>("Building/WALL", edge2.transform.position, edge2);
+            Play.Do("press UseItem", "wait 1.5");
+            Assert.True(Told("I can't destroy this. It supports building's above it.") && floor.HealthPoints == 75f);
+        }
+
         // With the hammer, dive to the sea floor, lay a foundation, snap a wall to its edge, and fail to take the foundation down.
         [Fact]
         public void A_wall_snaps_to_the_foundation_which_then_refuses_to_be_destroyed()

@@ -142,9 +142,12 @@ namespace Tests
             Play.Do("press UseItem", "wait 1", "press FreeHands", "press Alpha6", "wait 0.5");
             Assert.Equal(here, Scene.Get<Transform>(compass, "_waypoint").position);
 
-            Play.Do("press Alpha2", "wait 0.5", "press UseItem", "wait 1");
+            // The shot flies from the camera along the view and comes down.
+            Play.Do("press Alpha2", "wait 0.5");
+            Vector3 eye = Cameras.Main.transform.position, view = Cameras.Main.transform.forward;
+            Play.Do("press UseItem", "wait 1");
             Assert.Equal(1f, ((InteractiveObject)Hands.CurrentObject).DurabilityPoints);
-            Assert.Contains(Object.FindObjectsOfType<Rigidbody>(), b => b.name == "Flare(Clone)" && b.velocity.magnitude == 50f);
+            Assert.Contains(Object.FindObjectsOfType<Rigidbody>(), b => b.name == "Flare(Clone)" && Vector3.Dot(b.position - eye, view) > 45f && b.position.y < eye.y - 3f);
 
             // The lighter heats what it is held to, one a second.
             var stick = Play.Spawn<Burning>("STICK", false);

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's Rigidbody and joints (engine is absent): values are kept and forces change the velocity at once; each physics step adds gravity to a body that uses it and moves a body by its velocity, slowed by its drag, onto the colliders below; a spring joint's body follows its moves and is held up by it.
+// Stand-in for UnityEngine's Rigidbody and joints (engine is absent): values are kept and forces change the velocity at once; each physics step adds gravity to a body that uses it and moves a body by its velocity, slowed by its drag, onto the colliders below (out of one it is inside); a spring joint's body follows its moves and is held up by it.
 using System;
 
 namespace UnityEngine
@@ -57,7 +57,8 @@ namespace UnityEngine
 
         // A body that is not kinematic gains gravity each physics step, unless a spring joint holds it, and goes at its
         // velocity, slowed by its drag; one that the game steers by hand (not under the engine's gravity) stops where it
-        // lands on a solid collider below (not its own), one under gravity where its fall crosses the top of one or rests on it.
+        // lands on a solid collider below (not its own), one under gravity where its fall crosses the top of one or rests on it,
+        // or on the top of one that it was let go inside (pushed out).
         internal static void Simulate(float dt)
         {
             var held = new System.Collections.Generic.HashSet<Rigidbody>();
@@ -74,7 +75,8 @@ namespace UnityEngine
                     foreach (RaycastHit hit in Physics.CastAll(new Vector3(target.x, start.y + 0.5f, target.z), Vector3.down, 0f, 0.5f + Mathf.Max(0f, start.y - target.y),
                         Physics.DefaultRaycastLayers, QueryTriggerInteraction.Ignore))
                     {
-                        if (hit.collider.transform.IsChildOf(b.transform) || hit.point.y < target.y || b.useGravity && hit.point.y > start.y + 0.01f) continue;
+                        if (hit.collider.transform.IsChildOf(b.transform) || hit.point.y < target.y
+                            || b.useGravity && hit.point.y > start.y + 0.01f && !hit.collider.bounds.Contains(start)) continue;
                         target.y = hit.point.y;
                         b.velocity = Vector3.zero;
                     }

@@ -61,6 +61,9 @@ namespace Tests
             Play.Do("press Alpha3", "wait 0.1", "press DropItem", "wait 0.1");
             Assert.Null(Hands.CurrentObject);
             Assert.False(Bag.Has(compass) || compass.IsPickedUp || compass.rigidbody.isKinematic);
+            // It falls out of the player's hands and comes to rest on the raft.
+            Play.Do("wait 1");
+            Assert.True(compass.transform.position.y < 1f && compass.rigidbody.velocity == Vector3.zero);
         }
 
         [Fact]

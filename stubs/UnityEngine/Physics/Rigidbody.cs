@@ -58,7 +58,7 @@ namespace UnityEngine
         // A body that is not kinematic gains gravity each physics step, unless a spring joint holds it, and goes at its
         // velocity, slowed by its drag; one that the game steers by hand (not under the engine's gravity) stops where it
         // lands on a solid collider below (not its own), one under gravity where its fall crosses the top of one or rests on it,
-        // or on the top of one that it was let go inside (pushed out).
+        // or on the top of one that it was let go inside (pushed out; not a character's, where the hands let items go).
         internal static void Simulate(float dt)
         {
             var held = new System.Collections.Generic.HashSet<Rigidbody>();
@@ -76,7 +76,7 @@ namespace UnityEngine
                         Physics.DefaultRaycastLayers, QueryTriggerInteraction.Ignore))
                     {
                         if (hit.collider.transform.IsChildOf(b.transform) || hit.point.y < target.y
-                            || b.useGravity && hit.point.y > start.y + 0.01f && !hit.collider.bounds.Contains(start)) continue;
+                            || b.useGravity && hit.point.y > start.y + 0.01f && (hit.collider is CharacterController || !hit.collider.bounds.Contains(start))) continue;
                         target.y = hit.point.y;
                         b.velocity = Vector3.zero;
                     }

@@ -40,6 +40,17 @@ namespace Tests
             return piece.MyConnectors.First(c => c.Type == type);
         }
 
+        // A new game with the hammer in hand and a foundation ahead of the player at that z, with walls on two of its edges.
+        static Construction_FOUNDATION NewGameWithTwoWalls(float z)
+        {
+            Play.NewGame();
+            Play.Spawn<ConstructionObject_HAMMER>("CRUDE_HAMMER");
+            var foundation = Piece<Construction_FOUNDATION>("Building/FOUNDATION", new Vector3(60f, -1f, z));
+            foreach (Connector edge in foundation.MyConnectors.Where(c => c.Type == ConnectorType.WALL).Take(2).ToList())
+                Piece<Construction_PANEL>("Building/WALL", edge.transform.position, edge);
+            return foundation;
+        }
+
         [Fact]
         public void Materials_at_hand_cover_the_recipes_by_type_and_count_and_crafting_takes_them()
         {
@@ -98,11 +109,7 @@ namespace Tests
         [Fact]
         public void A_floor_snaps_above_a_foundation_with_two_walls_and_is_placed()
         {
-            Play.NewGame();
-            Play.Spawn<ConstructionObject_HAMMER>("CRUDE_HAMMER");
-            var foundation = Piece<Construction_FOUNDATION>("Building/FOUNDATION", new Vector3(60f, -1f, -56f));
-            foreach (Connector edge in foundation.MyConnectors.Where(c => c.Type == ConnectorType.WALL).Take(2).ToList())
-                Piece<Construction_PANEL>("Building/WALL", edge.transform.position, edge);
+            var foundation = NewGameWithTwoWalls(-56f);
             Spawn("Palm Log", "Palm Log", "LASHING");
             Play.Do("press Crafting", "click BuildingTab", "click FloorButton", "click CRAFT", "wait 0.5", "hold UseItem 0.2", "wait 0.5");
             var floor = Object.FindObjectOfType<Construction_FLOOR>();
@@ -115,18 +122,14 @@ namespace Tests
         [Fact]
         public void A_floor_on_walls_is_damaged_by_the_hammer_until_a_wall_stands_on_it()
         {
-            Play.NewGame();
-            Play.Spawn<ConstructionObject_HAMMER>("CRUDE_HAMMER");
-            var foundation = Piece<Construction_FOUNDATION>("Building/FOUNDATION", new Vector3(60f, -1f, -57f));
-            foreach (Connector edge in foundation.MyConnectors.Where(c => c.Type == ConnectorType.WALL).Take(2).ToList())
-                Piece<Construction_PANEL>("Building/WALL", edge.transform.position, edge);
+            var foundation = NewGameWithTwoWalls(-57f);
             Connector above = ConnectorOf(foundation, ConnectorType.FLOOR);
             var floor = Piece<Construction_FLOOR>("Building/FLOOR", above.transform.position, above);
             Play.Do("wait 1", "axis Mouse Y -0.25", "wait 0.02", "axis Mouse Y 0", "press UseItem", "wait 1.5");
             Assert.Equal(75f, floor.HealthPoints);
 
-            Connector edge2 = floor.MyConnectors.First(c => c.Type == ConnectorType.WALL);
-            Piece<Construction_PANEL>("Building/WALL", edge2.transform.position, edge2);
+            Connector edge = floor.MyConnectors.First(c => c.Type == ConnectorType.WALL);
+            Piece<Construction_PANEL>("Building/WALL", edge.transform.position, edge);
             Play.Do("press UseItem", "wait 1.5");
             Assert.True(Told("I can't destroy this. It supports building's above it.") && floor.HealthPoints == 75f);
         }

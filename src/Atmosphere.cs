@@ -410,6 +410,7 @@ public class Atmosphere : Singleton<Atmosphere>, ISaveable
 
     private void ComputeAtmosphereLookupTexture()
     {
+        if (!_atmosphereBRDFMaterial) { return; }
         _atmosphereBRDFMaterial.SetColor("_PolarisingColor", _skyColorPolariser.Evaluate(GameTime.Instance.NormalizedTime));
         Graphics.Blit(null, _atmosphereBRDFTexture, _atmosphereBRDFMaterial);
     }

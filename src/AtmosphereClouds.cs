@@ -67,7 +67,7 @@ public class AtmosphereClouds : MonoBehaviour
     /// </summary>
     public void LoadOptions()
     {
-        switch (Options.GraphicsSettings.Clouds)
+        switch (_volumetricCloudsOn ? Options.GraphicsSettings.Clouds : Quality_OFF_HIGH.OFF)
         {
             case Quality_OFF_HIGH.OFF:
                 _volumetricClouds.enabled = false;

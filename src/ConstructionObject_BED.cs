@@ -24,9 +24,12 @@ public class ConstructionObject_BED : ConstructionObject
 	{
 		base.Start();
 
-        // Backdates the last sleep by the minimum gap so the player can sleep right away in a new
-        // session.
-        _LastTimeSlept = GameTime.Now.RemoveHours(MINIMUM_HOURS_BETWEEN_SLEEP);
+        // Backdates the last sleep by the minimum gap so the player can sleep right away when no
+        // sleep time is known yet.
+        if (_LastTimeSlept == default(System.DateTime))
+        {
+            _LastTimeSlept = GameTime.Now.RemoveHours(MINIMUM_HOURS_BETWEEN_SLEEP);
+        }
 	}
 
 	public override bool Interact()

@@ -145,7 +145,9 @@ public class FollowSpawn : Singleton<FollowSpawn>, ISaveable {
         }
 
         // A player outside every cell leaves activeGrid null, which also counts as a move. The
-        // shift is 0, so cells keep their slots and only positions are recalculated.
+        // shift is 0, so cells keep their slots, but all are emptied and the centre cell moves to
+        // the lattice point nearest the player.
+        bool recentre = activeGrid == null;
         if (activeGrid != _spawnGrids[1, 1])
         {
             //Player grid is dirty. Move all grid objects to new slots.
@@ -159,7 +161,7 @@ public class FollowSpawn : Singleton<FollowSpawn>, ISaveable {
 
                     // Cells pushed off one side are emptied and wrap to the opposite side to be
                     // refilled.
-                    if (newX < 0 || newX > (GRID_SIZE - 1) || newY < 0 || newY > (GRID_SIZE - 1))
+                    if (recentre || newX < 0 || newX > (GRID_SIZE - 1) || newY < 0 || newY > (GRID_SIZE - 1))
                     {
                         //Grids to be removed.
                         int objectCount = _spawnGrids[x, y].Objects.childCount;
@@ -173,7 +175,12 @@ public class FollowSpawn : Singleton<FollowSpawn>, ISaveable {
                         int combineCount = _spawnGrids[x, y].Combine.childCount;
                         for (int i = 0; i < combineCount; i++)
                         {
-                            ObjectPoolManager.DestroyPooled(_spawnGrids[x, y].Combine.GetChild(0).gameObject);
+                            GameObject combined = _spawnGrids[x, y].Combine.GetChild(0).gameObject;
+                            if (combined.name.Contains("_Combined"))
+                            {
+                                Destroy(combined.GetComponent<MeshFilter>().sharedMesh);
+                            }
+                            ObjectPoolManager.DestroyPooled(combined);
                         }
 
                         _spawnGrids[x, y].CanGenerate = true;
@@ -204,6 +211,11 @@ public class FollowSpawn : Singleton<FollowSpawn>, ISaveable {
             }
 
             _spawnGrids = shiftedGrid;
+            if (recentre)
+            {
+                Vector3 centre = _spawnGrids[1, 1].Grid.position;
+                _spawnGrids[1, 1].Grid.position = new Vector3(centre.x + Mathf.Round((playerPos.x - centre.x) / GRID_DIMENSION) * GRID_DIMENSION, centre.y, centre.z + Mathf.Round((playerPos.z - centre.z) / GRID_DIMENSION) * GRID_DIMENSION);
+            }
             // Other cells are laid out from the new centre cell, and only the wrapped cells are
             // regenerated.
             UpdateGridPositions();
@@ -399,6 +411,11 @@ public class FollowSpawn : Singleton<FollowSpawn>, ISaveable {
         }
 
 
+        if (objectList.Count == 0)
+        {
+            return;
+        }
+
         Mesh combinedMesh = CombineMeshes(objectList);
 
         //InstantiateCombinedMeshParent
@@ -452,13 +469,17 @@ public class FollowSpawn : Singleton<FollowSpawn>, ISaveable {
 
                 SpawnGrid grid = sg[x, z];
 
-                // This checks only direct children of the cell, i.e. its Combined and Objects
-                // holders, not the spawned objects inside them.
-                foreach (Transform tran in grid.Grid)
+                // This checks the spawned objects inside the Objects and Combined holders. Merged
+                // meshes are kept.
+                foreach (Transform holder in new Transform[] { grid.Objects, grid.Combine })
                 {
-                    if (Vector3.Distance(tran.position, position) <= radius)
+                    for (int i = holder.childCount - 1; i >= 0; i--)
                     {
-                        ObjectPoolManager.DestroyPooled(tran.gameObject);
+                        Transform tran = holder.GetChild(i);
+                        if (!tran.name.Contains("_Combined") && Vector3.Distance(tran.position, position) <= radius)
+                        {
+                            ObjectPoolManager.DestroyPooled(tran.gameObject);
+                        }
                     }
                 }
             }

@@ -249,6 +249,15 @@ public class InputMenu : MonoBehaviour, IOptionPanel, IMenuPanel
 
     void InputMenuApply_Click()
     {
+        // A rebind still waiting for input is cancelled and its previous label restored first.
+        if (_currentButton != null && !_currentButton.interactable)
+        {
+            StopAllCoroutines();
+            _listen = false;
+            _currentButtonText.text = _previousText;
+            _currentButton.interactable = true;
+        }
+
         // The displayed option text is mapped back to Quality_OFF_ON through its description
         // attribute. The text must match one of the descriptions given in PopulateControls.
         Options.InputSettings.CrouchToggle = _crouchToggleButton.Value.text.GetEnumValueFromDescriptionAttribute<Quality_OFF_ON>();

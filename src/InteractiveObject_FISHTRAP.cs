@@ -80,6 +80,7 @@ public class InteractiveObject_FISHTRAP : ConstructionObject
 			_currentBait.CanDrag = true;
 			_currentBait = null;
 			_caughtFish = false;
+			CancelInvoke("PollTrap");
 
 			Selecting.DisplayName = _originalDisplayName;
 

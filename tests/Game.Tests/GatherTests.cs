@@ -183,6 +183,20 @@ namespace Tests
         }
 
         [Fact]
+        public void Bait_taken_back_before_a_catch_leaves_the_trap_idle()
+        {
+            InteractiveObject_FISHTRAP trap = BaitedTrap(-2f);
+            trap.transform.position = new Vector3(trap.transform.position.x, 2f, trap.transform.position.z);
+            Play.Do("hold Pickup 0.5", "wait 0.5");
+            Assert.Equal("Fish Trap", trap.Selecting.DisplayName);
+
+            trap.transform.position = new Vector3(trap.transform.position.x, -2f, trap.transform.position.z);
+            int hour = GameTime.Instance.Hours;
+            Assert.Empty(Play.Exceptions(() => Play.Do("press Backslash", "type devtools.time " + (hour + 4), "press Backslash", "wait 26")));
+            Assert.False(Scene.Get<bool>(trap, "_caughtFish"));
+        }
+
+        [Fact]
         public void The_trap_catches_only_after_180_minutes_under_water_and_above_water_its_clock_starts_over()
         {
             InteractiveObject_FISHTRAP trap = BaitedTrap(-2f);

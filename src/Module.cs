@@ -94,6 +94,8 @@ public class Module : SaveablePrefab
 
     public void SetUpSupport(bool seaLadderAccess = false)
     {
+        _seaLadderAccess = seaLadderAccess;
+
         // Modules without a ladder ignore the call. Otherwise the ladder is shown only when access
         // is true.
         if (FortLadder == null) return;

@@ -48,7 +48,7 @@ public class MouseLook : Singleton<MouseLook>, IAimAssist
     private void Awake()
     {
         _transform = GetComponent<Transform>();
-        // Aim assist restores these values, which are captured before LoadSettings runs in Start.
+        // Aim assist restores these values until LoadSettings replaces them in Start.
         _originalSensitivityX = _sensitivityX;
         _originalSensitivityY = _sensitivityY;
     }
@@ -66,6 +66,8 @@ public class MouseLook : Singleton<MouseLook>, IAimAssist
         // Sensitivity goes from 2.5 upward; with MouseSensitivity 0.5 it is 5.
         _sensitivityX = 2.5f + (5.0f * Options.InputSettings.MouseSensitivity);
         _sensitivityY = 2.5f + (5.0f * Options.InputSettings.MouseSensitivity);
+        _originalSensitivityX = _sensitivityX;
+        _originalSensitivityY = _sensitivityY;
         _invertMouseY = Options.InputSettings.InvertY == Quality_OFF_ON.ON;
 
         Debug.Log("MouseLook:: Loaded from settings.");
@@ -169,8 +171,8 @@ public class MouseLook : Singleton<MouseLook>, IAimAssist
     /// </summary>
     public void ResetAimAssist()
     {
-        // This restores the Awake values, not the ones from LoadSettings, so the user's
-        // sensitivity is replaced after a reset.
+        // This restores the values from the last LoadSettings, so the user's sensitivity is
+        // kept after a reset.
         _sensitivityX = _originalSensitivityX;
         _sensitivityY = _originalSensitivityY;
     }

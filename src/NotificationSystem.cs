@@ -95,6 +95,7 @@ public class NotificationSystem : Singleton<NotificationSystem> {
         ResetTweeners();
         _notifications.Clear();
         _notifying = false;
+        EnableWidgets(false);
     }
 
     void EnableWidgets(bool value) {

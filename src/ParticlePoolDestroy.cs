@@ -12,8 +12,8 @@ public class ParticlePoolDestroy : MonoBehaviour
 
 	void Update ()
 	{
-		// Nothing happens unless _pool is set, so objects without pooling are never removed here.
-		if (_ps && _pool)
+		// Finished effects are returned to the pool when _pool is set, otherwise destroyed here.
+		if (_ps)
 		{
 			if (!_ps.IsAlive())
 			{

@@ -32,7 +32,7 @@ public class PiscusInspectionManager : Singleton<PiscusInspectionManager>
 					if(pPType == PiscusType.ALL || pPType == newP.Species)
 					{
 						Vector3 adjustedPosition = _position +
-							 new Vector3(Random.Range(-_range,_range), _position.y, Random.Range(-_range,_range));
+							 new Vector3(Random.Range(-_range,_range), 0f, Random.Range(-_range,_range));
 						newP.InspectArea(adjustedPosition);
 					}
 				}

@@ -1527,8 +1527,8 @@ public class Piscus_Creature : StateMachine<Piscus_Creature>
 
     IEnumerator Flee_EnterState()
     {
-        // With no target the shark explores instead of fleeing, even if a predator was set.
-        if (_currentTarget == null)
+        // With no target and no predator set, the shark explores instead of fleeing.
+        if (_currentTarget == null && _fleeAwayFrom == null)
         {
             CurrentState = BehaviourState.Explore;
             yield break;

@@ -41,7 +41,9 @@ public class Plant : BaseBehavior, IPoll {
 
     public void Poll() {
         _plantModel.Poll();
-        _plantFruit.Poll();
+        if (!_plantModel.Dead) {
+            _plantFruit.Poll();
+        }
     }
 
     public void Kill() {

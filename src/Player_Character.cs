@@ -305,8 +305,7 @@ public class Player_Character : Singleton<Player_Character>
         // gives an infinite length, because the fallback to 1 comes later.
         float animationLength = clip.length / Mathf.Abs(animationSpeed);
         // The delay works as a fraction here, e.g. a 2 s clip with delay 0.25 gives leftOver 1.5
-        // s. Below it is waited as plain seconds, so callback time and total time differ unless
-        // the clip is 1 s long.
+        // s. The scaled delay plus leftOver adds up to the clip length.
         float useDelay = animationLength * delay;
         float leftOver = (animationLength - useDelay);
 
@@ -321,7 +320,7 @@ public class Player_Character : Singleton<Player_Character>
         // Negative speed starts at normalized time 1, so a reversed clip plays from its end.
         _animatorController.CrossFade(typeName, 0.1f, -1, animationSpeed < 0 ? 1 : 0);
 
-        yield return new WaitForSeconds(delay);
+        yield return new WaitForSeconds(useDelay);
         if (Callback != null)
             Callback();
 
@@ -452,9 +451,8 @@ public class Player_Character : Singleton<Player_Character>
     //Primary movement control, 
     public void Moving(float inputX, float inputY)
     {
-        // Swaps x and z, so temp.z holds sideways velocity. The backward test uses strafe, not
-        // forward motion.
-        var temp = new Vector3(playerLocalVelocity.z, 0, playerLocalVelocity.x);
+        // Horizontal local velocity, so temp.z holds forward motion for the backward test.
+        var temp = new Vector3(playerLocalVelocity.x, 0, playerLocalVelocity.z);
 
         //set heading, for turning animations
         _animatorController.SetFloat("Heading", inputX);

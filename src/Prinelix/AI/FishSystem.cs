@@ -308,6 +308,7 @@ namespace Prinelix.AI
                                       .ForEach(fishPop =>
                                        {
                                            var fish = this.PopFish(fishPop.FishComponent.Species);
+                                           if (fish == null) { return; }
                                            fish.Population = fishPop.ActiveFish;
                                            fishPop.ActiveFish.Add(fish);
                                        });
@@ -334,6 +335,18 @@ namespace Prinelix.AI
                                       .Where(fishPop => this._biomesSpeciesLookup[this._previousBiome].ContainsKey(fishPop.FishComponent.Species))
                                       .ForEach(fishPop => TransferFishPopulation(fishPop, true));
 
+            // Species of the previous biome that the new biome lacks go back to the pool.
+            _actualFish[_previousBiome].Slinq()
+                                       .Where(fishPop => !this._biomesSpeciesLookup[this._currentBiome].ContainsKey(fishPop.FishComponent.Species))
+                                       .ForEach(fishPop =>
+                                        {
+                                            foreach (var pooled in fishPop.ActiveFish)
+                                            {
+                                                this.PoolFish(pooled);
+                                            }
+                                            fishPop.ActiveFish.Clear();
+                                        });
+
             // Species the previous biome lacks get nothing to transfer and are filled from the
             // pool up to MaxPopulation.
             _actualFish[_currentBiome].Slinq()
@@ -345,6 +358,7 @@ namespace Prinelix.AI
                                            for (int i = 0; i < fishToAdd; i ++)
                                            {
                                                var fish = PopFish(fishPop.FishComponent.Species);
+                                               if (fish == null) { break; }
                                                fish.Population = fishPop.ActiveFish;
                                                fishPop.ActiveFish.Add(fish);
                                            }
@@ -383,6 +397,7 @@ namespace Prinelix.AI
             for (int i = 0; i < maxPoolCount; i ++)
             {
                 fish = this.PopFish(fishPop.FishComponent.Species);
+                if (fish == null) { break; }
                 fish.Population = fishPop.ActiveFish;
                 fishPop.ActiveFish.Add(fish);
             }

@@ -24,7 +24,7 @@ namespace Prinelix
     /// </summary>
     public class Actioner : MonoBehaviour
     {
-        private List<ActionerAction> _actions;
+        private List<ActionerAction> _actions = new List<ActionerAction>();
         public IList<ActionerAction> Actions { get { return _actions; } }
         public event Action<IPickupable> GetActions;
         protected virtual void OnGetActions(IPickupable pickupable)

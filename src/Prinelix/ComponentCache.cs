@@ -124,6 +124,8 @@ namespace Prinelix
 		/// </summary>
 		public static void ResetPrefab(SaveablePrefab prefab)
 		{
+			Initialize();
+
 			var comps = prefab.gameObject.GetComponents<Component>();
 			foreach(var comp in comps)
 			{
@@ -135,7 +137,7 @@ namespace Prinelix
 				{
 					foreach(var cache in cachedFields)
 					{
-						var field = type.GetField(cache.FieldName);
+						var field = type.GetAllFields(BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public).First(f => f.Name == cache.FieldName);
 						field.SetValue(comp, cache.FieldValue);
 					}
 				}

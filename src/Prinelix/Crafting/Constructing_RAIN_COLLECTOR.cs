@@ -83,9 +83,9 @@ namespace Prinelix.Crafting
 			{
 				// Only bottles, buckets and drinkable coconuts can be attached; any other food
 				// item is refused.
-				if (container.CType.IType == InteractiveObjectType.FOOD_WATER_BOTTLE ||
+				if (!Container && (container.CType.IType == InteractiveObjectType.FOOD_WATER_BOTTLE ||
 						container.CType.IType == InteractiveObjectType.TOOLS_BUCKET ||
-						container.CType.IType == InteractiveObjectType.FOOD_COCONUT_DRINKABLE)
+						container.CType.IType == InteractiveObjectType.FOOD_COCONUT_DRINKABLE))
 				{
 					Attach(container);
 					return true;

@@ -171,12 +171,12 @@ namespace Prinelix.Crafting {
     }
 
     /// <summary>
-    /// With no gathered materials this returns early. _availableCombinations then keeps the result
-    /// of the previous call.
+    /// With no gathered materials this returns early. _availableCombinations is then left empty.
     /// </summary>
     public void GetCraftingCombinations() {
       // We dont have anything to check for combinations!
       if (_constructingObjects.Count == 0) {
+        _availableCombinations.Clear();
         return;
       }
 
@@ -260,6 +260,11 @@ namespace Prinelix.Crafting {
 
       if (!_ghost.Initialize(_constructingObject)) {
         CancelConstruction();
+        _ghost.Disable();
+        EventManager.RaiseEvent(new FreezeMainMenuEvent(false));
+        EventManager.RaiseEvent(new FreezeGameInputEvent(false));
+        EventManager.RaiseEvent(new FreezeCraftingMenuEvent(false));
+        EventManager.RaiseEvent(new FreezeInventoryMenuEvent(false));
         yield break;
       }
 

@@ -146,7 +146,10 @@ namespace Prinelix.Crafting
                     }
                     else
                     {
-                        _interactionActions.First()?.Callback?.Invoke(_holder.CurrentObject);
+                        if (_interactionActions.Count > 0)
+                        {
+                            _interactionActions[0]?.Callback?.Invoke(_holder.CurrentObject);
+                        }
                         OnInteractingFinished();
                     }
                 }

@@ -129,6 +129,7 @@ namespace Tests
             Assert.Equal("Farming Plot", plot.GetComponent<Selecting>().DisplayName);
             Assert.Empty(plot.GetComponentsInChildren<Plant>());
             Assert.All(plants, p => Assert.False(p.gameObject.activeInHierarchy));
+            Assert.Null(plot.Save().GetField("Plants"));   // a save holds an empty plot
         }
     }
 }

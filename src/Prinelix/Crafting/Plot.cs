@@ -127,6 +127,11 @@ namespace Prinelix.Crafting
         {
             _plantType = plantType;
             PlantData plantData = _plantDataProvider.RetrieveDataFor(_plantType);
+            for (int i = 0; i < _plants.Count; ++i)
+            {
+                _plants[i].Clear();
+                _plantFactory.DestroyPlant(_plants[i]);
+            }
             _plants.Clear();
 
             for (int i = 0; i < plantData.Quantity; ++i)
@@ -167,6 +172,7 @@ namespace Prinelix.Crafting
             }
 
             _plants.Clear();
+            _plantType = PlantType.NONE;
             _growing = false;
             _waterUI.Hide();
 

@@ -33,6 +33,7 @@ namespace Prinelix.Crafting
         public event RaycasterEventHandler EnterObject;
         protected virtual void OnEnterObject(IBase obj)
         {
+            _left = null;
             if (EnterObject != null)
             {
                 EnterObject(obj);

@@ -46,6 +46,11 @@ namespace Prinelix.Crafting.UI
                 _tooltipPanelGameObject.SetActive(true);
                 _visible = true;
             }
+
+            if (ViewShow != null)
+            {
+                ViewShow();
+            }
         }
 
         public void Hide()

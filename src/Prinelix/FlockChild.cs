@@ -611,6 +611,12 @@ namespace Prinelix
             {
                 // A flying bird is re-rolled and sent at top speed; _migrating is set after so it
                 // survives the Reset inside this branch.
+                if (CurrentState.Equals(FlockChildState.Landing) && _landingSpot)
+                {
+                    _landingSpot.FlockChild = null;
+                    _landingSpot.Occupied = false;
+                }
+
                 Reset();
 
                 _targetSpeed = _maxSpeed;

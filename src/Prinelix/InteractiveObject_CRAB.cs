@@ -54,14 +54,15 @@ namespace Prinelix
 		public int FailedAttempts { get; set; }
 
 		/// <summary>
-		/// Sets the crab's Death clip to play once, then plays it before running the base Start.
+		/// Sets the crab's Death clip to play once, then plays it if the crab is dead before running the base Start.
 		/// </summary>
 		protected override void Start()
 		{
 			Animation crabAnim = _crab.anim;
 			crabAnim["Death"].wrapMode = WrapMode.Once;
 
-			crabAnim.Play("Death");
+			if ( !_isAlive )
+				crabAnim.Play("Death");
 
 			base.Start();
 		}

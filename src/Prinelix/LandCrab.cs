@@ -313,13 +313,13 @@ namespace Prinelix
 			_rigidbody.mass = 1f;
 			_rigidbody.constraints = RigidbodyConstraints.None;
 			CurrentState = LandAnimalState.Dying;
-			anim.CrossFade("Death");
+			if (anim) anim.CrossFade("Death");
 			BravaNia.Destroy<LandCrab>(this);
 		}
 
 		public void TakeDamage()
 		{
-			anim.CrossFade("Death");
+			if (anim) anim.CrossFade("Death");
 		}
 	}
 }

@@ -83,12 +83,10 @@ namespace Prinelix
                 t4[0] = Vector3.Dot(oe3, axes[i]);
                 t4[1] = Vector3.Dot(oe4, axes[i]);
 
-                // An axis separates only when the centre gap exceeds the summed extents for every
-                // pairing of the diagonals.
-                if (Mathf.Abs(t) > Mathf.Abs(t1[0]) + Mathf.Abs(t2[0]) &&
-                   Mathf.Abs(t) > Mathf.Abs(t1[1]) + Mathf.Abs(t2[1]) && 
-                   Mathf.Abs(t) > Mathf.Abs(t3[0]) + Mathf.Abs(t4[0]) &&
-                   Mathf.Abs(t) > Mathf.Abs(t3[1]) + Mathf.Abs(t4[1]))
+                // An axis separates only when the centre gap exceeds the sum of the largest
+                // diagonal projection of each box.
+                if (Mathf.Abs(t) > Mathf.Max(Mathf.Abs(t1[0]), Mathf.Abs(t1[1]), Mathf.Abs(t3[0]), Mathf.Abs(t3[1])) +
+                   Mathf.Max(Mathf.Abs(t2[0]), Mathf.Abs(t2[1]), Mathf.Abs(t4[0]), Mathf.Abs(t4[1])))
                 {
                     return false;
                 }

@@ -24,6 +24,7 @@ namespace UnityEngine
         public static int Min(int a, int b) { return a < b ? a : b; }
         public static float Max(float a, float b) { return a > b ? a : b; }
         public static int Max(int a, int b) { return a > b ? a : b; }
+        public static float Max(params float[] values) { return System.Linq.Enumerable.Max(values); }
 
         // Rounding to nearest uses round-half-to-even, as Unity's does.
         public static float Round(float f) { return (float)Math.Round(f); }

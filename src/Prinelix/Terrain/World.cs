@@ -487,6 +487,12 @@ namespace Prinelix.Terrain
                             result.Succeeded = false;
                         }
                     }
+
+                    if (mapCoordDirs.Length == 0)
+                    {
+                        result.Message += "World::LoadWorldMaps:: No map found in zone [" + x + "_" + y + "].\n";
+                        result.Succeeded = false;
+                    }
                 }
 
                 if (result.Succeeded)

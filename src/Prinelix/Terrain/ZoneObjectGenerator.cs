@@ -45,9 +45,9 @@ namespace Prinelix.Terrain
 					// GetSteepness expect. For example, column 256 gives 250/500 = 0.5.
 					float normalizedPosX = (groundPosition.x - terrain.transform.position.x) / 500f;
 					float normalizedPosZ = (groundPosition.z - terrain.transform.position.z) / 500f;
-			        // The normal vector is passed as Euler angles, not turned into a look
-			        // rotation.
-			        Quaternion terrainRotation = Quaternion.Euler(terrainData.GetInterpolatedNormal(normalizedPosX, normalizedPosZ));
+			        // The rotation turns world up onto the terrain normal, so objects follow the
+			        // slope.
+			        Quaternion terrainRotation = Quaternion.FromToRotation(Vector3.up, terrainData.GetInterpolatedNormal(normalizedPosX, normalizedPosZ));
 					
 					float steepness = terrainData.GetSteepness(normalizedPosX, normalizedPosZ);
 					
@@ -162,7 +162,7 @@ namespace Prinelix.Terrain
             int step = zoneObjects.detailAmountFactor;
 
             int objectCount = 0;
-            while (objectCount < zoneObjects.minObjectCount)
+            while (objectCount < zoneObjects.minObjectCount || (zoneObjects.minObjectCount == 0 && !findingPointFailed))
             {
                 if (findingPointFailed)
                 {
@@ -274,7 +274,7 @@ namespace Prinelix.Terrain
 
                     float normalizedPosX = (groundPosition.x - zone.Terrain.transform.position.x) / 500f;
                     float normalizedPosZ = (groundPosition.z - zone.Terrain.transform.position.z) / 500f;
-                    Quaternion terrainRotation = Quaternion.Euler(terrainData.GetInterpolatedNormal(normalizedPosX, normalizedPosZ));
+                    Quaternion terrainRotation = Quaternion.FromToRotation(Vector3.up, terrainData.GetInterpolatedNormal(normalizedPosX, normalizedPosZ));
 
                     float steepness = terrainData.GetSteepness(normalizedPosX, normalizedPosZ);
 

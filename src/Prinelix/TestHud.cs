@@ -16,7 +16,7 @@ namespace Prinelix
             IPickupable pickupable = null;
             foreach (ActionerAction action in _actioner.Actions)
             {
-                string s = string.Format("{0} {1} to {2} {3}", action.ActionRequired, action.Key, action.ActionDescription.FormatColor("FFE400"), pickupable.GetDisplayName());
+                string s = string.Format("{0} {1} to {2} {3}", action.ActionRequired, action.Key, action.ActionDescription.FormatColor("FFE400"), pickupable?.GetDisplayName());
             }
         }
     }

@@ -118,10 +118,12 @@ namespace Prinelix.UI
         }
 
         /// <summary>
-        /// Requires _currentMap to be set. With no maps it is null and this line throws.
+        /// Requires _currentMap to be set. With no maps it is null and the click is ignored.
         /// </summary>
         public void EditButton_Click()
         {
+            if (_currentMap == null)
+                return;
             // The editor scene reads this static ID after the level load.
             MapEditorController.MAP_TO_EDIT_ID = _currentMap.EditorData.Id;
 
@@ -135,6 +137,8 @@ namespace Prinelix.UI
 
         public void DeleteButton_Click()
         {
+            if (_currentMap == null)
+                return;
             DialogueBoxViewPresenter db = DialogueBox.Show("DELETE MAP", "Are you sure you want to delete the map '" + _currentMap.EditorData.Name + "'?", DialogueButton.YesNo, DialogueIcon.None, DialogueType.Base);
             // Deletes only on Yes, then reloads the list and resets the preview to the first map.
             db.Accept += () =>

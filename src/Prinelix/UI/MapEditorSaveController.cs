@@ -111,8 +111,8 @@ namespace Prinelix.UI
 
         private void UpdatePreviewImages()
         {
-            // Clearing the selection means saving uses the default image unless a slot is clicked
-            // again.
+            // Clearing the selection means saving keeps the map's own preview, or the default
+            // image if it has none, unless a slot is clicked again.
             _currentPreviewSlot = null;
 
             BravaNia.DestroyAllChildren(_viewPresenter.PreviewImageSlotContainer.transform);
@@ -233,9 +233,9 @@ namespace Prinelix.UI
             _currentMap.EditorData.VersionNumber++;
             _currentMap.EditorData.DateEdited = DateTime.Now.ToShortDateString();
 
-            // If no slot was clicked, the default image is saved, even if the map already had a
-            // preview of its own.
-            Texture2D texture = _currentPreviewSlot ? _currentPreviewSlot.PreviewImage.Sprite.texture : _viewPresenter.DefaultPreviewImage;
+            // If no slot was clicked, the map's own preview is kept, or the default image is saved
+            // if it has none.
+            Texture2D texture = _currentPreviewSlot ? _currentPreviewSlot.PreviewImage.Sprite.texture : (_currentMap.EditorData.LargePreviewImage ? _currentMap.EditorData.LargePreviewImage : _viewPresenter.DefaultPreviewImage);
             byte[] bytes = texture.EncodeToPNG();
 
             _currentMap.EditorData.LargePreviewImageBytes = bytes;

@@ -94,8 +94,9 @@ namespace Prinelix.UI
                 // Removed only after it has finished showing, so First() keeps pointing at the
                 // active item until then.
                 _notifications.Remove(notification); // remove it from the list
+                Destroy(notification.gameObject);
             }
-            // Shown notifications are removed from the list but their GameObjects are not
+            // Shown notifications are removed from the list and their GameObjects are
             // destroyed here.
             _notifying = false;
         }

@@ -7,20 +7,21 @@ namespace Prinelix.Utilities
 {
     public static class BravaNia 
     {
+        private static readonly System.Random _sharedRandom = new System.Random();
+
         /// <summary>
         /// Fisher–Yates shuffle in place; for three items, index 2 swaps with a pick from 0..2,
         /// then index 1 with 0..1. Lists of zero or one item are unchanged.
         /// </summary>
         public static void Shuffle<T>(this IList<T> list)
         {
-            var random = new System.Random();
             int n = list.Count;
             while (n > 1)
             {
                 int k;
                 T value;
                 n--;
-                k = random.Next(n + 1);
+                k = _sharedRandom.Next(n + 1);
                 value = list[k];
                 list[k] = list[n];
                 list[n] = value;

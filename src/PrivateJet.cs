@@ -21,6 +21,7 @@ public class PrivateJet : MonoBehaviour
     private GameObject _camAnimation;
     private GameObject _player;
     private int _originalPixelLights;
+    private float _originalListenerVolume;
     private float _originalMotionScale;
     [SerializeField]
     private Transform _playerCharacter;
@@ -152,6 +153,7 @@ public class PrivateJet : MonoBehaviour
         // flickering cabin lights render per pixel.
         _originalPixelLights = QualitySettings.pixelLightCount;
         QualitySettings.pixelLightCount = 10;
+        _originalListenerVolume = AudioListener.volume;
 
         if (Sunshine.Instance)
         {
@@ -532,6 +534,7 @@ public class PrivateJet : MonoBehaviour
         Physics.gravity = new Vector3(0, -9.81f, 0);
 
         QualitySettings.pixelLightCount = _originalPixelLights;
+        AudioListener.volume = _originalListenerVolume;
 
         BravaNia.Destroy(_sceneContainer);
 

@@ -43,6 +43,7 @@ namespace Tests
             }));
             Assert.True(TutorialCompleted());
             Assert.Equal(GameState.IN_GAME_STATE_WAITING, global::Game.State);
+            Assert.Equal(1f, AudioListener.volume);   // the end scene's fade-out of the sound is undone
         }
 
         static bool TutorialCompleted()

@@ -166,9 +166,9 @@ public class StatsManager : Singleton<StatsManager>, ISaveable
     {
         if (data != null && data.Type != JType.NULL)
         {
-            // RainyDays is saved but not read back here, so it keeps its in-memory value across a
-            // load.
+            // RainyDays is read back along with the other stats.
             _statDays = data.GetField("statDays").GetValue<int>();
+            _rainyDays = data.GetField("RainyDays").GetValue<int>();
             _statCrafted = data.GetField("statCrafted").GetValue<int>();
             _statBuild = data.GetField("statBuild").GetValue<int>();
             _statCalories = data.GetField("statCalories").GetValue<float>();

@@ -316,6 +316,7 @@ public class WeatherEvent : MonoBehaviour
 		if(!gameObject.activeSelf)
 			gameObject.SetActive(true);
 		
+		StopAllCoroutines();
 		StartCoroutine(StartEvent_Sequence());
 	}
 	
@@ -326,6 +327,7 @@ public class WeatherEvent : MonoBehaviour
 	{
 		// Ends a running start sequence so the two sequences never move the same values at once.
 		StopAllCoroutines();
+		CancelInvoke("DelayedStart");
 		StartCoroutine(StopEvent_Sequence());
 	}
 	
@@ -755,7 +757,7 @@ public class WeatherEvent : MonoBehaviour
 	{
 		// A build time of zero makes every rate infinite, so values jump straight to their clamp
 		// limits.
-		return Mathf.Abs(value / _buildTime);
+		return Mathf.Abs(value / (_buildTime * GameTime.OneGameMinute));
 	}
 	
 	/// <summary>
@@ -769,7 +771,7 @@ public class WeatherEvent : MonoBehaviour
 	/// </param>
 	private float GetDissipateRatio(float value)
 	{
-		return Mathf.Abs(value / _dissipateTime);
+		return Mathf.Abs(value / (_dissipateTime * GameTime.OneGameMinute));
 	}
 	
 	/// <summary>

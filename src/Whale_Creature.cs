@@ -423,7 +423,7 @@ public class Whale_Creature : StateMachine<Whale_Creature>
         _adjustedSpeed = _minSpeed;
         // Avoid moves away from a point 1000 units out along the centre-to-whale direction, which
         // heads the whale back toward the centre. Only 6 units are taken per waypoint.
-        _fleeBiomePosition = Avoid((transform.position - _biomeCenter).normalized * 1000, 6);
+        _fleeBiomePosition = Avoid(_biomeCenter + (transform.position - _biomeCenter).normalized * 1000, 6);
         _fleeBiomePosition = ClampToBounds(_fleeBiomePosition);
         yield break;
     }
@@ -436,7 +436,7 @@ public class Whale_Creature : StateMachine<Whale_Creature>
         {
             if((transform.position - _biomeCenter).magnitude > _biomeSize )
             {
-                _fleeBiomePosition = Avoid((transform.position - _biomeCenter).normalized * 1000, 6);
+                _fleeBiomePosition = Avoid(_biomeCenter + (transform.position - _biomeCenter).normalized * 1000, 6);
                 _fleeBiomePosition = ClampToBounds(_fleeBiomePosition);
             }
             else
@@ -491,6 +491,7 @@ public class Whale_Creature : StateMachine<Whale_Creature>
         if (_lastWhaleNoise > _nextWhaleNoise)
         {
             _nextWhaleNoise = Random.Range(80, 450);
+            _lastWhaleNoise = 0;
             _audio.PlayOneShot(_triggerAudio, !Singleton<PlayerMovement>.Instance.isFloating && Singleton<PlayerMovement>.Instance.inWater ? 1 : 0.1f);
         }
     }

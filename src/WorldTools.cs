@@ -292,6 +292,8 @@ public static class WorldTools
             }
         }
 
+        iconTexture.Apply();
+
         return iconTexture;
     }
 

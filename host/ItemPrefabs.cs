@@ -57,7 +57,9 @@ namespace Host
             GamePrefabs.Register(Tools + "BOW", () =>
             {
                 GameObject go = Body("Bow", new Vector3(0.05f, 1.2f, 0.1f));
+                GameObject bowString = Scene.Child(go, "String");
                 return Item<Interacting_BOW>(go, InteractiveObjectType.TOOLS_BOW, "_canPickup", true, "_canUseSecondary", true, "_arrowSpeed", 15f,
+                    "_bowString", Scene.Add<BowString>(bowString, "Animator", bowString.AddComponent<Animator>()),
                     "_arrowPrefab", Resources.Load<GameObject>(Tools + "ARROW").GetComponent<Interacting_ARROW>(), "_arrowProxy", Proxy(go, false), "_ghostObject", Ghost(go));
             });
         }

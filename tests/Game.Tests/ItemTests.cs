@@ -225,6 +225,9 @@ namespace Tests
             var arrow = Play.Spawn<Interacting_ARROW>("Arrow");
             crate = Play.Spawn<InteractiveObject_CONTAINER>("Crate", false);
             With("DragObject", () => Assert.True(bow.Reloaded), "wait 0.3", "press UseItem", "wait 1");
+            // The draw after the reload is let go unfired: the string eases back.
+            object layer = Scene.Get<System.Collections.IDictionary>(Scene.Get<BowString>(bow, "_bowString").Animator, "_layers")[0];
+            Assert.Equal("BOWSTRING_PULLBACK_RELEASE", Scene.Get<string>(layer, "name"));
             Assert.Single(Bag.SlotData, s => s.Objects.Count == 1 && s.Objects[0] is Interacting_ARROW);
             Assert.Contains(Object.FindObjectsOfType<Interacting_ARROW>(), a => a.transform.parent == crate.transform);
         }

@@ -186,6 +186,7 @@ namespace Prinelix.Crafting
 					// Called again before every recharge, so each shot after a reload gets its own
 					// pre-step.
 					chargeable.PreSecondary();
+					used = false;
 					
 					if (zoom)
 					{
